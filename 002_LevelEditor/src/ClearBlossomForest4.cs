@@ -1,0 +1,97 @@
+/// <summary>
+/// Quest for clearing level 4 of package 2, first in group 3 (Index 0). Completion is read from the
+/// saved clear count.
+/// </summary>
+public class ClearBlossomForest4 : MahjongQuest
+{
+    const int PACKAGE = 2;
+    /// <summary>
+    /// Zero-based: index 3 is displayed as level 4, the number used in Description and ID.
+    /// </summary>
+    const int LV_INDEX = 3;
+
+    public override int GroupIndex => 3;
+
+    public override int Index => 0;
+
+    public override string Title
+    {
+        get { return "Dream Catcher for You"; }
+    }
+
+    public override string Description
+    {
+        get
+        {
+            var pack = DataContainer<Data.Root>.Data.packages[PACKAGE].display;
+
+            return string.Format("Clear level {0} in {1}.", 4, pack);
+        }
+    }
+
+    public override string RewardItemName { get { return "coin"; } }
+
+    public override int RewardCount { get { return 5; } }
+
+    public override string ID
+    {
+        get
+        {
+            string name = DataContainer<Data.Root>.Data.packages[PACKAGE].id;
+            // With a package id of "X", the ID is "ClearX4". Renaming the package id changes this
+            // key.
+            return "Clear" + name + 4;
+        }
+    }
+
+    protected override bool IsAchieved
+    {
+        get
+        {
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
+
+            PriveLio.Diagnostics.Debugger.Assert(3 >= 0);
+            PriveLio.Diagnostics.Debugger.Assert(3 < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
+
+            return DataContainer<Data.Root>.Data.packages[PACKAGE].levels[3].record.clearCount > 0;
+        }
+    }
+
+    public override void BeginTracking()
+    {
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
+    }
+
+    public override void EndTracking()
+    {
+        // Must match BeginTracking, or the static event keeps a reference to this instance.
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
+    }
+
+    public override string GetProgress()
+    {
+        var cur = IsAchieved ? 1 : 0;
+        var max = 1;
+
+        return $"{cur}/{max}";
+    }
+
+    void OnAchieved()
+    {
+        State = PriveLio.Quest.STATE.ACHIEVED;
+    }
+
+    void OnClearedLevel(Level level)
+    {
+        var lv = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[3];
+        // Reacts only to the first clear (clearCount == 1) of pack 2, level index 3. It relies on
+        // the count being incremented before the event.
+        if (lv.record.clearCount == 1 &&
+            level.PackNumber == PACKAGE &&
+            level.LevelNumber == 3)
+        {
+            State = PriveLio.Quest.STATE.ACHIEVED;
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class CoinViewItem : MonoBehaviour
+{
+    [SerializeField] private tk2dTextMesh coinCountText;
+
+    /// <summary>
+    /// The listener is only added when the wallet is valid, so an enable before the wallet is ready
+    /// shows no count until the next enable.
+    /// </summary>
+    private void OnEnable()
+    {
+        if (PriveLio.Wallet.IsValid())
+        {
+            OnUpdateCoin();
+            CoinManager.onUpdateCoin += OnUpdateCoin;
+        }
+    }
+
+    private void OnDisable()
+    {
+        CoinManager.onUpdateCoin -= OnUpdateCoin;
+    }
+
+    void OnUpdateCoin()
+    {
+        // Format "d" prints the whole number with no separators.
+        string amount = string.Format("{0:d}", CoinManager.Amount());
+        coinCountText.text = amount.ToString();
+    }
+
+    void OnClickItem()
+    {
+        BMSoundHelper.Play("button_common");
+
+        Scene.ShowPopup("StorePopup", null, null);
+    }
+}

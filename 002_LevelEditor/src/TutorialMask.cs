@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the mask's sprite. SetBlockLineBlink blinks children that carry a SpriteRenderer.
+/// </summary>
+public class TutorialMask : MonoBehaviour
+{
+    [SerializeField]
+    private SpriteRenderer spriteRenderer;
+}
