@@ -916,7 +916,7 @@ public sealed class DataBuilder: TypeModel {
     /// The key is an index into knownTypes, so each case number must equal that type's position
     /// there. An unmatched key writes nothing and raises no error.
     /// </summary>
-    protected internal override void Serialize(int key, object value, ProtoWriter dest) {
+    protected override void Serialize(int key, object value, ProtoWriter dest) {
         switch(key) {
             case 0: Write((Data.Character)value, dest); break;case 1: Write((Data.CharacterItem)value, dest); break;case 2: Write((Data.Collection)value, dest); break;case 3: Write((Data.DailyPack)value, dest); break;case 4: Write((Data.GameData)value, dest); break;case 5: Write((Data.Level)value, dest); break;case 6: Write((Data.Package)value, dest); break;case 7: Write((Data.Root)value, dest); break;case 8: Write((Data.Setting)value, dest); break;
         }
@@ -926,7 +926,7 @@ public sealed class DataBuilder: TypeModel {
     /// An unmatched key returns null instead of throwing. When value is non-null, the matching Read
     /// merges the stream into that instance rather than building a new one.
     /// </summary>
-    protected internal override object Deserialize(int key, object value, ProtoReader source) {
+    protected override object Deserialize(int key, object value, ProtoReader source) {
         switch(key) {
             case 0: return Read((Data.Character)value, source);case 1: return Read((Data.CharacterItem)value, source);case 2: return Read((Data.Collection)value, source);case 3: return Read((Data.DailyPack)value, source);case 4: return Read((Data.GameData)value, source);case 5: return Read((Data.Level)value, source);case 6: return Read((Data.Package)value, source);case 7: return Read((Data.Root)value, source);case 8: return Read((Data.Setting)value, source);
             default: return null;
