@@ -21,7 +21,7 @@ public class BackgroundChanger : MonoBehaviour
     //패키지 인덱스는 0부터 시작함.
     public void SetBackground(int packIndex)
     {
-        Theme theme = ThemeManager.GetTheme(packIndex);
+        MahjongTheme theme = ThemeManager.GetTheme(packIndex);
         Color[] skyColors = theme.PackageSceneColors;
         Color pinLightColor = Color.white;
         // The colour slot index selects the sprite group, so each theme colour array must follow

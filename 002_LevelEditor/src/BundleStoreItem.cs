@@ -181,7 +181,7 @@ public class BundleStoreItem : BMRecycler
 
     void PurchasePackageBundle(string bundleName, System.Action<bool> callback = null)
     {
-        ShopItem shopItem = Context.UncleBill.GetShopItemByID(bundleName);
+        ShopItem shopItem = UncleBill.GetShopItemByID(bundleName);
         Debugger.Assert(shopItem != null, "PurchasePackage - Shop item is null");
         
         // The scene stays locked until the store reports back, and it is unlocked on failure too.

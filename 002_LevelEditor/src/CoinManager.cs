@@ -92,7 +92,7 @@ public class CoinManager : SingletonMonoBehaviour<CoinManager>
     public void BuyCoinItemInternal(string id, System.Action<bool> callback = null)
     {
         // An unknown id gives a null shopItem, and GetPriceID would then throw.
-        ShopItem shopItem = Context.UncleBill.GetShopItemByID(id);
+        ShopItem shopItem = UncleBill.GetShopItemByID(id);
 
         Scene.Lock("Loading...");
         UncleBill.AskForBuy(shopItem.GetPriceID(), shopItem.consumable, (success) =>

@@ -25,7 +25,7 @@ public class CollectionSceneItem : BMRecycler
     [SerializeField] GameObject[] rightSubWing;
     [SerializeField] GameObject[] leftSubWing;
 
-    public CharacterItem TargetReward { get; private set; }
+    public Data.CharacterItem TargetReward { get; private set; }
     public int PackIndex { get; private set; }
 
     [SerializeField] ParticleSystem claimEffect;

@@ -1,8 +1,8 @@
 using System;
 using PriveLio;
-using PriveLio.MangoUtil;
 using PriveLio.Diagnostics;
 using PriveLio.Store;
+using PriveLio.Context;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using UnityEngine;
@@ -305,7 +305,7 @@ public class CommonFunc
 					// and kept.
 					foreach (string item in items)
 					{
-						ShopItem shopItem = Context.UncleBill.GetShopItemByID(item);
+						ShopItem shopItem = UncleBill.GetShopItemByID(item);
 						if (shopItem != null)
 						{
 							if (shopItem.consumable == true)
@@ -322,7 +322,7 @@ public class CommonFunc
 
 					if (UncleBill.IsRich)
 					{
-						Context.AdManager.Stop();
+						PriveLio.Context.AdManager.Stop();
 						if (BannerAnchor.BannerActive) {
 							BannerAnchor.BannerActive = false;
 						}
@@ -339,7 +339,7 @@ public class CommonFunc
 	}
 
 	static public void RemoveAd(System.Action<bool> callback = null) {
-		ShopItem shopItem = Context.UncleBill.GetShopItemByID("adfree");
+		ShopItem shopItem = UncleBill.GetShopItemByID("adfree");
 		Debugger.Assert(shopItem != null);
 
 		Scene.Lock("Loading...");
@@ -349,7 +349,7 @@ public class CommonFunc
 
 				if (success)
 				{
-					Context.AdManager.Stop();
+					PriveLio.Context.AdManager.Stop();
 					if (BannerAnchor.BannerActive) {
 						BannerAnchor.BannerActive = false;
 					}
@@ -381,7 +381,7 @@ public class CommonFunc
 	/// <param name="itemId">Item identifier.</param>
 	/// <param name="callback">Callback.</param>
 	public static void PurchaseItem(string itemId, System.Action<bool> callback = null) {
-		ShopItem shopItem = Context.UncleBill.GetShopItemByID(itemId);
+		ShopItem shopItem = UncleBill.GetShopItemByID(itemId);
 		Debugger.Assert(shopItem != null, "PurchasePackage - Shop item is null");
 
 		Scene.Lock("Loading...");
@@ -397,7 +397,7 @@ public class CommonFunc
 						Wallet.Save();
 					}
 
-					Context.AdManager.Stop();
+					PriveLio.Context.AdManager.Stop();
 					if (BannerAnchor.BannerActive)	{
 						BannerAnchor.BannerActive = false;
 					}
@@ -532,7 +532,7 @@ public class CommonFunc
 	}
     
 	public static bool HasNextReward() {
-		DateTime installed = (Context.BMPlatform.installed).ToLocalTime();
+		DateTime installed = (PriveLio.Context.BMPlatform.installed).ToLocalTime();
 		TimeSpan interval = DateTime.Now.ToLocalTime() - installed;
 		// The install day counts as day 1, so this is true through day 7 of play.
 		int daysPast = interval.Days + 1;
@@ -541,7 +541,7 @@ public class CommonFunc
 	}
 
 	public static bool IsSevenDayRewardExpired() {
-		DateTime installed = (Context.BMPlatform.installed).ToLocalTime();
+		DateTime installed = (PriveLio.Context.BMPlatform.installed).ToLocalTime();
 		TimeSpan interval = DateTime.Now.ToLocalTime() - installed;
 		int daysPast = interval.Days; 
 		return daysPast >= 7;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
-using PriveLio.Quest;
 using PriveLio.Diagnostics;
 using System;
 

@@ -48,12 +48,12 @@ public class DailyGameManager : SingletonMonoBehaviour<DailyGameManager>
     public bool IsTodayGameClearedInternal()
     {
         int index = GetCurrentMonthIndex();
-        if (index >= PriveLio.Context.DataContainer<Root>.Data.dailyPacks.Length)
+        if (index >= DataContainer<Root>.Data.dailyPacks.Length)
         {
             return true;
         }
 
-        DailyPack pack = PriveLio.Context.DataContainer<Root>.Data.dailyPacks[index];
+        DailyPack pack = DataContainer<Root>.Data.dailyPacks[index];
 
         int dindex = CommonFunc.Today.Day - 1;
         if (dindex >= pack.levels.Length)
@@ -61,7 +61,7 @@ public class DailyGameManager : SingletonMonoBehaviour<DailyGameManager>
             return true;
         }
 
-        Level l = pack.levels[dindex];
+        Data.Level l = pack.levels[dindex];
 
         return (l.record.clearCount > 0);
     }

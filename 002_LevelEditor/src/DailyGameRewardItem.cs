@@ -27,7 +27,7 @@ public class DailyGameRewardItem : MonoBehaviour
     private int amount;
 
     private DailyPack targetPack;
-    private CharacterItem rewardCloth;
+    private Data.CharacterItem rewardCloth;
 
     public void Init(DailyPack _targetPack, int _index)
     {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Data;
 using PriveLio;
 using PriveLio.Diagnostics;
-using PriveLio.Ads;
 using System;
 
 /// <summary>
@@ -23,12 +22,12 @@ public class DayItem : BMRecycler
     public Action<DayItem> onClickDay;
 
     private DailyPack pack;
-    private Level level;
+    private Data.Level level;
 
     private int monthIndex;
     private int dayIndex;
 
-    public Level Level
+    public Data.Level Level
     {
         get { return level; }
     }

@@ -1,4 +1,3 @@
-using DataBuilder;
 using System;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PriveLio;
 using Data;
 using PriveLio.Diagnostics;
-using PriveLio.AppsFlyerAPI;
 
 /// <summary>
 /// Hands out one-time gifts at fixed pack and level pairs; claims are stored as PlayerPrefs keys,

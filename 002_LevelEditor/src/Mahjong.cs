@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using PriveLio.Diagnostics;
-using Level = DataType.Level;
 
 /// <summary>
 /// Game rules for one level: owns the layers and the flat tile list, reacts to tile callbacks and
@@ -276,7 +275,7 @@ public class Mahjong : ITileListener
                 imgIndex = 0;
 
             Tile newTile = new Tile();
-            newTile.Init(imgIndex, tile.Ground, (int)tile.LayerIndex);
+            newTile.Init(imgIndex, tile.Ground, (int)tile.LayerIndex, null);
 
             shuffleTiles.Add(newTile);
             // Gold and baby bird faces stay fixed and never enter the pool, so only normal faces

@@ -154,7 +154,7 @@ public class MissionItem : BMRecycler {
         // True when the remaining time went up since the last update, for example when time is
         // added. The warning then starts without the alert sound.
         bool isIncrease = prevRemain < timeSpan.TotalSeconds;
-        if (state == Mission.MState.PLAYING) {
+        if (state == Mission.MState.ONGOING) {
             // Dropping to ten seconds or less starts the pulse once, and onWarning keeps it from
             // restarting on every tick. Going back above ten stops it, and so does any state other
             // than PLAYING.
@@ -181,7 +181,7 @@ public class MissionItem : BMRecycler {
         int itemValue = mission.GetRemainAmount();
         this.goalText.text = "X" + itemValue;
 
-        if (state == Mission.MState.PLAYING)
+        if (state == Mission.MState.ONGOING)
         {
             this.stateImage.gameObject.SetActive(false);
             goalText.gameObject.SetActive(true);

@@ -284,7 +284,7 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 	
 	private void SetPackageEffect(int index)
 	{
-		if (index >= Data.DataContainer<Data.Root>.Data.packages.Length)
+		if (index >= DataContainer<Data.Root>.Data.packages.Length)
 		{
 			for (int j = 0; j < effectItems.Length; j++)
 			{
@@ -294,7 +294,7 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 			return;
 		}
 		
-		Data.Package package = Data.DataContainer<Data.Root>.Data.packages[index];
+		Data.Package package = DataContainer<Data.Root>.Data.packages[index];
 		for (int i = 0; i < effectItems.Length; i++)
 		{
 			if (effectItems[i] == null) continue;

@@ -1,17 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Util;
 using UnityEngine;
 using System.IO;
 using PriveLio;
 using PriveLio.Context;
 using PriveLio.Diagnostics;
 using Debugger = PriveLio.Diagnostics.Debugger;
-using PriveLio.Localization;
-using JsonFx.Json;
-using PriveLio.Json;
-using PriveLio.Analytics;
 using System.Globalization;
 
 /// <summary>

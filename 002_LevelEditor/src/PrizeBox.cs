@@ -41,12 +41,12 @@ public class PrizeBox : MonoBehaviour {
     private bool isVideoBox = false;
 
     private Package pack;
-    private Level lv;
+    private Data.Level lv;
     private int packNum;
     #endregion
 
     #region Public Method
-    public void Init(Package _pack, Level _lv)
+    public void Init(Package _pack, Data.Level _lv)
     {
         lv = _lv;
         pack = _pack;
@@ -66,7 +66,7 @@ public class PrizeBox : MonoBehaviour {
     /// <summary>
     /// Daily box: there is no package, and packNum is -1.
     /// </summary>
-    public void Init(Level _lv)
+    public void Init(Data.Level _lv)
     {
         lv = _lv;
         pack = null;

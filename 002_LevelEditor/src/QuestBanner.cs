@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Holoville.HOTween;
 using PriveLio;
-using PriveLio.Quest;
 using PriveLio.Diagnostics;
 
 public class QuestBanner : BMRecycler {

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using PriveLio.Quest;
+using PriveLio;
 using PriveLio.Diagnostics;
 using Holoville.HOTween;
 

@@ -48,7 +48,7 @@ public class RandomPrizePicker {
 
     /// <param name="pack">Current pack number the user was playing.</param>
     /// <param name="lv">Current level the user was playing. Do consider reflecting newly clear to calculation.</param>
-    public static Dictionary<int, int> PickPrizes(Package pack, Level lv, bool isDaily = false) {
+    public static Dictionary<int, int> PickPrizes(Package pack, Data.Level lv, bool isDaily = false) {
         if (instance == null) {
             instance = new RandomPrizePicker();
         }
@@ -94,7 +94,7 @@ public class RandomPrizePicker {
 
     #region Internals
 
-    private Dictionary<int, int> PickPrizesInternal(Package pack, Level lv, bool forceTest = false, bool forceValue = false) {
+    private Dictionary<int, int> PickPrizesInternal(Package pack, Data.Level lv, bool forceTest = false, bool forceValue = false) {
         Dictionary<int, int> prizeSheet = new Dictionary<int, int>();
 
         // Only a clear count of exactly 1 uses the first-clear table; every other count uses the
@@ -125,7 +125,7 @@ public class RandomPrizePicker {
         return prizeSheet;
     }
 
-    private Dictionary<int, int> PickDailyPrizesInternal(Level lv, bool forceTest = false, bool forceValue = false) {
+    private Dictionary<int, int> PickDailyPrizesInternal(Data.Level lv, bool forceTest = false, bool forceValue = false) {
         Dictionary<int, int> prizeSheet = new Dictionary<int, int>();
 
         bool isFirstClear = lv.record.clearCount == 1;

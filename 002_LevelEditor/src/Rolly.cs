@@ -76,7 +76,7 @@ public class Rolly : BMRecycler
 
 		if(isWearSetItem)
 		{
-			CharacterItem item = DataContainer<Root>.Data.GetCharacterItemWithNumber(CharacterItem.Category.Set, setItemIndex);
+			Data.CharacterItem item = DataContainer<Root>.Data.GetCharacterItemWithNumber(Data.CharacterItem.Category.Set, setItemIndex);
 			if(item != null && item.record.isCollected)
 			{
 				ChangeCloth(item);
@@ -91,7 +91,7 @@ public class Rolly : BMRecycler
 					continue;
 				}
 
-				CharacterItem item = DataContainer<Root>.Data.GetCharacterItemWithNumber(i, currentWearingItems[i]);
+				Data.CharacterItem item = DataContainer<Root>.Data.GetCharacterItemWithNumber(i, currentWearingItems[i]);
 				if(item != null && item.record.isCollected)
 				{
 					ChangeCloth(item);
@@ -121,7 +121,7 @@ public class Rolly : BMRecycler
 	/// In set mode only the set number is compared, so an item from another category with the same
 	/// number also counts as worn.
 	/// </summary>
-	public bool HasAlreadyPutOn(CharacterItem item)
+	public bool HasAlreadyPutOn(Data.CharacterItem item)
 	{
 		if(isWearSetItem)
 		{
@@ -140,7 +140,7 @@ public class Rolly : BMRecycler
 	/// Putting on a single item always leaves set mode first. If a set was worn, all its slots are
 	/// wiped, so pieces of the set never mix with single items.
 	/// </summary>
-	public void ChangeCloth(CharacterItem item)
+	public void ChangeCloth(Data.CharacterItem item)
 	{
 		string[] armNames = new string[] {"body", "arm_r", "arm_l"};
 		SpriteRenderer[] clothParts = new SpriteRenderer[] {clothBody, clothRightArm, clothLeftArm};
@@ -157,7 +157,7 @@ public class Rolly : BMRecycler
 		switch(item.category)
 		{
 			// 이마 장식.
-		case CharacterItem.Category.AccessoryHead:
+		case Data.CharacterItem.Category.AccessoryHead:
 			// The sprite name is "<category>_<name>". Closet looks it up per category.
 			spriteName = string.Format("{0}_{1}", item.category, item.name);
 
@@ -175,11 +175,11 @@ public class Rolly : BMRecycler
 				break;
 			}
 
-			currentWearingItems[(int)CharacterItem.Category.AccessoryHead] = item.number;
+			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryHead] = item.number;
 
 			break;
 			// 얼굴 장식.
-		case CharacterItem.Category.AccessoryFace:
+		case Data.CharacterItem.Category.AccessoryFace:
 			spriteName = string.Format("{0}_{1}", item.category, item.name);
 
 			accFace.sprite = Closet.SearchCloth(item.category, spriteName);
@@ -195,11 +195,11 @@ public class Rolly : BMRecycler
 				break;
 			}
 
-			currentWearingItems[(int)CharacterItem.Category.AccessoryFace] = item.number;
+			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryFace] = item.number;
 
 			break;
 			// 무늬.
-		case CharacterItem.Category.Cloth:
+		case Data.CharacterItem.Category.Cloth:
 			// A cloth has up to three sprites: body, right arm and left arm. A missing part is
 			// cleared rather than left from the previous cloth, and it sets exceptedCloth, which
 			// selects a per-item body depth.
@@ -242,10 +242,10 @@ public class Rolly : BMRecycler
 				clothBody.transform.localPosition = new Vector3(0, 0, -0.05f);
 			}
 
-			currentWearingItems[(int)CharacterItem.Category.Cloth] = item.number;
+			currentWearingItems[(int)Data.CharacterItem.Category.Cloth] = item.number;
 
 			break;
-		case CharacterItem.Category.AccessoryBody:
+		case Data.CharacterItem.Category.AccessoryBody:
 			spriteName = string.Format("{0}_{1}", item.category, item.name);
 
 			accBody.sprite = Closet.SearchCloth(item.category, spriteName);
@@ -263,13 +263,13 @@ public class Rolly : BMRecycler
 				accBodyParts.sprite = null;
 			}
 
-			currentWearingItems[(int)CharacterItem.Category.AccessoryBody] = item.number;
+			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryBody] = item.number;
 
 			break;
 		// Loop index i doubles as the category number, so the order of the sprites array must
 		// match the category order. The set's pieces are looked up as "<i>_<name>" under category
 		// i.
-		case CharacterItem.Category.Set:
+		case Data.CharacterItem.Category.Set:
 			UndressAll();
 
 			SpriteRenderer[] sprites = new SpriteRenderer[] {accHead, accFace, clothBody, accBody};
@@ -333,38 +333,38 @@ public class Rolly : BMRecycler
 	/// <summary>
 	/// Removes one category. Removing a set clears every slot and leaves set mode.
 	/// </summary>
-	public void Undress(CharacterItem item)
+	public void Undress(Data.CharacterItem item)
 	{
 		switch(item.category)
 		{
-		case CharacterItem.Category.AccessoryHead:
+		case Data.CharacterItem.Category.AccessoryHead:
 			accHead.sprite = null;
 
-			currentWearingItems[(int)CharacterItem.Category.AccessoryHead] = -1;
+			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryHead] = -1;
 
 			break;
-		case CharacterItem.Category.AccessoryFace:
+		case Data.CharacterItem.Category.AccessoryFace:
 			accFace.sprite = null;
 
-			currentWearingItems[(int)CharacterItem.Category.AccessoryFace] = -1;
+			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryFace] = -1;
 
 			break;
-		case CharacterItem.Category.Cloth:
+		case Data.CharacterItem.Category.Cloth:
 			clothBody.sprite		= null;
 			clothRightArm.sprite	= null;
 			clothLeftArm.sprite		= null;
 
-			currentWearingItems[(int)CharacterItem.Category.Cloth] = -1;
+			currentWearingItems[(int)Data.CharacterItem.Category.Cloth] = -1;
 			
 			break;
-		case CharacterItem.Category.AccessoryBody:
+		case Data.CharacterItem.Category.AccessoryBody:
 			accBody.sprite		= null;
 			accBodyParts.sprite	= null;
 
-			currentWearingItems[(int)CharacterItem.Category.AccessoryBody] = -1;
+			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryBody] = -1;
 
 			break;
-		case CharacterItem.Category.Set:
+		case Data.CharacterItem.Category.Set:
 			UndressAll();
 
 			currentWearingItems	= new int[] {-1,-1,-1,-1};
@@ -381,7 +381,7 @@ public class Rolly : BMRecycler
 	/// previewed set brings back every saved category. A single item brings back only its own
 	/// category.
 	/// </summary>
-	public void RollBack(CharacterItem item)
+	public void RollBack(Data.CharacterItem item)
 	{
 		int index = -1;
 
@@ -393,18 +393,18 @@ public class Rolly : BMRecycler
 
 			if(index > -1)
 			{
-				CharacterItem sitem = DataContainer<Root>.Data.GetCharacterItemWithNumber((int)CharacterItem.Category.Set, index);
+				Data.CharacterItem sitem = DataContainer<Root>.Data.GetCharacterItemWithNumber((int)Data.CharacterItem.Category.Set, index);
 				if(sitem != null && sitem.record.isCollected)
 				{
 					ChangeCloth(sitem);
 				}
 			}
 		}
-		else if(item.category == CharacterItem.Category.Set)
+		else if(item.category == Data.CharacterItem.Category.Set)
 		{
 			UndressAll();
 
-			for(int i=0;i<(int)CharacterItem.Category.Set;++i)
+			for(int i=0;i<(int)Data.CharacterItem.Category.Set;++i)
 			{
 				index = character.GetCategoryItemIndex(i);
 
@@ -413,7 +413,7 @@ public class Rolly : BMRecycler
 					continue;
 				}
 
-				CharacterItem sitem = DataContainer<Root>.Data.GetCharacterItemWithNumber(i, index);
+				Data.CharacterItem sitem = DataContainer<Root>.Data.GetCharacterItemWithNumber(i, index);
 				if(sitem != null && sitem.record.isCollected)
 				{
 					ChangeCloth(sitem);
@@ -428,7 +428,7 @@ public class Rolly : BMRecycler
 
 			if(index > -1)
 			{
-				CharacterItem sitem = DataContainer<Root>.Data.GetCharacterItemWithNumber(item.category, index);
+				Data.CharacterItem sitem = DataContainer<Root>.Data.GetCharacterItemWithNumber(item.category, index);
 				if(sitem != null && sitem.record.isCollected)
 				{
 					ChangeCloth(sitem);
@@ -453,7 +453,7 @@ public class Rolly : BMRecycler
 			character.record.isWearSetItem	= true;
 			character.record.setItemIndex	= setItemIndex;
 
-			for(int i=0;i<(int)CharacterItem.Category.Set;++i)
+			for(int i=0;i<(int)Data.CharacterItem.Category.Set;++i)
 			{
 				character.SetCategoryItemIndex(i, -1);
 			}
@@ -475,7 +475,7 @@ public class Rolly : BMRecycler
 				}
 				else
 				{
-					CharacterItem item = DataContainer<Root>.Data.GetCharacterItemWithNumber(i, index);
+					Data.CharacterItem item = DataContainer<Root>.Data.GetCharacterItemWithNumber(i, index);
 
 					if(item != null)
 					{

@@ -460,11 +460,11 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             tapToContinue.SetActive(!cs.IsTargetTutorial);
             if (!cs.IsTargetTutorial)
             {
-                tapToContinue.Blink(.5f);
+                CommonFunc.Blink(tapToContinue, .5f);
             }
             else
             {
-                tapToContinue.KillColorTween();
+                CommonFunc.KillColorTween(tapToContinue);
             }
         }
 
@@ -483,9 +483,9 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             if (item.GetComponent<SpriteRenderer>() != null)
             {
                 if (activate)
-                    item.gameObject.Blink(.85f, .4f);
+                    CommonFunc.Blink(item.gameObject, .85f, .4f);
                 else
-                    item.gameObject.KillColorTween();
+                    CommonFunc.KillColorTween(item.gameObject);
             }
         }
     }

@@ -1,7 +1,7 @@
 using PriveLio.Diagnostics;
 using Data;
-using Facebook.Unity;
 using Holoville.HOTween;
+using Holoville.HOTween.Plugins;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -21,6 +21,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 
+        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
+
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }

@@ -10,6 +10,9 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         readonly Transform _transform;
+
+        /// <summary>Made by the Prefab loader in place of missing scene or prefab content.</summary>
+        internal bool placeholder;
         bool _activeSelf = true;
 
         public GameObject() : this("New Game Object") { }
@@ -53,11 +56,23 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
+        public T GetComponent<T>()
+        {
+            var c = components.OfType<T>().FirstOrDefault();
+            if (c == null && Prefab.IsBlankable(this, typeof(T))) c = (T)(object)AddComponent(typeof(T));
+            return c;
+        }
+
+        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
+        public T GetComponentInChildren<T>()
+        {
+            var c = GetComponentsInChildren<T>().FirstOrDefault();
+            if (c == null && Prefab.IsBlankable(this, typeof(T))) c = (T)(object)AddComponent(typeof(T));
+            return c;
+        }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {

@@ -58,14 +58,17 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return children[index]; }
 
-        /// <summary>The child of that name, or a path of names separated by '/'.</summary>
+        /// <summary>The child of that name, or a path of names separated by '/'. A placeholder
+        /// stands in for missing content, so under one a missing child is made blank.</summary>
         public Transform Find(string path)
         {
             Transform t = this;
             foreach (var part in path.Split('/'))
             {
-                t = t.children.Find(c => c.name == part);
-                if (t == null) return null;
+                var child = t.children.Find(c => c.name == part);
+                if (child == null && t.gameObject.placeholder) child = Prefab.Load(part, null, t).transform;
+                if (child == null) return null;
+                t = child;
             }
             return t;
         }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The level list of a package.
+/// </summary>
+public class LevelSceneHandler : MonoBehaviour
+{
+}

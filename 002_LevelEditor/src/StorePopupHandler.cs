@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The store popup.
+/// </summary>
+public class StorePopupHandler : MonoBehaviour
+{
+}
