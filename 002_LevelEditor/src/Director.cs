@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using PriveLio;
 using Data;
@@ -11,6 +13,54 @@ using Data;
 public static class Director
 {
 	public static Dictionary<string, Mesh> levelMeshes = new Dictionary<string, Mesh>();
+
+	/// <summary>
+	/// Starts the game: loads the shipped data through DataBuilder, brings back the player's saved
+	/// records, starts the managers and the quests, shows the menu bar and opens the main scene.
+	/// </summary>
+	public static void Start()
+	{
+		string path = Path.Combine(AppContext.BaseDirectory, "Resources", "GameData.bytes");
+		using (FileStream stream = File.OpenRead(path))
+		{
+			DataContainer<Root>.Data = (Root)new DataBuilder().Deserialize(stream, null, typeof(Root));
+		}
+		LoadRecords(DataContainer<Root>.Data);
+
+		Setting setting = DataContainer<Root>.Data.gameData.record.setting;
+		BMSoundHelper.EnableBGM = setting.isMusicOn;
+		BMSoundHelper.EnableSFX = setting.isSoundOn;
+
+		HeartManager.Initialize();
+		GiftManager.Initialize();
+		ThemeManager.Initialize();
+
+		Prefab.Load("QuestBannerHandler");
+		foreach (Type type in typeof(MahjongQuest).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(MahjongQuest)) && !t.IsAbstract))
+		{
+			QuestManager.Register((Quest)Activator.CreateInstance(type));
+		}
+
+		Scene.ShowOverlay("MenuOverlay");
+		Scene.ChangeTo("MainScene");
+	}
+
+	static void LoadRecords(Root root)
+	{
+		root.gameData.LoadContext();
+		root.character.LoadContext();
+		foreach (Data.CharacterItem item in root.characterItems) item.LoadContext();
+		foreach (Package pack in root.packages)
+		{
+			pack.LoadContext();
+			foreach (Data.Level level in pack.levels) level.LoadContext();
+		}
+		foreach (DailyPack pack in root.dailyPacks)
+		{
+			pack.LoadContext();
+			foreach (Data.Level level in pack.levels) level.LoadContext();
+		}
+	}
 
 	/// <summary>
 	/// Works out which packages are open. The first always is; one that was bought is; a premium

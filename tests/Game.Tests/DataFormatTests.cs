@@ -5,11 +5,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J2: the game data format, through DataBuilder, and the records kept across runs.</summary>
-public class DataFormatTests
+public class DataFormatTests : GameTest
 {
-    static Level NewLevel(int i)
+    static Data.Level NewLevel(int i)
     {
-        return new Level
+        return new Data.Level
         {
             key = "lv" + i, index = i, time = 60 + i, missionTypes = new[] { 0, 1 }, missionAmounts = new[] { 4, 90 },
             starScores = new[] { 10, 20, 30 }, tileSet = new[] { 1, 2 }, spTileSet = new[] { true, false },
@@ -32,7 +32,7 @@ public class DataFormatTests
                 },
             },
             character = new Character { key = "rolly" },
-            characterItems = new[] { new CharacterItem { key = "item", name = "ribbon", category = 2, number = 3, price = 40, type = 1 } },
+            characterItems = new[] { new Data.CharacterItem { key = "item", name = "ribbon", category = 2, number = 3, price = 40, type = 1 } },
             dailyPacks = new[] { new DailyPack { key = "daily", rewardTypes = new[] { "coin", "cloth" }, rewardAmounts = new[] { 5, 203 }, levels = new[] { NewLevel(2) } } },
         };
     }
@@ -56,11 +56,6 @@ public class DataFormatTests
     [Fact]
     public void ARecordSavedWithSaveContextIsThereAfterReload()
     {
-        var prefs = Path.GetTempFileName();
-        File.Delete(prefs);
-        System.Environment.SetEnvironmentVariable("MAHJONG_PREFS", prefs);
-        EngineHost.Reset();
-
         var level = NewLevel(0);
         level.record.clearCount = 2;
         level.record.earnedStar = 3;
@@ -71,6 +66,5 @@ public class DataFormatTests
         again.LoadContext();
         Assert.Equal(2, again.record.clearCount);
         Assert.Equal(3, again.record.earnedStar);
-        File.Delete(prefs);
     }
 }

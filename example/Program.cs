@@ -1,0 +1,50 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>
+/// Starts the game and reads commands, one a line:
+///   click METHOD                  a click on the handler in front (the top popup, else the scene)
+///   click CLASS N METHOD          a click on the N-th (from 0) active object of that class
+///   wait SECONDS                  let the game run
+///   back                          the device's back key
+///   pause / resume                the app goes to the background and comes back
+///   show                          print the screen
+///   quit
+/// </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        Host.Start();
+        string line;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            var word = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (word.Length == 0 || word[0].StartsWith("#")) continue;
+            try
+            {
+                switch (word[0])
+                {
+                    case "click":
+                        if (word.Length == 2) Host.Click(word[1]);
+                        else Host.Click(word[1], int.Parse(word[2]), word[3]);
+                        break;
+                    case "wait": Host.Wait(float.Parse(word[1], CultureInfo.InvariantCulture)); break;
+                    case "back": Scene.Escape(); EngineHost.Step(); break;
+                    case "pause": EngineHost.Pause(true); break;
+                    case "resume": EngineHost.Pause(false); EngineHost.Step(); break;
+                    case "show": Console.Write(Host.Screen()); break;
+                    case "quit": EngineHost.Quit(); return 0;
+                    default: Console.WriteLine("unknown command: " + word[0]); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + e.Message);
+            }
+        }
+        EngineHost.Quit();
+        return 0;
+    }
+}
