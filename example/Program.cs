@@ -6,6 +6,8 @@ using UnityEngine;
 /// Starts the game and reads commands, one a line:
 ///   click METHOD                  a click on the handler in front (the top popup, else the scene)
 ///   click CLASS N METHOD          a click on the N-th (from 0) active object of that class
+///   click METHOD on CLASS N       a click on the N-th object of that class, a button that sends
+///                                 the method to the handler in front
 ///   wait SECONDS                  let the game run
 ///   back                          the device's back key
 ///   pause / resume                the app goes to the background and comes back
@@ -28,6 +30,7 @@ public static class Program
                 {
                     case "click":
                         if (word.Length == 2) Host.Click(word[1]);
+                        else if (word[2] == "on") Host.ClickOn(word[1], word[3], int.Parse(word[4]));
                         else Host.Click(word[1], int.Parse(word[2]), word[3]);
                         break;
                     case "wait": Host.Wait(float.Parse(word[1], CultureInfo.InvariantCulture)); break;
