@@ -2,7 +2,8 @@
 // is loaded as a GameObject named X carrying the class XHandler (through the engine stand-in's
 // Prefab loader); a name with no handler class is a plain named screen. Handlers are driven through
 // DoDataExchange and OnEnterScene/OnEnterPopup/OnEnterUIOveray, and the matching OnLeave calls.
-// Popups stack; ClosePopup hands its result to the callback ShowPopup was given.
+// Popups stack; ClosePopup hands its result to the callback ShowPopup was given. An overlay that
+// the scene holds as one of its objects is shown and hidden in place.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -129,10 +130,15 @@ public static class Scene
         if (p.onClosed != null) p.onClosed(result);
     }
 
+    /// <summary>An overlay that is an object of the current scene is shown there; any other is loaded.</summary>
     public static void ShowOverlay(string overlayName, object param = null)
     {
         CloseOverlay(overlayName);
-        var go = Load(overlayName);
+        var type = Prefab.FindType(overlayName + "Handler");
+        var inScene = type == null ? null : EngineHost.FindAll<Component>().FirstOrDefault(c => c.GetType() == type);
+        var go = inScene != null ? inScene.gameObject : Load(overlayName);
+        go.name = overlayName;
+        go.SetActive(true);
         overlays[overlayName] = go;
         Enter(go, "OnEnterUIOveray", param);
     }
@@ -142,7 +148,13 @@ public static class Scene
         GameObject go;
         if (!overlays.TryGetValue(overlayName, out go)) return;
         overlays.Remove(overlayName);
-        Leave(go, "OnLeaveUIOveray");
+        if (go.transform.parent == null)
+        {
+            Leave(go, "OnLeaveUIOveray");
+            return;
+        }
+        go.SendMessage("OnLeaveUIOveray", null, SendMessageOptions.DontRequireReceiver);
+        go.SetActive(false);
     }
 
     static void Enter(GameObject go, string message, object param)
