@@ -218,7 +218,7 @@ public class BundleStoreItem : BMRecycler
 			break;
 		case "PackageScene": //Package는 Package List가 업데이트 되어야 함.
 			// RequireReceiver makes a missing handler on the scene show up as an error.
-			Scene.SendMessage<PackageSceneHandler>("UpdatePackageList", null, SendMessageOptions.RequireReceiver);
+			Scene.SendMessage<PackageSceneHandler>("SetupPackagePager", -1, SendMessageOptions.RequireReceiver);
 			break;
 		case "LevelScene":
 			Scene.SendMessage<LevelSceneHandler>("SwitchUIWithAd", false, SendMessageOptions.RequireReceiver); //LevelScene에는 광고가 무조건 들어 있으니.

@@ -35,6 +35,12 @@ public static class Director
 		GiftManager.Initialize();
 		ThemeManager.Initialize();
 
+		// The starter pack is offered for its time from the first start on.
+		if (!CommonFunc.HasStarterPackExposed())
+		{
+			CommonFunc.SetStarterPackExpireTime();
+		}
+
 		Prefab.Load("QuestBannerHandler");
 		foreach (Type type in typeof(MahjongQuest).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(MahjongQuest)) && !t.IsAbstract))
 		{

@@ -1,6 +1,7 @@
 // Stand-in for the maker's billing service (PriveLio.Store.UncleBill, ShopItem). It answers
 // unpaid: every purchase calls back with failure and nothing is restored. Only a test's own call
-// to AnswerPaid makes it answer paid. A shop item grants one item of its own id.
+// to AnswerPaid makes it answer paid, until the engine is reset. A shop item grants one item of its
+// own id.
 using System;
 
 namespace PriveLio.Store
@@ -29,6 +30,11 @@ namespace PriveLio.Store
     public static class UncleBill
     {
         static bool paid;
+
+        static UncleBill()
+        {
+            UnityEngine.EngineHost.Resetting += () => paid = false;
+        }
 
         /// <summary>For tests only: whether purchases succeed from now on.</summary>
         public static void AnswerPaid(bool value) { paid = value; }

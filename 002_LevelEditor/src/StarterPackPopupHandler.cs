@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/// <summary>
+/// The starter pack offer. Buy closes with true, and the caller starts the purchase; close and escape close
+/// with false.
+/// </summary>
+public class StarterPackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
+	[SerializeField]
+	private Camera cam;
+
+	[SerializeField]
+	private GameObject curtain;
+
+	public void DoDataExchange() {
+	}
+
+	public void OnEnterPopup(object param) {
+		BMSoundHelper.Play("popup_in");
+	}
+
+	public void OnLeavePopup() {
+		BMSoundHelper.Play("popup_out");
+	}
+
+	private void OnEscape() {
+		Scene.ClosePopup("StarterPackPopup", false);
+	}
+
+	private void OnClickClose() {
+		if (Scene.IsPopupShowing == true) return;
+		BMSoundHelper.Play("button_common");
+
+		Scene.ClosePopup("StarterPackPopup", false);
+	}
+
+	private void OnClickBuy() {
+		if (Scene.IsPopupShowing == true) return;
+		BMSoundHelper.Play("button_common");
+
+		Scene.ClosePopup("StarterPackPopup", true);
+	}
+}

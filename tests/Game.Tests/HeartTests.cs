@@ -1,0 +1,112 @@
+using System;
+using System.Linq;
+using System.Threading;
+using PriveLio;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J15: hearts are spent, regenerate over time up to the cap and run unlimited for a time;
+/// HeartPopup has no video and refills for coins.</summary>
+public class HeartTests : GameTest
+{
+    static bool Collider(string child)
+    {
+        return Scene.CurrentPopup().transform.Find(child).GetComponent<BoxCollider>().enabled;
+    }
+
+    [Fact]
+    public void HeartPopupFromALevelRefillsForCoinsAndFromTheBarSendsAShortPlayerToTheStore()
+    {
+        Boot();
+        CoinManager.Add(100, "game");
+        HeartManager.UseHeart(5);
+        Host.Wait(1);
+        Assert.Contains("MenuOverlay/heartCount [num_heart_0]", Host.Screen());
+        Assert.Contains("MenuOverlay/heartTimeText \"24:59\"", Host.Screen());
+
+        // A level's pause popup asks for a heart to restart.
+        Scene.ShowPopup("PausePopup");
+        Host.Click("OnClickRestart");
+        Assert.Contains("HeartPopup/titleText \"No more Hearts!\"", Host.Screen());
+        Assert.False(Collider("freeBtn"));
+        Host.Click("OnClickOne");
+        Assert.Equal(0, HeartManager.GetHeartCount());
+
+        Assert.True(Collider("fullRefillPurchase"));
+        Host.Click("OnClickRefill");
+        Host.Wait(1);
+        Assert.Equal(10, CoinManager.Amount());
+        Assert.Contains("HeartPopup/heartCount [heart_b_5]", Host.Screen());
+        Assert.Contains("MenuOverlay/heartTimeText \"FULL\"", Host.Screen());
+        Assert.False(Collider("fullRefillPurchase"));
+        Host.Click("OnClickClose");
+        Host.Click("OnClickClose");
+        Assert.Empty(Scene.Popups);
+
+        // From the bar, with too few coins for a refill: the store opens instead.
+        HeartManager.UseHeart(1);
+        Host.Click("MenuOverlayHandler", 0, "OnClickHeart");
+        Assert.Contains("HeartPopup/titleText \"Get more Hearts\"", Host.Screen());
+        Host.Click("OnClickRefill");
+        Assert.Equal(new[] { "HeartPopup", "StorePopup" }, Scene.Popups.Select(p => p.name));
+        Assert.Equal(10, CoinManager.Amount());
+        Assert.Equal(4, HeartManager.GetHeartCount());
+    }
+
+    /// <summary>The app goes away for that long, its heart timer at elapsed seconds.</summary>
+    static void Away(double seconds, int elapsed)
+    {
+        PlayerPrefs.SetString("BM_HEART_HEART_TIME", DateTime.Now.AddSeconds(-seconds).ToString("yyyy/MM/dd HH:mm:ss"));
+        PlayerPrefs.SetInt("BM_HEART_HEART_ELAPSED", elapsed);
+        PlayerPrefs.Save();
+    }
+
+    [Fact]
+    public void HeartsRegenerateOverTimeAwayAndInPlayUpToTheCap()
+    {
+        Boot();
+        HeartManager.UseHeart(4);
+        EngineHost.Pause(true);
+
+        // 3200 s away and 400 s saved: two hearts, 600 s towards the next.
+        Away(3200, 400);
+        Boot();
+        Assert.Equal(3, HeartManager.GetHeartCount());
+        Assert.InRange(HeartManager.GetRemainTime(), 898, 900);
+
+        Away(0, 1498);
+        Boot();
+        Host.Wait(3);
+        Assert.Equal(4, HeartManager.GetHeartCount());
+
+        Away(10 * 3600, 0);
+        Boot();
+        Assert.Equal(5, HeartManager.GetHeartCount());
+        Assert.Equal("FULL", HeartManager.GetRemainTimeString());
+        Assert.Equal(5, Wallet.GetItemCount("heart"));
+    }
+
+    [Fact]
+    public void UnlimitedHeartsOutliveARunThenRunOut()
+    {
+        Boot();
+        HeartManager.UseHeart(2);
+        HeartManager.ActivateUnlimitedHeart(3);
+        EngineHost.Pause(true);
+
+        Boot();
+        Host.Wait(1);
+        Assert.True(HeartManager.IsUnlimitedOn());
+        Assert.Contains("MenuOverlay/heartCount [num_heart_unlimited]", Host.Screen());
+        HeartManager.UseHeart(1);
+        Assert.Equal(3, HeartManager.GetHeartCount());
+
+        Thread.Sleep(3100);
+        Host.Wait(3);
+        Assert.False(HeartManager.IsUnlimitedOn());
+        Assert.False(PlayerPrefs.HasKey("BM_HEART_UNLIMITED_END_TIME"));
+        Assert.Contains("MenuOverlay/heartCount [num_heart_3]", Host.Screen());
+        HeartManager.UseHeart(1);
+        Assert.Equal(2, HeartManager.GetHeartCount());
+    }
+}
