@@ -184,7 +184,11 @@ public class MenuOverlayHandler : MonoBehaviour, IUIOverlay, IHandlerBase
 
 	void OnPopupClosed()
 	{
-		if (Scene.CurrentScene().name == "LevelScene")
+		if (Scene.CurrentScene().name == "MainScene")
+		{
+			SetUIByType(Type.HIDE);
+		}
+		else if (Scene.CurrentScene().name == "LevelScene")
         {
 			SetUIByType(Type.LEVEL);
         }

@@ -1,0 +1,78 @@
+using PriveLio;
+using PriveLio.Store;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J17: the store's coin, video and paid items, the bundles, and the starter pack offer.</summary>
+public class StoreTests : GameTest
+{
+    // The store's items in the order the host gives them.
+    const int Video = 0, Refill = 2, Coins1350 = 3;
+
+    static GameObject Child(string name) { return Scene.CurrentPopup().transform.Find(name).gameObject; }
+
+    static bool Enabled(int item) { return Host.Find("StoreItem", item).transform.Find("btn").GetComponent<BoxCollider>().enabled; }
+
+    [Fact]
+    public void StoreSellsForCoinsHasNoVideoAndRefusesPaidItems()
+    {
+        Boot();
+        CoinManager.Add(100, "game");
+        HeartManager.UseHeart(2);
+        Host.Click("MenuOverlayHandler", 0, "OnClickStore");
+        Assert.Contains("StorePopup/bundleRoot/BundleStoreItem#1/titleText \"Premium Set 2\"", Host.Screen());
+        Assert.True(Child("coinTap").activeSelf);
+        Assert.False(Enabled(Video));
+        Host.Click("StoreItem", Video, "OnClickItem");
+        Assert.Equal(100, CoinManager.Amount());
+
+        Host.Click("OnClickItemTap");
+        Assert.True(Child("itemTap").activeSelf);
+        Host.Click("StoreItem", Refill, "OnClickItem");
+        Assert.Equal(10, CoinManager.Amount());
+        Assert.Equal(5, HeartManager.GetHeartCount());
+        Assert.False(Enabled(Refill));
+
+        // Short of coins: back to the coin tab, nothing spent.
+        HeartManager.UseHeart(1);
+        Host.Click("StoreItem", Refill, "OnClickItem");
+        Assert.True(Child("coinTap").activeSelf);
+        Assert.Equal(10, CoinManager.Amount());
+
+        Host.Click("StoreItem", Coins1350, "OnClickItem");
+        Assert.False(Scene.IsLocked);
+        Assert.Equal(0, Wallet.GetItemCount("coins_1350"));
+        Assert.False(HeartManager.IsUnlimitedOn());
+    }
+
+    [Fact]
+    public void BillingDecidesBundlesAndTheStarterPackFromThePackageList()
+    {
+        Boot();
+        Host.Click("OnClickPlay");
+        Host.Click("OnClickClaim");
+        Host.Wait(3);
+        Assert.Contains("PackageScene/starterPackTime \"71:59:5", Host.Screen());
+
+        // Unpaid: the offer closes with true and nothing is granted.
+        Host.Click("OnClickStarterPack");
+        Host.Click("OnClickBuy");
+        Assert.Empty(Scene.Popups);
+        Assert.False(Scene.IsLocked);
+        Assert.Equal(0, Wallet.GetItemCount("starterpack"));
+        Assert.False(HeartManager.IsUnlimitedOn());
+
+        Host.Click("OnClickStore");
+        Host.Click("BundleStoreItem", 0, "OnClickItem");
+        Assert.False(Scene.IsLocked);
+        Assert.Equal(0, Wallet.GetItemCount("packagebundle"));
+        Assert.False(Host.Find("BundleStoreItem", 0).transform.Find("mask").gameObject.activeSelf);
+
+        // Paid: the bundle is owned, and the package list behind the store hears of it.
+        UncleBill.AnswerPaid(true);
+        Host.Click("BundleStoreItem", 0, "OnClickItem");
+        Assert.Equal(1, Wallet.GetItemCount("packagebundle"));
+        Assert.True(Host.Find("BundleStoreItem", 0).transform.Find("mask").gameObject.activeSelf);
+        Assert.Empty(Errors());
+    }
+}
