@@ -12,13 +12,15 @@ using UnityEngine;
 ///   back                          the device's back key
 ///   pause / resume                the app goes to the background and comes back
 ///   show                          print the screen
+///   mouse X Y [left|right]        the mouse moves to (X, Y), and clicks there with that button
 ///   quit
+/// An argument names a scene to open alone instead of the game: EditorScene is the level editor.
 /// </summary>
 public static class Program
 {
     public static int Main(string[] args)
     {
-        Host.Start();
+        Host.Start(scene: args.Length > 0 ? args[0] : null);
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -38,6 +40,10 @@ public static class Program
                     case "pause": EngineHost.Pause(true); break;
                     case "resume": EngineHost.Pause(false); EngineHost.Step(); break;
                     case "show": Console.Write(Host.Screen()); break;
+                    case "mouse":
+                        Host.Mouse(float.Parse(word[1], CultureInfo.InvariantCulture), float.Parse(word[2], CultureInfo.InvariantCulture),
+                            word.Length < 4 ? -1 : word[3] == "right" ? 1 : 0);
+                        break;
                     case "quit": EngineHost.Quit(); return 0;
                     default: Console.WriteLine("unknown command: " + word[0]); break;
                 }
