@@ -53,6 +53,9 @@ public class tk2dUIToggleButton : MonoBehaviour
 public class tk2dUIScrollableArea : MonoBehaviour
 {
     public float ContentLength { get; set; }
+
+    /// <summary>Where the content is scrolled to, from 0 (its start) to 1 (its end).</summary>
+    public float Value { get; set; }
 }
 
 public class tk2dCameraSettings
