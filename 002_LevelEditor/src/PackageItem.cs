@@ -76,7 +76,7 @@ public class PackageItem : BMRecycler
 
             if (!DataContainer<Data.Root>.Data.packages[packNum - 1].record.isCleared)
             {
-                Scene.ShowPopup("PackageLockPopup", null, OnCloseLockPopup);
+                Scene.ShowPopup("PackageLockPopup", packNum, OnCloseLockPopup);
             }
         }
     }

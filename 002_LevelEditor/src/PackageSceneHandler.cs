@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using PriveLio.Context;
@@ -152,7 +153,8 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 
         int itemCount = DataContainer<Data.Root>.Data.packages.Length;
 
-        pager.PageCount = itemCount;
+        // Only published packs are pages: the unpublished ones are the last packs, not out yet.
+        pager.PageCount = DataContainer<Data.Root>.Data.packages.Count(p => p.isPublished);
 
         GameObject[] tempArray = new GameObject[itemCount];
         for (int i = 0; i < tempArray.Length; i++)
@@ -165,8 +167,6 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
             PackageItem item = BMPool.GetItem("PackageItem", this.contents.transform).GetComponent<PackageItem>();
             item.Init(i);
 
-            // Items sit at index times pageGap even when earlier packs are skipped, so unpublished
-            // packs leave an empty slot and a null entry in customPages.
             item.transform.localPosition = new Vector3(i * pager.pageGap, 0, -0.1f);
             tempArray[i] = item.gameObject;
             itemList.Add(item);
@@ -177,10 +177,10 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 		if (targetPage == -1)
 		{
 			rollyOnPage = DataContainer<Data.Root>.Data.gameData.record.lastPlayedPack;
-	        // Clamps a stale last-played pack index to the last existing pack.
-	        if (rollyOnPage >= DataContainer<Data.Root>.Data.packages.Length)
+	        // Clamps a stale last-played pack index to the last page.
+	        if (rollyOnPage >= pager.PageCount)
 	        {
-	            rollyOnPage = DataContainer<Data.Root>.Data.packages.Length - 1;
+	            rollyOnPage = pager.PageCount - 1;
 	        }
 		}
 		else
@@ -368,9 +368,10 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 	}
 	
 	//Handlers
+	// Also sent with no item by the menu bar's back button.
 	private void OnClickBack(tk2dUIItem item)
 	{
-		if (item.IsPressed) return;
+		if (item != null && item.IsPressed) return;
 		
 		BMSoundHelper.Play("button_common");
 		Scene.ChangeTo("MainScene");
@@ -646,12 +647,12 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 		if (CommonFunc.IsStarterPackAvailable())
 		{
 			starterPackButton.SetActive(true);
-			StopCoroutine(CoStarterPackTimer());
-			StartCoroutine(CoStarterPackTimer());
+			StopCoroutine("CoStarterPackTimer");
+			StartCoroutine("CoStarterPackTimer");
 		}
 		else
 		{
-			StopCoroutine(CoStarterPackTimer());
+			StopCoroutine("CoStarterPackTimer");
 			starterPackButton.SetActive(false);
 		}
 	}
@@ -669,12 +670,12 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 		if (!CommonFunc.IsStarterPackAvailable() && CommonFunc.IsPossibleToStartWeekendSale())
 		{
 			weekendSaleButton.SetActive(true);
-			StopCoroutine(CoWeekendSaleTimer());
-			StartCoroutine(CoWeekendSaleTimer());
+			StopCoroutine("CoWeekendSaleTimer");
+			StartCoroutine("CoWeekendSaleTimer");
 		}
 		else
 		{
-			StopCoroutine(CoWeekendSaleTimer());
+			StopCoroutine("CoWeekendSaleTimer");
 			weekendSaleButton.SetActive(false);
 		}
 		 
