@@ -177,14 +177,7 @@ public class PackageTests : GameTest
         Host.Click("OnClickClaim");
         Host.Wait(2);
         UncleBill.AnswerPaid(true);
-        try
-        {
-            Host.Click("PackageItem", 2, "OnClickUnlockPackage");
-        }
-        finally
-        {
-            UncleBill.AnswerPaid(false);
-        }
+        Host.Click("PackageItem", 2, "OnClickUnlockPackage");
 
         Assert.False(Packs[2].record.isLocked);
         Assert.True(Packs[3].record.isLocked);
@@ -192,7 +185,7 @@ public class PackageTests : GameTest
     }
 
     [Fact]
-    public void PlayingWantsAHeartAndCancelAndBackLeaveTheLevelList()
+    public void PlayingWantsAHeartAndCancelABundleAndBackLeaveTheLevelList()
     {
         ToPackageList();
         Host.Click("PackageItem", 0, "OnClickPackage");
@@ -206,6 +199,13 @@ public class PackageTests : GameTest
         Host.Click("OnClickClose");
         Assert.Equal("LevelScene", Scene.CurrentScene().name);
         Assert.Empty(Scene.Popups);
+
+        // A bundle bought here tells the level list that ads are gone (SwitchUIWithAd).
+        Host.Click("MenuOverlayHandler", 0, "OnClickStore");
+        UncleBill.AnswerPaid(true);
+        Host.Click("BundleStoreItem", 0, "OnClickItem");
+        Assert.DoesNotContain(EngineHost.Log, l => l.Contains("SwitchUIWithAd"));
+        Host.Click("OnClickClose");
 
         BarBack();
         Assert.Equal("PackageScene", Scene.CurrentScene().name);
