@@ -70,8 +70,8 @@ public static class Director
 
 	/// <summary>
 	/// Works out which packages are open. The first always is; one that was bought is; a premium
-	/// package opens only by purchase; any other opens once the package before it is cleared and
-	/// enough stars are earned. The first level of an open package is opened.
+	/// package opens only by purchase; any other opens once the stars earned reach its
+	/// needStarCount. The first level of an open package is opened.
 	/// </summary>
 	public static void SetupPackages()
 	{
@@ -80,8 +80,7 @@ public static class Director
 		{
 			Package pack = root.packages[i];
 			bool bought = Wallet.GetItemCount("package_" + pack.id) > 0 || Wallet.GetItemCount(pack.id + "_package") > 0;
-			bool earned = i == 0 || (!pack.isPremiumPack && root.packages[i - 1].record.isCleared
-				&& root.TotalEarnedStarCount >= pack.needStarCount);
+			bool earned = i == 0 || (!pack.isPremiumPack && root.TotalEarnedStarCount >= pack.needStarCount);
 
 			pack.record.isLocked = !(bought || earned);
 			if (!pack.record.isLocked && pack.levels.Length > 0)

@@ -126,9 +126,7 @@ public class PackageTests : GameTest
         Assert.Equal(0, Wallet.GetItemCount("package_" + Packs[1].id));
         Assert.True(Shown("lockedUIRoot", Host.Find("PackageItem", 1)));
 
-        // The saved records of a player who cleared the first package with the stars the second needs.
-        Packs[0].record.isCleared = true;
-        Packs[0].SaveContext();
+        // The saved records of a player who earned the stars the second package needs.
         for (int i = 0; DataContainer<Data.Root>.Data.TotalEarnedStarCount < Packs[1].needStarCount; i++)
         {
             Packs[0].levels[i].record.clearCount = 1;
@@ -155,7 +153,7 @@ public class PackageTests : GameTest
     }
 
     [Fact]
-    public void APackOpensWhenThePreviousIsClearedWithEnoughStarsOrWhenItIsBought()
+    public void APackOpensWithEnoughStarsOrWhenItIsBoughtAndAPremiumOneOnlyWhenBought()
     {
         Boot();
         int need = Packs[1].needStarCount;
@@ -164,10 +162,11 @@ public class PackageTests : GameTest
 
         Director.SetupPackages();
         Assert.True(Packs[1].record.isLocked);
-        Packs[0].record.isCleared = true;
+        Packs[1].isPremiumPack = true;
+        Packs[0].levels[0].record.earnedStar += 1;
         Director.SetupPackages();
         Assert.True(Packs[1].record.isLocked);
-        Packs[0].levels[0].record.earnedStar += 1;
+        Packs[1].isPremiumPack = false;
         Director.SetupPackages();
         Assert.False(Packs[1].record.isLocked);
         Assert.True(Packs[1].levels[0].record.isOpened);
