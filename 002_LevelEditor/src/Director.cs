@@ -20,7 +20,7 @@ public static class Director
 	/// </summary>
 	public static void Start()
 	{
-		string path = Path.Combine(AppContext.BaseDirectory, "Resources", "GameData.bytes");
+		string path = Path.Combine(AppContext.BaseDirectory, "Resources", "GameData" + DataContainer<Root>.GetPostfix() + ".bytes");
 		using (FileStream stream = File.OpenRead(path))
 		{
 			DataContainer<Root>.Data = (Root)new DataBuilder().Deserialize(stream, null, typeof(Root));
