@@ -146,8 +146,7 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd
     }
 
     /// <summary>
-    /// Grants the reward, marks the day received and saves before calling back. There is no TIMER
-    /// case here, so a TIMER day is marked claimed with nothing added.
+    /// Grants the reward, marks the day received and saves before calling back.
     /// </summary>
     private void GetDayReward(int todayIndex, bool isDouble = false, Action<DailyRewardItem.RewardType, int> callback = null)
     {
@@ -172,6 +171,10 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd
                 break;
             case DailyRewardItem.RewardType.BOMB:
                 Wallet.Gain("bomb", amount);
+                Wallet.Save();
+                break;
+            case DailyRewardItem.RewardType.TIMER:
+                Wallet.Gain("timer", amount);
                 Wallet.Save();
                 break;
         }
