@@ -387,7 +387,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 			
 			// "gift" is the normal case claimed through a reward video (OnClickReward). "clear"
 			// and "last" mark the first full clear of a pack, or of the final pack, and are
-			// granted immediately.
+			// granted immediately, as is the heart gift, which GiftPopup offers with Get only.
 			string type = "gift";
 			if(IsFirstPackageClear()){
 				if(currentLevel.PackNumber == DataContainer<Root>.Data.packages.Length-1)
@@ -402,7 +402,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 			
 			var giftInfo = GiftManager.GetGiftInfo(currentLevel.PackNumber, currentLevel.LevelNumber);
 			var param = new object[]{type, giftInfo.Key, giftInfo.Value};
-			if(type != "gift"){
+			if(type != "gift" || giftInfo.Key == "heart"){
 				GiftManager.GetGift(currentLevel.PackNumber, currentLevel.LevelNumber);
 			}
 			Scene.ShowPopup("GiftPopup", param);
