@@ -691,10 +691,19 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 
     void SendContinueShowData()
     {
-        Data.Package data_pack = DataContainer<Data.Root>.Data.packages[mahjong.CurrentLevel.PackNumber];
-        Data.Level data_level = data_pack.levels[mahjong.CurrentLevel.LevelNumber];
+        // A daily board's level is in the daily packs, named by its month as in SendStageStartEvent.
+        Data.Level data_level;
+        string packageName;
+        if (isDaily) {
+            data_level = DataContainer<Data.Root>.Data.dailyPacks[mahjong.CurrentLevel.PackNumber].levels[mahjong.CurrentLevel.LevelNumber];
+            packageName = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DailyGameManager.GetDailyMonthDateTime(mahjong.CurrentLevel.PackNumber).Month);
+        } else {
+            Data.Package data_pack = DataContainer<Data.Root>.Data.packages[mahjong.CurrentLevel.PackNumber];
+            data_level = data_pack.levels[mahjong.CurrentLevel.LevelNumber];
+            packageName = data_pack.display;
+        }
 
-        string eventName = string.Format("LevelContinue_{0}_{1}", data_pack.display, data_level.index);
+        string eventName = string.Format("LevelContinue_{0}_{1}", packageName, data_level.index);
         data_level.record.continueCount += 1;
         data_level.SaveContext();
         string cnt = string.Format("{0}", data_level.record.continueCount);
