@@ -262,7 +262,7 @@ public class DailyTests : GameTest
     }
 
     [Fact]
-    public void AnEarlierMonthsDayIsPlayedFromItsPackAndItsContinueCountedThere()
+    public void AnEarlierMonthsDayIsPlayedFromItsPackWithAHeartLeftAndItsContinueCountedThere()
     {
         Boot();
         var level = Root.dailyPacks[Month - 1].levels[4];
@@ -275,6 +275,13 @@ public class DailyTests : GameTest
         Scene.ChangeTo("DailyScene", new object[] { DailySceneHandler.PrevScene.PLAY, Month - 1, 4 });
         Assert.Contains("DailyScene/monthText \"" + name + "\"", Host.Screen());
         Assert.Equal(DateTime.DaysInMonth(last.Year, last.Month), EngineHost.FindAll<DayItem>().Count(d => d.gameObject.activeInHierarchy));
+
+        // Playing needs a heart.
+        HeartManager.UseHeart(5);
+        Host.Click("OnClickPlay");
+        Assert.Equal(new[] { "HeartPopup" }, Popups());
+        Host.Click("OnClickClose");
+        HeartManager.GainHeart(1);
         Host.Click("OnClickPlay");
         Host.Wait(2);
         Assert.Contains("[tile_7]", Host.Screen());
