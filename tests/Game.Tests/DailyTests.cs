@@ -159,6 +159,28 @@ public class DailyTests : GameTest
     }
 
     [Fact]
+    public void TheMonthsLastRewardIsAClothOnceEveryDayIsCleared()
+    {
+        Boot();
+        var pack = Root.dailyPacks[Month];
+        var cloth = Root.characterItems.First(c => c.IsDailyReward());
+        pack.rewardTypes[2] = "cloth";
+        pack.rewardAmounts[2] = cloth.category * 100 + cloth.number;
+        foreach (var level in pack.levels.Skip(1)) level.record.clearCount = 1;
+        Scene.ChangeTo("DailyScene", DailySceneHandler.PrevScene.PACKAGE);
+        Assert.Contains("DailyGameRewardItem#2/rewardImage [" + cloth.category + "_" + cloth.name + "_s]", Host.Screen());
+        Host.Click("DailyGameRewardItem", 2, "OnClickClaim");
+        Assert.False(cloth.record.isCollected);
+
+        pack.levels[0].record.clearCount = 1;
+        Scene.ChangeTo("DailyScene", DailySceneHandler.PrevScene.PACKAGE);
+        Host.Click("DailyGameRewardItem", 2, "OnClickClaim");
+        Assert.True(cloth.record.isCollected);
+        Assert.Contains("\"isCollected\":true", PlayerPrefs.GetString(cloth.key, ""));
+        Assert.True(pack.record.isRewardReceived[2]);
+    }
+
+    [Fact]
     public void J21_AGiftLevelsGiftComesOnceAfterItsClear()
     {
         Boot();
