@@ -153,8 +153,12 @@ public class DailyTests : GameTest
         Host.Click("OnClickOK");
         Assert.Empty(Popups());
 
+        // Entered from the board, back returns to it; next time the package list has no daily badge.
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
-        Assert.Equal("PackageScene", Scene.CurrentScene().name);
+        Assert.Equal("PlayScene", Scene.CurrentScene().name);
+        Assert.Contains("Analytics start " + CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Today.Month) + "_" + Today, EngineHost.Log.Last(l => l.StartsWith("Analytics start")));
+        Boot();
+        Host.Click("OnClickPlay");
         Assert.False(Child(Scene.CurrentScene(), "dailyBadge").activeSelf);
     }
 
