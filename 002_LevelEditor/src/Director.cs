@@ -16,7 +16,8 @@ public static class Director
 
 	/// <summary>
 	/// Starts the game: loads the shipped data through DataBuilder, brings back the player's saved
-	/// records, starts the managers and the quests, shows the menu bar and opens the main scene.
+	/// records, starts the managers and the quests, shows the menu bar and the quest banner's overlay
+	/// and opens the main scene.
 	/// </summary>
 	public static void Start()
 	{
@@ -41,13 +42,13 @@ public static class Director
 			CommonFunc.SetStarterPackExpireTime();
 		}
 
-		Prefab.Load("QuestBannerHandler");
 		foreach (Type type in typeof(MahjongQuest).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(MahjongQuest)) && !t.IsAbstract))
 		{
 			QuestManager.Register((Quest)Activator.CreateInstance(type));
 		}
 
 		Scene.ShowOverlay("MenuOverlay");
+		Scene.ShowOverlay("QuestBanner");
 		Scene.ChangeTo("MainScene");
 	}
 

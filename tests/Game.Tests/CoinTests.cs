@@ -9,7 +9,7 @@ public class CoinTests : GameTest
     /// <summary>Which of the bar's hearts, coins and stars show, as "hcs" with "-" for hidden.</summary>
     static string Bar()
     {
-        var bar = Scene.Overlays.Single().transform;
+        var bar = Scene.Overlays.First(o => o.name == "MenuOverlay").transform;
         return string.Concat(new[] { "heartRoot", "coinRoot", "starRoot" }.Select((r, i) => bar.Find(r).gameObject.activeSelf ? "hcs"[i] : '-'));
     }
 
@@ -31,7 +31,7 @@ public class CoinTests : GameTest
 
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
         Assert.Equal("hc-", Bar());
-        Assert.Equal(Scene.PopupCamera.depth + 1, Scene.Overlays.Single().GetComponentInChildren<Camera>().depth);
+        Assert.Equal(Scene.PopupCamera.depth + 1, Scene.Overlays.First(o => o.name == "MenuOverlay").GetComponentInChildren<Camera>().depth);
         Host.Click("OnClickClose");
         Assert.Equal("hcs", Bar());
 

@@ -15,7 +15,7 @@ public class StartTests : GameTest
         Assert.NotEmpty(root.packages);
         Assert.Equal(50, QuestManager.Quests.Count);
         Assert.Equal("MainScene", Scene.CurrentScene().name);
-        Assert.Equal(new[] { "MenuOverlay" }, Scene.Overlays.Select(o => o.name));
+        Assert.Equal(new[] { "MenuOverlay", "QuestBanner" }, Scene.Overlays.Select(o => o.name));
         Assert.Equal("bgm_main", BMSoundHelper.BGM);
         Assert.Contains("MenuOverlay/heartTimeText \"FULL\"", Host.Screen());
         // The managers nothing else starts are running: hearts are spent, the last level of every package is a gift.
