@@ -118,21 +118,20 @@ public class Rolly : BMRecycler
 	}
 
 	/// <summary>
-	/// In set mode only the set number is compared, so an item from another category with the same
-	/// number also counts as worn.
+	/// In set mode only the worn set counts as put on; otherwise only the single items worn.
 	/// </summary>
 	public bool HasAlreadyPutOn(Data.CharacterItem item)
 	{
 		if(isWearSetItem)
 		{
 			var itemNumber = item.number;
-			return (setItemIndex == itemNumber);
+			return (item.category == Data.CharacterItem.Category.Set && setItemIndex == itemNumber);
 		}
 		else
 		{
 			var category = item.category;
 			var itemNumber = item.number;
-			return (currentWearingItems[category] == itemNumber);
+			return (category != Data.CharacterItem.Category.Set && currentWearingItems[category] == itemNumber);
 		}
 	}
 
@@ -271,6 +270,7 @@ public class Rolly : BMRecycler
 		// i.
 		case Data.CharacterItem.Category.Set:
 			UndressAll();
+			currentWearingItems	= new int[] {-1,-1,-1,-1};
 
 			SpriteRenderer[] sprites = new SpriteRenderer[] {accHead, accFace, clothBody, accBody};
 
