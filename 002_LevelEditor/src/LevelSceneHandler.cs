@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The level list of a package: a LevelItem per level, in rows. param is object[] { int pack, int level },
-/// the level scrolled into view. A level's click opens ReadyPopup, and its "Play" starts the level in
-/// PlayScene; back returns to the package list.
+/// The level list of a package, on its theme's background: a LevelItem per level, in rows. param is
+/// object[] { int pack, int level }, the level scrolled into view. A level's click opens ReadyPopup,
+/// and its "Play" starts the level in PlayScene; back returns to the package list.
 /// </summary>
 public class LevelSceneHandler : MonoBehaviour, IGameScene
 {
@@ -12,6 +12,7 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 	[SerializeField] private GameObject curtain;
 	[SerializeField] private tk2dUIScrollableArea scroll;
 	[SerializeField] private GameObject contents;
+	[SerializeField] private BackgroundChanger bgChanger;
 
 	private int packNum;
 	private List<LevelItem> itemList = new List<LevelItem>();
@@ -34,6 +35,7 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 
 		object[] args = (object[])param;
 		packNum = (int)args[0];
+		bgChanger.SetBackground(packNum);
 		SetupLevelList((int)args[1]);
 
 		SwitchUIWithAd(BannerAnchor.BannerActive);
