@@ -1,0 +1,356 @@
+using System.Linq;
+using System.Reflection;
+using PriveLio;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J22-J25: quests and their banner and rewards, the collection, the wardrobe, and the
+/// packages' themes; then the rules they rest on.</summary>
+public class ProgressTests : GameTest
+{
+    static Data.Root Root { get { return DataContainer<Data.Root>.Data; } }
+
+    static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+    }
+
+    static void SetField(object owner, string name, object value)
+    {
+        owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+    }
+
+    /// <summary>Plays the level as ReadyPopup's Play opens it, clicking free pairs until the board
+    /// is cleared, and lets the clear popup show its stars.</summary>
+    static void ClearLevel(int pack, int level)
+    {
+        // A tutorial that an earlier test left running in its level is over: its state is static,
+        // and only leaving the level, not a new engine, ends it.
+        TutorialManager.State = TutorialManager.TutorialState.NONE;
+        Scene.ChangeTo("PlayScene", new object[] { pack, level });
+        Host.Wait(2);
+        var game = Field<Mahjong>(Scene.CurrentScene().GetComponent<PlaySceneHandler>(), "mahjong");
+        while (!game.IsAllTileMatched())
+        {
+            foreach (Tile t in game.GetMatchablePair())
+            {
+                var pos = new Vector3(t.Ground.x, t.Ground.y, t.LayerIndex);
+                Host.Click(EngineHost.FindAll<TileUI>().Single(u => u.gameObject.activeInHierarchy && u.Pos == pos), "OnClickTile");
+            }
+            Host.Wait(1);
+        }
+        Host.Wait(3);
+    }
+
+    static AchievementItem Achievement(string key)
+    {
+        return EngineHost.FindAll<AchievementItem>().Single(a => a.gameObject.activeInHierarchy && a.Key == key);
+    }
+
+    static bool Active(Component owner, string path)
+    {
+        return owner.transform.Find(path).gameObject.activeSelf;
+    }
+
+    /// <summary>Goes from the title to the package list, past the login reward.</summary>
+    static void ToPackages()
+    {
+        Host.Click("OnClickPlay");
+        ClaimLoginReward();
+    }
+
+    /// <summary>The package list offers the day's login reward once a day.</summary>
+    static void ClaimLoginReward()
+    {
+        if (!Scene.IsPopupOpen("DailyRewardPopup")) return;
+        Host.Click("OnClickClaim");
+        Host.Wait(3);
+    }
+
+    [Fact]
+    public void ClearingAQuestsLevelShowsItsBannerAndItsRewardIsClaimedInTheCollection()
+    {
+        Boot();
+        ClearLevel(1, 5);
+
+        var quest = (MahjongQuest)QuestManager.Quests.Single(q => q is ClearFruityForest6);
+        Assert.Equal(Quest.STATE.ACHIEVED, quest.State);
+        Assert.Contains("QuestBanner/questBannerRoot/QuestBanner#0/questTitle \"Can you feel my Heart?\"", Host.Screen());
+        Host.Wait(3);
+        Assert.DoesNotContain("questTitle", Host.Screen());
+
+        Scene.ChangeTo("PackageScene");
+        ClaimLoginReward();
+        Host.Click("OnClickCollection");
+        Assert.Equal(50, EngineHost.FindAll<AchievementItem>().Count(a => a.gameObject.activeInHierarchy));
+        var item = Achievement("MFJ_ACHIEVE_200");
+        Assert.Contains("/AchievementItem#6/normalRoot/Title \"Can you feel my Heart?\"", Host.Screen());
+        Assert.Contains("/AchievementItem#6/normalRoot/Desc \"Clear level 6 in Pack 1.\"", Host.Screen());
+        Assert.True(Active(item, "claimBtnRoot"));
+
+        int coins = CoinManager.Amount();
+        Host.Click(item, "OnClickClaim");
+        Assert.Equal(coins + 5, CoinManager.Amount());
+        Assert.Equal(1, PlayerPrefs.GetInt("MFJ_ACHIEVE_200", 0));
+        Assert.False(Active(item, "claimBtnRoot"));
+        Assert.True(Active(item, "claimedRoot"));
+    }
+
+    [Fact]
+    public void PrizeBoxesFillTheCollectionWhoseCompletedPackageGivesItsWardrobeItem()
+    {
+        Boot();
+        var pack = Root.packages[1];
+        ClearLevel(1, 0);
+        Host.Click("PrizeBox", 0, "OnClickPrizeBox");
+        Host.Wait(1);
+        Host.Click("OnClickClose");
+        Host.Wait(2);
+        // A first clear always gives collectables.
+        Assert.True(pack.record.collectCount.Sum() > 0);
+
+        Assert.Equal("LevelScene", Scene.CurrentScene().name);
+        Host.Click("MenuOverlayHandler", 0, "OnClickBack");
+        ClaimLoginReward();
+        Host.Click("OnClickCollection");
+        Assert.Equal("CollectionScene", Scene.CurrentScene().name);
+        string screen = Host.Screen();
+        for (int i = 0; i < 4; i++)
+        {
+            Assert.Contains("CollectionSceneItem#1/counts_" + i + " \"" + pack.record.collectCount[i] + "/20\"", screen);
+        }
+        Assert.Contains("CollectionSceneItem#1/rewardImage [2_reward_s]", screen);
+
+        Host.Click("OnClickHelp");
+        Assert.Equal("CollectionHelpPopup", Scene.CurrentPopup().name);
+        Host.Click("OnClickOK");
+        Assert.Null(Scene.CurrentPopup());
+
+        // The package list's badge tells of a completed package until its reward is claimed.
+        pack.record.collectCount = new[] { 20, 20, 20, 20 };
+        pack.SaveContext();
+        Host.Click("MenuOverlayHandler", 0, "OnClickBack");
+        Assert.True(Active(Scene.CurrentScene().transform, "collectionBadge"));
+        Host.Click("OnClickCollection");
+        var item = EngineHost.FindAll<CollectionSceneItem>().Single(c => c.gameObject.activeInHierarchy && c.PackIndex == 1);
+        Host.Click(item, "OnClickClaim");
+
+        var reward = Root.GetCharacterItemWithName("reward");
+        Assert.True(reward.record.isCollected);
+        Assert.True(Active(item, "claimedRoot"));
+        Assert.Equal(1f, Field<tk2dBaseSprite>(item, "rewardImage").color.a);
+        Host.Click("MenuOverlayHandler", 0, "OnClickBack");
+        Assert.False(Active(Scene.CurrentScene().transform, "collectionBadge"));
+
+        // The reward is the player's in the wardrobe, after a restart too.
+        Host.Start(prefs);
+        ToPackages();
+        Host.Click("OnClickCharacter");
+        Assert.DoesNotContain("typeMark", Host.Screen());
+    }
+
+    [Fact]
+    public void TheWardrobeTriesOnRollsBackWearsUndressesAndSavesItsItems()
+    {
+        Boot();
+        var reward = Root.GetCharacterItemWithName("reward");
+        ToPackages();
+        Host.Click("OnClickCharacter");
+        Assert.Equal("CharacterScene", Scene.CurrentScene().name);
+        Assert.Contains("CharacterScene/contents/CharacterItem#0/image [2_reward_s]", Host.Screen());
+        Assert.Contains("CharacterScene/contents/CharacterItem#0/typeMark [lock_collection]", Host.Screen());
+        var rolly = Host.Find("Rolly") as Rolly;
+        var item = (CharacterItem)Host.Find("CharacterItem");
+
+        // Not had: tried on, then rolled back by the next click; nothing is saved.
+        Host.Click(item, "OnClickItem");
+        Assert.Equal(0, rolly.GetCurrentWearIndex(2));
+        Assert.True(item.IsSelected);
+        Host.Click(item, "OnClickItem");
+        Assert.Equal(-1, rolly.GetCurrentWearIndex(2));
+        Assert.False(item.IsSelected);
+        Assert.Equal(-1, Root.character.record.bodyCloth);
+
+        // Had: worn and saved, then taken off and saved.
+        reward.record.isCollected = true;
+        reward.SaveContext();
+        Host.Click(item, "OnClickItem");
+        Assert.Equal(0, rolly.GetCurrentWearIndex(2));
+        Assert.True(item.IsChecked);
+        Host.Start(prefs);
+        Assert.Equal(0, Root.character.record.bodyCloth);
+        ToPackages();
+        Host.Click("OnClickCharacter");
+        rolly = Host.Find("Rolly") as Rolly;
+        item = (CharacterItem)Host.Find("CharacterItem");
+        Assert.Equal(0, rolly.GetCurrentWearIndex(2));
+        Assert.True(item.IsChecked);
+        Host.Click(item, "OnClickItem");
+        Assert.Equal(-1, rolly.GetCurrentWearIndex(2));
+        Assert.False(item.IsChecked);
+        Assert.Equal(-1, Root.character.record.bodyCloth);
+
+        Host.Click("MenuOverlayHandler", 0, "OnClickBack");
+        Assert.Equal("PackageScene", Scene.CurrentScene().name);
+    }
+
+    [Fact]
+    public void ThePackageListTheLevelListAndTheBoardTakeTheirPackagesTheme()
+    {
+        Boot();
+        for (int i = 0; i < Root.packages.Length; i++)
+        {
+            var theme = ThemeManager.GetTheme(i);
+            var color = new Color(i / 10f, 0.5f, 0.25f, 1f);
+            SetField(theme, "titleTextColor", color);
+            SetField(theme, "packageColorSet", new MahjongTheme.PackageColorSet { bg = color, pinLight1 = color });
+            SetField(theme, "playColorSet", new MahjongTheme.PlayColorSet { outerBG = color, bg3 = color });
+        }
+        var pack1 = new Color(0.1f, 0.5f, 0.25f, 1f);
+
+        ToPackages();
+        Host.Click("OnClickRight");
+        Host.Wait(1);
+        var scene = Scene.CurrentScene().transform;
+        Assert.Equal(pack1, scene.Find("titleText").GetComponent<tk2dTextMesh>().color);
+        Assert.Equal(pack1, scene.Find("bgChanger/outerBG").GetComponent<tk2dBaseSprite>().color);
+        Assert.Equal(pack1, scene.Find("bgChanger/pinLight").GetComponent<tk2dBaseSprite>().color);
+
+        Director.BuildLevelMeshDic(1, () => Scene.ChangeTo("LevelScene", new object[] { 1, 0 }));
+        Assert.Equal(pack1, Scene.CurrentScene().transform.Find("bgChanger/outerBG").GetComponent<tk2dBaseSprite>().color);
+
+        Scene.ChangeTo("PlayScene", new object[] { 1, 0 });
+        Host.Wait(2);
+        var bg = (PlaySceneBackgroundChanger)Host.Find("PlaySceneBackgroundChanger");
+        Assert.Equal(pack1, Field<tk2dBaseSprite>(bg, "outerBG").color);
+        Assert.Equal(pack1, Field<tk2dBaseSprite>(bg, "bg3").color);
+        var themes = Field<MahjongTheme[]>(ThemeManager.Instance, "themes");
+        Assert.Equal(new[] { 1 }, Enumerable.Range(0, themes.Length).Where(i => themes[i].PlaySceneObject.activeSelf));
+    }
+
+    [Fact]
+    public void AQuestIsAchievedOnlyByTheFirstClearOfItsOwnLevelAndStaysSo()
+    {
+        Boot();
+        var quest = QuestManager.Quests.Single(q => q is ClearFruityForest6);
+        ClearLevel(1, 4);
+        Assert.Equal(Quest.STATE.TRACKING, quest.State);
+        Assert.DoesNotContain("questTitle", Host.Screen());
+
+        ClearLevel(1, 5);
+        Assert.Equal(Quest.STATE.ACHIEVED, quest.State);
+        Assert.Contains("questTitle \"Can you feel my Heart?\"", Host.Screen());
+
+        // After a restart the quest is achieved by the saved clear, and a second clear shows no banner.
+        Host.Start(prefs);
+        Assert.Equal(Quest.STATE.ACHIEVED, QuestManager.Quests.Single(q => q is ClearFruityForest6).State);
+        ClearLevel(1, 5);
+        Assert.Equal(2, Root.packages[1].levels[5].record.clearCount);
+        Assert.DoesNotContain("questTitle", Host.Screen());
+    }
+
+    [Fact]
+    public void AQuestsRewardIsClaimedOnceAndOnlyOnceAchieved()
+    {
+        Boot();
+        var level = Root.packages[1].levels[5];
+        level.record.clearCount = 1;
+        level.SaveContext();
+        Host.Start(prefs);
+        Scene.ChangeTo("CollectionScene");
+
+        // A goal not reached yet: its claim button is off.
+        var other = Achievement("MFJ_ACHIEVE_201");
+        Assert.False(other.transform.Find("claimButton").GetComponent<BoxCollider>().enabled);
+
+        var item = Achievement("MFJ_ACHIEVE_200");
+        Assert.True(item.transform.Find("claimButton").GetComponent<BoxCollider>().enabled);
+        Host.Click(item, "OnClickClaim");
+        Host.Click(item, "OnClickClaim");
+        Assert.Equal(5, CoinManager.Amount());
+
+        Host.Start(prefs);
+        Scene.ChangeTo("CollectionScene");
+        item = Achievement("MFJ_ACHIEVE_200");
+        Assert.False(Active(item, "claimBtnRoot"));
+        Assert.True(Active(item, "claimedRoot"));
+        Host.Click(item, "OnClickClaim");
+        Assert.Equal(5, CoinManager.Amount());
+    }
+
+    [Fact]
+    public void ACollectionIsCompletedWhenEachCountReachesTwenty()
+    {
+        Boot();
+        var pack = Root.packages[2];
+        pack.record.collectCount = new[] { 20, 20, 20, 19 };
+        Scene.ChangeTo("CollectionScene");
+        var item = EngineHost.FindAll<CollectionSceneItem>().Single(c => c.gameObject.activeInHierarchy && c.PackIndex == 2);
+        Assert.False(item.transform.Find("claimBtnRoot").GetComponent<BoxCollider>().enabled);
+        Host.Click(item, "OnClickClaim");
+        Assert.False(item.TargetReward.record.isCollected);
+        Assert.False(pack.record.hasRewardReceived);
+
+        pack.record.collectCount = new[] { 20, 20, 25, 20 };
+        Scene.ChangeTo("CollectionScene");
+        item = EngineHost.FindAll<CollectionSceneItem>().Single(c => c.gameObject.activeInHierarchy && c.PackIndex == 2);
+        Assert.Contains("CollectionSceneItem#2/counts_2 \"20/20\"", Host.Screen());
+        Assert.True(item.transform.Find("claimBtnRoot").GetComponent<BoxCollider>().enabled);
+        Host.Click(item, "OnClickClaim");
+        Assert.True(item.TargetReward.record.isCollected);
+        Assert.True(pack.record.hasRewardReceived);
+        Assert.False(Active(item, "claimBtnRoot"));
+    }
+
+    static Data.CharacterItem AddItem(string name, int category, int type, int price = 0, bool collected = false)
+    {
+        var item = new Data.CharacterItem { key = "test_" + name, name = name, category = category, number = 0, type = type, price = price };
+        item.record.isCollected = collected;
+        Root.characterItems = Root.characterItems.Concat(new[] { item }).ToArray();
+        return item;
+    }
+
+    static CharacterItem Tile(string name)
+    {
+        return EngineHost.FindAll<CharacterItem>().Single(c => c.gameObject.activeInHierarchy && c.Name == name);
+    }
+
+    [Fact]
+    public void TheWardrobeBuysForCoinsAndASetTakesThePlaceOfTheSingleItems()
+    {
+        Boot();
+        var hat = AddItem("hat", 0, 0, price: 30);
+        AddItem("bow", 1, 1, collected: true);
+        AddItem("party", 4, 2, collected: true);
+        var record = Root.character.record;
+        ToPackages();
+        Host.Click("OnClickCharacter");
+        Assert.Contains("CharacterScene/contents/CharacterItem#0/price \"30\"", Host.Screen());
+
+        // Tried on, then bought by the next click: without the coins the store opens.
+        Host.Click(Tile("hat"), "OnClickItem");
+        Host.Click(Tile("hat"), "OnClickItem");
+        Assert.Equal("StorePopup", Scene.CurrentPopup().name);
+        Assert.False(hat.record.isCollected);
+        Host.Click("OnClickClose");
+        CoinManager.Add(30);
+        Host.Click(Tile("hat"), "OnClickItem");
+        Assert.Equal(0, CoinManager.Amount());
+        Assert.True(hat.record.isCollected);
+        Assert.Equal(0, record.headAcc);
+        Assert.True(Tile("hat").IsChecked);
+
+        Host.Click(Tile("bow"), "OnClickItem");
+        Assert.Equal(0, record.faceAcc);
+
+        // The set is worn alone; a single item then takes its place, with nothing worn before the set.
+        Host.Click(Tile("party"), "OnClickItem");
+        Assert.True(record.isWearSetItem);
+        Assert.Equal(new[] { -1, -1 }, new[] { record.headAcc, record.faceAcc });
+        Assert.Equal(new[] { false, false, true }, new[] { "hat", "bow", "party" }.Select(n => Tile(n).IsChecked));
+        Host.Click(Tile("bow"), "OnClickItem");
+        Assert.False(record.isWearSetItem);
+        Assert.Equal(new[] { -1, 0 }, new[] { record.headAcc, record.faceAcc });
+        Assert.Equal(new[] { false, true, false }, new[] { "hat", "bow", "party" }.Select(n => Tile(n).IsChecked));
+    }
+}
