@@ -85,7 +85,7 @@ public class ProgressTests : GameTest
         Assert.Equal(50, EngineHost.FindAll<AchievementItem>().Count(a => a.gameObject.activeInHierarchy));
         var item = Achievement("MFJ_ACHIEVE_200");
         Assert.Contains("/AchievementItem#6/normalRoot/Title \"Can you feel my Heart?\"", Host.Screen());
-        Assert.Contains("/AchievementItem#6/normalRoot/Desc \"Clear level 6 in Pack 1.\"", Host.Screen());
+        Assert.Contains("/AchievementItem#6/normalRoot/Desc \"Clear level 6 in Fruity Forest.\"", Host.Screen());
         Assert.True(Active(item, "claimBtnRoot"));
 
         int coins = CoinManager.Amount();
@@ -119,7 +119,7 @@ public class ProgressTests : GameTest
         {
             Assert.Contains("CollectionSceneItem#1/counts_" + i + " \"" + pack.record.collectCount[i] + "/20\"", screen);
         }
-        Assert.Contains("CollectionSceneItem#1/rewardImage [2_reward_s]", screen);
+        Assert.Contains("CollectionSceneItem#1/rewardImage [4_reward_s]", screen);
 
         Host.Click("OnClickHelp");
         Assert.Equal("CollectionHelpPopup", Scene.CurrentPopup().name);
@@ -146,49 +146,48 @@ public class ProgressTests : GameTest
         Host.Start(prefs);
         ToPackages();
         Host.Click("OnClickCharacter");
-        Assert.DoesNotContain("typeMark", Host.Screen());
+        Assert.False(Active(Tile("reward"), "typeMark"));
     }
 
     [Fact]
     public void TheWardrobeTriesOnRollsBackWearsUndressesAndSavesItsItems()
     {
         Boot();
-        var reward = Root.GetCharacterItemWithName("reward");
+        var crown = Root.GetCharacterItemWithName("crown");
         ToPackages();
         Host.Click("OnClickCharacter");
         Assert.Equal("CharacterScene", Scene.CurrentScene().name);
-        Assert.Contains("CharacterScene/contents/CharacterItem#0/image [2_reward_s]", Host.Screen());
-        Assert.Contains("CharacterScene/contents/CharacterItem#0/typeMark [lock_collection]", Host.Screen());
+        Assert.Equal(Root.characterItems.Length, EngineHost.FindAll<CharacterItem>().Count(c => c.gameObject.activeInHierarchy));
+        Assert.Contains("CharacterScene/contents/CharacterItem#3/image [0_crown_s]", Host.Screen());
+        Assert.Contains("CharacterScene/contents/CharacterItem#3/typeMark [lock_challenge]", Host.Screen());
         var rolly = Host.Find("Rolly") as Rolly;
-        var item = (CharacterItem)Host.Find("CharacterItem");
 
         // Not had: tried on, then rolled back by the next click; nothing is saved.
-        Host.Click(item, "OnClickItem");
-        Assert.Equal(0, rolly.GetCurrentWearIndex(2));
-        Assert.True(item.IsSelected);
-        Host.Click(item, "OnClickItem");
-        Assert.Equal(-1, rolly.GetCurrentWearIndex(2));
-        Assert.False(item.IsSelected);
-        Assert.Equal(-1, Root.character.record.bodyCloth);
+        Host.Click(Tile("crown"), "OnClickItem");
+        Assert.Equal(3, rolly.GetCurrentWearIndex(0));
+        Assert.True(Tile("crown").IsSelected);
+        Host.Click(Tile("crown"), "OnClickItem");
+        Assert.Equal(-1, rolly.GetCurrentWearIndex(0));
+        Assert.False(Tile("crown").IsSelected);
+        Assert.Equal(-1, Root.character.record.headAcc);
 
-        // Had: worn and saved, then taken off and saved.
-        reward.record.isCollected = true;
-        reward.SaveContext();
-        Host.Click(item, "OnClickItem");
-        Assert.Equal(0, rolly.GetCurrentWearIndex(2));
-        Assert.True(item.IsChecked);
+        // Had (the daily game's reward): worn and saved, then taken off and saved.
+        crown.record.isCollected = true;
+        crown.SaveContext();
+        Host.Click(Tile("crown"), "OnClickItem");
+        Assert.Equal(3, rolly.GetCurrentWearIndex(0));
+        Assert.True(Tile("crown").IsChecked);
         Host.Start(prefs);
-        Assert.Equal(0, Root.character.record.bodyCloth);
+        Assert.Equal(3, Root.character.record.headAcc);
         ToPackages();
         Host.Click("OnClickCharacter");
         rolly = Host.Find("Rolly") as Rolly;
-        item = (CharacterItem)Host.Find("CharacterItem");
-        Assert.Equal(0, rolly.GetCurrentWearIndex(2));
-        Assert.True(item.IsChecked);
-        Host.Click(item, "OnClickItem");
-        Assert.Equal(-1, rolly.GetCurrentWearIndex(2));
-        Assert.False(item.IsChecked);
-        Assert.Equal(-1, Root.character.record.bodyCloth);
+        Assert.Equal(3, rolly.GetCurrentWearIndex(0));
+        Assert.True(Tile("crown").IsChecked);
+        Host.Click(Tile("crown"), "OnClickItem");
+        Assert.Equal(-1, rolly.GetCurrentWearIndex(0));
+        Assert.False(Tile("crown").IsChecked);
+        Assert.Equal(-1, Root.character.record.headAcc);
 
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
         Assert.Equal("PackageScene", Scene.CurrentScene().name);
@@ -302,14 +301,6 @@ public class ProgressTests : GameTest
         Assert.False(Active(item, "claimBtnRoot"));
     }
 
-    static Data.CharacterItem AddItem(string name, int category, int type, int price = 0, bool collected = false)
-    {
-        var item = new Data.CharacterItem { key = "test_" + name, name = name, category = category, number = 0, type = type, price = price };
-        item.record.isCollected = collected;
-        Root.characterItems = Root.characterItems.Concat(new[] { item }).ToArray();
-        return item;
-    }
-
     static CharacterItem Tile(string name)
     {
         return EngineHost.FindAll<CharacterItem>().Single(c => c.gameObject.activeInHierarchy && c.Name == name);
@@ -319,38 +310,43 @@ public class ProgressTests : GameTest
     public void TheWardrobeBuysForCoinsAndASetTakesThePlaceOfTheSingleItems()
     {
         Boot();
-        var hat = AddItem("hat", 0, 0, price: 30);
-        AddItem("bow", 1, 1, collected: true);
-        AddItem("party", 4, 2, collected: true);
+        var ribbon = Root.GetCharacterItemWithName("ribbon");
+        foreach (var name in new[] { "mustache", "reward" })
+        {
+            Root.GetCharacterItemWithName(name).record.isCollected = true;
+        }
         var record = Root.character.record;
         ToPackages();
         Host.Click("OnClickCharacter");
-        Assert.Contains("CharacterScene/contents/CharacterItem#0/price \"30\"", Host.Screen());
+        Assert.Contains("CharacterScene/contents/CharacterItem#0/price \"100\"", Host.Screen());
 
         // Tried on, then bought by the next click: without the coins the store opens.
-        Host.Click(Tile("hat"), "OnClickItem");
-        Host.Click(Tile("hat"), "OnClickItem");
+        Host.Click(Tile("ribbon"), "OnClickItem");
+        Host.Click(Tile("ribbon"), "OnClickItem");
         Assert.Equal("StorePopup", Scene.CurrentPopup().name);
-        Assert.False(hat.record.isCollected);
+        Assert.False(ribbon.record.isCollected);
         Host.Click("OnClickClose");
-        CoinManager.Add(30);
-        Host.Click(Tile("hat"), "OnClickItem");
-        Assert.Equal(0, CoinManager.Amount());
-        Assert.True(hat.record.isCollected);
+        CoinManager.Add(100);
+        int coins = CoinManager.Amount();
+        Host.Click(Tile("ribbon"), "OnClickItem");
+        Assert.Equal(coins - 100, CoinManager.Amount());
+        Assert.True(ribbon.record.isCollected);
         Assert.Equal(0, record.headAcc);
-        Assert.True(Tile("hat").IsChecked);
+        Assert.True(Tile("ribbon").IsChecked);
 
-        Host.Click(Tile("bow"), "OnClickItem");
-        Assert.Equal(0, record.faceAcc);
+        Host.Click(Tile("mustache"), "OnClickItem");
+        Assert.Equal(3, record.faceAcc);
 
-        // The set is worn alone; a single item then takes its place, with nothing worn before the set.
-        Host.Click(Tile("party"), "OnClickItem");
+        // The set (number 3, as the mustache) is worn alone; a single item then takes its place,
+        // with nothing that was worn before the set.
+        var names = new[] { "ribbon", "mustache", "reward" };
+        Host.Click(Tile("reward"), "OnClickItem");
         Assert.True(record.isWearSetItem);
         Assert.Equal(new[] { -1, -1 }, new[] { record.headAcc, record.faceAcc });
-        Assert.Equal(new[] { false, false, true }, new[] { "hat", "bow", "party" }.Select(n => Tile(n).IsChecked));
-        Host.Click(Tile("bow"), "OnClickItem");
+        Assert.Equal(new[] { false, false, true }, names.Select(n => Tile(n).IsChecked));
+        Host.Click(Tile("mustache"), "OnClickItem");
         Assert.False(record.isWearSetItem);
-        Assert.Equal(new[] { -1, 0 }, new[] { record.headAcc, record.faceAcc });
-        Assert.Equal(new[] { false, true, false }, new[] { "hat", "bow", "party" }.Select(n => Tile(n).IsChecked));
+        Assert.Equal(new[] { -1, 3 }, new[] { record.headAcc, record.faceAcc });
+        Assert.Equal(new[] { false, true, false }, names.Select(n => Tile(n).IsChecked));
     }
 }
