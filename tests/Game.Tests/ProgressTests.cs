@@ -24,9 +24,6 @@ public class ProgressTests : GameTest
     /// is cleared, and lets the clear popup show its stars.</summary>
     static void ClearLevel(int pack, int level)
     {
-        // A tutorial that an earlier test left running in its level is over: its state is static,
-        // and only leaving the level, not a new engine, ends it.
-        TutorialManager.State = TutorialManager.TutorialState.NONE;
         Scene.ChangeTo("PlayScene", new object[] { pack, level });
         Host.Wait(2);
         var game = Field<Mahjong>(Scene.CurrentScene().GetComponent<PlaySceneHandler>(), "mahjong");
