@@ -106,7 +106,13 @@ public class FailPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 			}
 
 			// 미션 설정
-			SetMissions(lvData.missionTypes, lvData.missionAmounts);
+			if (lvData.missionTypes != null) {
+				SetMissions(lvData.missionTypes, lvData.missionAmounts);
+			}
+			else {
+				// A level without mission data has one CLEAR mission of all its tiles, as Level gives it.
+				SetMissions(new int[1], new int[] { lvData.tiles.Length });
+			}
 		}
 	}
 
