@@ -162,7 +162,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 					perfectRoot.SetActive(true);
 					retryRoot.SetActive(false);
 					nextBtn = perfectRoot.transform.Find("Next").gameObject;
-					btnText = retryRoot.transform.Find("Next/Text").GetComponent<tk2dTextMesh>();
+					btnText = perfectRoot.transform.Find("Next/Text").GetComponent<tk2dTextMesh>();
 					replayBtn = null;
 				}
 				else
