@@ -52,6 +52,7 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd
     private bool isTutorial = false;
     private bool hasItem = false;
     private bool isDone = false;
+    private bool canContinue = true;
 
     private int needCoin = 0;
     private Mahjong.GameState type;
@@ -67,11 +68,10 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd
 
         Debugger.Assert(param != null, "ContinuePopup.OnEnterScene - param is null");
 
-        bool resetToStart = false;
         isDone = false;
 
-        // param is object[] { GameState, continue count, bool, isTutorial }; the third flag is
-        // inverted into resetToStart.
+        // param is object[] { GameState, continue count, continues used up, isTutorial }; once the
+        // continues are used up, only giving up is offered.
         if (param != null && param is object[])
         {
             object[] array = (object[])param;
@@ -80,7 +80,7 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd
             // Coin price grows by 10 per continue already used: 0 gives 60, 2 gives 80.
             needCoin = 60 + continueCount * 10;
 
-            resetToStart = !(bool)array[2];
+            canContinue = !(bool)array[2];
 
             isTutorial = (bool)array[3];
             SetUIWithType(type);
@@ -94,7 +94,7 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd
             DWATTHelper.logEvent("RewardAds", new object[] { "ContinuePopup", "Show" });
         }
 
-        adBtn.SetActive(hasAd);
+        adBtn.SetActive(hasAd && canContinue);
     }
 
     public void OnLeavePopup()
@@ -140,8 +140,8 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd
         {
             normalBtnRoot.SetActive(true);
             tutorialBtnRoot.SetActive(false);
-            useBtnRoot.SetActive(hasItem);
-            coinBtnRoot.SetActive(!hasItem);
+            useBtnRoot.SetActive(hasItem && canContinue);
+            coinBtnRoot.SetActive(!hasItem && canContinue);
             // The coin price label is filled only when the coin button is visible.
             if (hasItem == false)
             {
