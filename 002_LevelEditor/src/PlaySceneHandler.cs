@@ -570,6 +570,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 		}else if (action == "ShowAd") {
             if (!AdManager.IsPossibleToShowVideo()) {
                 DWATTHelper.logEvent("RewardAds", new object[] { "ContinuePopup", "RequestFail" });
+                DWATTHelper.endStageEvent(false);
+                Scene.ShowPopup("FailPopup", new object[] { mahjong.CurrentLevel, isDaily }, OnCloseFailPopup);
                 return;
             }
 
