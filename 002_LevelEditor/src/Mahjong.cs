@@ -167,15 +167,16 @@ public class Mahjong : ITileListener
             this.tiles.AddRange(layer.Tiles);
         }
 
+        if(listener != null)
+            listener.OnSetup(this);
+
         // Matchability needs the whole tile list, so it is set only after every layer has added
-        // its tiles.
+        // its tiles, and after the listener is set up, as a baby bird free from the start is
+        // collected through it.
         foreach(Tile t in Tiles)
         {
             t.SetMatchable( TileUtil.IsTileMatchable(Tiles, t) );
         }
-        
-        if(listener != null)
-            listener.OnSetup(this);
 
         // PLAY is set last, after OnSetup, so game-state checks run during setup callbacks see the
         // old state.

@@ -501,7 +501,10 @@ public class UIController : MonoBehaviour, IMahjongInterface
                 TileUI t = targetTiles[UnityEngine.Random.Range(0, targetTiles.Count)];
 
                 if (mahjong[t.X, t.Y, t.Z].State == Tile.TileState.MATCHED)
+                {
+                    targetTiles.Remove(t);
                     continue;
+                }
 
                 t.PlayEnterAnim();
 
@@ -887,9 +890,11 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
         do
         {
-            // Stops early once the board or the target missions are cleared, and lets Mahjong
-            // settle the result.
-            if (mahjong.IsAllTileMatched() || mahjong.IsAllTargetMissionCleared())
+            // Stops early once the board or the target missions of a gold or baby bird level are
+            // cleared, and lets Mahjong settle the result.
+            if (mahjong.IsAllTileMatched() ||
+                ((mahjong.HasMissionType(Mission.MType.GOLD) || mahjong.HasMissionType(Mission.MType.BABYBIRD)) &&
+                mahjong.IsAllTargetMissionCleared()))
             {
                 mahjong.IsBombOn = false;
                 mahjong.CheckGameState();
