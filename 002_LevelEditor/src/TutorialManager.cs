@@ -170,6 +170,15 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
     private bool isASet;
     private UIController targetController;
 
+    /// <summary>
+    /// The time-limit tutorial of the B and C sets, followed by the timer one. B drops C's entry 7,
+    /// so its two come one place earlier.
+    /// </summary>
+    private int TimeTutorialIndex
+    {
+        get { return DataContainer<Data.Root>.GetPostfix() == "B" ? 7 : 8; }
+    }
+
     public static bool IsTutorialLevel(int lvIndex)
     {
         return Instance.IsTutorialLevelInternal(lvIndex);
@@ -379,7 +388,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         // These are the timed-level tutorials, so the clock stops while the hint is shown.
         // OnClickCurtain resumes it for the same indices.
         if ((isASet && (tutorialIndex == 6 || tutorialIndex == 7)) ||
-            (!isASet && (tutorialIndex == 8 || tutorialIndex == 9)))
+            (!isASet && (tutorialIndex == TimeTutorialIndex || tutorialIndex == TimeTutorialIndex + 1)))
         {
             targetController.PauseTime();
         }
@@ -410,7 +419,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             // masks are aligned to them.
             yield return new WaitForSeconds(.1f);
             if ((isASet && tutorialIndex == 6) ||
-                (!isASet && tutorialIndex == 8))
+                (!isASet && tutorialIndex == TimeTutorialIndex))
             {
                 timerMask.SetActive(true);
             }
@@ -610,7 +619,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             }
             else
             {
-                if (tutorialIndex == 8 || tutorialIndex == 9)
+                if (tutorialIndex == TimeTutorialIndex || tutorialIndex == TimeTutorialIndex + 1)
                     targetController.ResumeTime();
             }
             
