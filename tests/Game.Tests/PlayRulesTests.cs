@@ -1,0 +1,236 @@
+using System.Linq;
+using PriveLio;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The branches the play jobs rest on: the ways a game ends and goes on, the items' edge cases,
+/// the clear popup's buttons, and the faults once found in them.
+/// </summary>
+public class PlayRulesTests : PlayTest
+{
+    static string[] Row(params int[] faces)
+    {
+        return faces.Select((f, i) => string.Format("{0:00}00{1:00}0000", f, 2 * i)).ToArray();
+    }
+
+    static string[] PopupNames()
+    {
+        return Scene.Popups.Select(p => p.name).ToArray();
+    }
+
+    static bool Shown(string field)
+    {
+        return Field<GameObject>(Host.Front(), field).activeSelf;
+    }
+
+    [Fact]
+    public void OutOfMovesIsContinuedByAShuffleOrBySpreadingTheLastTwo()
+    {
+        Boot();
+        Wallet.Gain("shuffle", 2);
+        // After the outer pair, the two free tiles differ: out of moves.
+        Layout(1, 0, Row(5, 1, 2, 1, 2, 5));
+        Play(1, 0);
+        MatchPair();
+
+        Assert.Equal(Mahjong.GameState.LOSE, Game.State);
+        Assert.Contains("ContinuePopup/titleText \"Out of Moves!\"", Host.Screen());
+        Assert.True(Shown("useBtnRoot"));
+        Host.Click("OnClickUse");
+        Host.Wait(4);
+        Assert.Equal(Mahjong.GameState.PLAY, Game.State);
+        Assert.Equal(1, Wallet.GetItemCount("shuffle"));
+        Assert.True(Game.GetMatchablePairCount() > 0);
+
+        // Two tiles left, one on the other: stuck; the continue lays them side by side.
+        Layout(1, 0, new[] { "0100000000", "0100000001", "0200040000", "0200060000" });
+        Play(1, 0);
+        MatchPair();
+        Assert.Equal(Mahjong.GameState.STUCK, Game.State);
+        Host.Click("OnClickUse");
+        Host.Wait(2);
+        MatchPair();
+        Host.Wait(3);
+        Assert.Equal(Mahjong.GameState.WIN, Game.State);
+        Assert.Equal(0, Wallet.GetItemCount("shuffle"));
+    }
+
+    [Fact]
+    public void ContinuesAreOfferedTwiceThenOnlyGivingUpAndAnAdWithNoVideoFails()
+    {
+        Boot();
+        Wallet.Gain("timer", 1);
+        CoinManager.Add(100);
+        Layout(1, 0, Row(1, 2, 2, 1), 0, 4, 1, 2);
+        Play(1, 0);
+
+        // The first time over: a timer of the wallet adds 30 seconds.
+        Host.Wait(2);
+        Assert.True(Shown("useBtnRoot"));
+        Host.Click("OnClickUse");
+        Assert.Equal(Mahjong.GameState.PLAY, Game.State);
+        Host.Wait(45);
+
+        // The second: none left in the wallet, bought for 60 coins.
+        Assert.Equal(Mahjong.GameState.TIMEOVER, Game.State);
+        Assert.False(Shown("useBtnRoot"));
+        Assert.True(Shown("coinBtnRoot"));
+        Host.Click("OnClickCoin");
+        Assert.Equal(40, CoinManager.Amount());
+        Host.Wait(45);
+
+        // The third: only giving up is offered. An ad asked for with no video to show fails the level.
+        Assert.Equal(Mahjong.GameState.TIMEOVER, Game.State);
+        Assert.False(Shown("useBtnRoot"));
+        Assert.False(Shown("coinBtnRoot"));
+        Assert.False(Shown("adBtn"));
+        Host.Click("OnClickShowAd");
+        Assert.Equal(new[] { "FailPopup" }, PopupNames());
+        Assert.Equal(3, LevelData(1, 0).record.continueCount);
+    }
+
+    [Fact]
+    public void AFreeGoldTileWithoutAPartnerFailsAtOnceAndReplayCostsAHeart()
+    {
+        Boot();
+        // No mission data: the level has one CLEAR mission, shown failed.
+        Layout(1, 0, new[] { "9900000000", "0100040000", "0100080000" }).missionTypes = null;
+        Play(1, 0);
+        var hearts = HeartManager.GetHeartCount();
+        var game = Game;
+
+        MatchPair();
+
+        Assert.Equal(Mahjong.GameState.FAIL, Game.State);
+        Assert.Equal(new[] { "FailPopup" }, PopupNames());
+        Assert.Single(Host.Screen().Split('\n').Where(l => l.StartsWith("FailPopup/") && l.EndsWith("stateImage [failed]")));
+        Host.Click("OnClickReplay");
+        Assert.Equal(hearts - 1, HeartManager.GetHeartCount());
+        Assert.NotSame(game, Game);
+        Assert.Empty(Scene.Popups);
+    }
+
+    [Fact]
+    public void ContinuesOnADailyBoardAreCountedOnTheDailyLevel()
+    {
+        Boot();
+        var daily = DataContainer<Data.Root>.Data.dailyPacks[12].levels[0];
+        daily.tiles = new[] { "05000000", "01020000", "02040000", "01060000", "02080000", "05100000" };
+        Scene.ChangeTo("PlayScene", new object[] { 12, 0, true });
+        Host.Wait(2);
+
+        MatchPair();
+
+        Assert.Equal(new[] { "ContinuePopup" }, PopupNames());
+        Assert.Equal(1, daily.record.continueCount);
+        Assert.All(DataContainer<Data.Root>.Data.packages, p => Assert.All(p.levels, l => Assert.Equal(0, l.record.continueCount)));
+    }
+
+    [Fact]
+    public void NoItemIsBoughtWithTooFewCoinsAndTheBombWorksOnATimeOnlyLevel()
+    {
+        Boot();
+        Layout(1, 0, Row(1, 2, 3, 3, 2, 1), 1, 60);
+        Play(1, 0);
+
+        Host.ClickOn("OnClickHint", "PlayItem", 0);
+        Assert.Contains("itemPriceText \"15\"", Host.Screen());
+        Host.Click("OnClickPurchase");
+        Assert.Equal(new[] { "PurchaseItemPopup", "StorePopup" }, PopupNames());
+        Scene.ClosePopup("StorePopup");
+        Host.Click("OnClickClose");
+        Assert.Empty(Scene.Popups);
+        Assert.Equal(Mahjong.GameState.PLAY, Game.State);
+        Assert.False(Game.IsHintOn);
+
+        // The item is asked for again, and the bomb takes three pairs even with no target mission.
+        Wallet.Gain("bomb", 1);
+        Host.ClickOn("OnClickBomb", "PlayItem", 2);
+        Host.Wait(3);
+        Assert.Equal(0, Game.RemainTileCount());
+        Assert.Equal(Mahjong.GameState.WIN, Game.State);
+    }
+
+    [Fact]
+    public void ABabyBirdFreeAtTheStartIsCollectedAsTheBoardLands()
+    {
+        Boot();
+        Layout(1, 0, new[] { "9800000000", "0100040000", "0100080000" }, 3, 1);
+
+        Play(1, 0);
+
+        Assert.Equal(Mahjong.GameState.PLAY, Game.State);
+        Assert.False(Game.IsShuffleOn);
+        Assert.Equal(Tile.TileState.MATCHED, Game[0, 0, 0].State);
+        Assert.Equal(100, Game.Score);
+        Assert.Equal(Mission.MState.SUCCESS, Game.CurrentLevel.Missions[0].State);
+        MatchPair();
+        Host.Wait(2);
+        Assert.Equal(Mahjong.GameState.WIN, Game.State);
+    }
+
+    [Fact]
+    public void ThreeStarsOnAPackagesLastLevelCloseToItsLevelsAndReplayIsFreeAndKeepsTheBest()
+    {
+        Boot();
+        Layout(1, 59, Row(1, 1)).starScores = new[] { 5, 5, 10 };
+        Play(1, 59);
+        MatchPair();
+        Host.Wait(3);
+
+        Assert.Equal(3, Game.CurrentLevel.StarCount);
+        Assert.Contains("ClearPopup/normalBtnRoot/PerfectRoot/Next/Text \"Close\"", Host.Screen());
+        Assert.Equal("GiftPopup", Scene.CurrentPopup().name);
+        Host.Click("OnClickClose");
+        Host.Click("PrizeBox", 0, "OnClickPrizeBox");
+        Host.Click("OnClickNext");
+        Host.Wait(2);
+        Assert.Equal("LevelScene", Scene.CurrentScene().name);
+
+        // A clear below the best score keeps it; Replay deals the level again with no heart spent.
+        var data = Layout(1, 0, Row(1, 2, 2, 1));
+        data.starScores = new[] { 10, 20, 30 };
+        data.record.bestScore = 50;
+        Play(1, 0);
+        var hearts = HeartManager.GetHeartCount();
+        MatchPair();
+        MatchPair();
+        Host.Wait(3);
+        Assert.Equal(50, data.record.bestScore);
+        Assert.False(Field<tk2dSprite>(Host.Front(), "bestBadge").gameObject.activeSelf);
+        Host.Click("PrizeBox", 0, "OnClickPrizeBox");
+        Host.Click("OnClickReplay");
+        Host.Wait(2);
+        Assert.Empty(Scene.Popups);
+        Assert.Equal(0, Game.CurrentLevel.LevelNumber);
+        Assert.Equal(Mahjong.GameState.PLAY, Game.State);
+        Assert.Equal(hearts, HeartManager.GetHeartCount());
+        MatchPair();
+        MatchPair();
+        Host.Wait(3);
+        Assert.Equal(2, data.record.clearCount);
+    }
+
+    [Fact]
+    public void TheTimeLimitTutorialOfSetBHoldsTheClockTillTheCurtainIsTapped()
+    {
+        Boot("B");
+        Layout(0, 49, Row(1, 2, 2, 1), 0, 4, 1, 60);
+        Play(0, 49);
+        var tutorial = TutorialManager.Instance;
+        Host.Wait(5);
+
+        Assert.StartsWith("This level has a time", Field<tk2dTextMesh>(tutorial, "msg").text);
+        Assert.True(Field<GameObject>(tutorial, "timerMask").activeSelf);
+        Assert.Equal(0, Game.CurrentLevel.Missions[1].CurrentAmount);
+
+        Host.Click(tutorial, "OnClickCurtain");
+        Host.Wait(3);
+        Assert.True(Game.CurrentLevel.Missions[1].CurrentAmount >= 2);
+        MatchPair();
+        MatchPair();
+        Host.Wait(3);
+        Assert.True(DataContainer<Data.Root>.Data.gameData.record.tutorialCleared[7]);
+    }
+}
