@@ -6,7 +6,8 @@ using Xunit;
 
 /// <summary>
 /// Each test starts from a fresh engine with a PlayerPrefs file of its own, and fails if the game
-/// logged an error (a failed assert, or an exception in a frame).
+/// logged an error (a failed assert, or an exception in a frame). The tutorial's static events,
+/// left subscribed by a level an earlier test did not leave, are cleared as a new process has them.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -17,6 +18,8 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("MAHJONG_PREFS", prefs);
         Environment.SetEnvironmentVariable("MAHJONG_VARIANT", null);
         EngineHost.Reset();
+        TutorialManager.onClickTarget = null;
+        TutorialManager.onFullfillTarget = null;
     }
 
     /// <summary>Boots the game as the example does.</summary>

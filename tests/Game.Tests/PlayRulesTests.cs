@@ -95,7 +95,7 @@ public class PlayRulesTests : PlayTest
     {
         Boot();
         // No mission data: the level has one CLEAR mission, shown failed.
-        Layout(1, 0, new[] { "9900000000", "0100040000", "0100080000" }).missionTypes = null;
+        Layout(1, 0, new[] { "9900000000", "0100040000", "0100080000" });
         Play(1, 0);
         var hearts = HeartManager.GetHeartCount();
         var game = Game;
@@ -216,7 +216,6 @@ public class PlayRulesTests : PlayTest
     public void TheTimeLimitTutorialOfSetBHoldsTheClockTillTheCurtainIsTapped()
     {
         Boot("B");
-        Layout(0, 49, Row(1, 2, 2, 1), 0, 4, 1, 60);
         Play(0, 49);
         var tutorial = TutorialManager.Instance;
         Host.Wait(5);
@@ -228,8 +227,7 @@ public class PlayRulesTests : PlayTest
         Host.Click(tutorial, "OnClickCurtain");
         Host.Wait(3);
         Assert.True(Game.CurrentLevel.Missions[1].CurrentAmount >= 2);
-        MatchPair();
-        MatchPair();
+        MatchWhilePlaying();
         Host.Wait(3);
         Assert.True(DataContainer<Data.Root>.Data.gameData.record.tutorialCleared[7]);
     }

@@ -16,16 +16,14 @@ public abstract class PlayTest : GameTest
         return DataContainer<Data.Root>.Data.packages[pack].levels[level];
     }
 
-    /// <summary>Gives the level these tiles ("IIMMXXYYLL") and missions (type, amount, ...).</summary>
+    /// <summary>Gives the level these tiles ("IIMMXXYYLL") and missions (type, amount, ...); with
+    /// none, it has no mission data.</summary>
     protected static Data.Level Layout(int pack, int level, string[] tiles, params int[] missions)
     {
         var data = LevelData(pack, level);
         data.tiles = tiles;
-        if (missions.Length > 0)
-        {
-            data.missionTypes = missions.Where((m, i) => i % 2 == 0).ToArray();
-            data.missionAmounts = missions.Where((m, i) => i % 2 == 1).ToArray();
-        }
+        data.missionTypes = missions.Length == 0 ? null : missions.Where((m, i) => i % 2 == 0).ToArray();
+        data.missionAmounts = missions.Length == 0 ? null : missions.Where((m, i) => i % 2 == 1).ToArray();
         return data;
     }
 
@@ -59,6 +57,18 @@ public abstract class PlayTest : GameTest
         Click(pair[0]);
         Click(pair[1]);
         Host.Wait(1);
+    }
+
+    /// <summary>Matches free pairs while the game is on (a shipped level's faces are dealt at random,
+    /// each face to one pair, so any free pair may go first).</summary>
+    protected static void MatchWhilePlaying()
+    {
+        while (Game.State == Mahjong.GameState.PLAY) MatchPair();
+    }
+
+    protected static string Sprite(Tile t)
+    {
+        return Field<tk2dSlicedSprite>(UI(t), "tileImage").spriteName;
     }
 
     protected static bool Masked(Tile t)
