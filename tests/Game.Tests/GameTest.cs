@@ -6,8 +6,8 @@ using Xunit;
 
 /// <summary>
 /// Each test starts from a fresh engine with a PlayerPrefs file of its own, and fails if the game
-/// logged an error (a failed assert, or an exception in a frame). The tutorial's static events,
-/// left subscribed by a level an earlier test did not leave, are cleared as a new process has them.
+/// logged an error (a failed assert, or an exception in a frame). The tutorial's static state and
+/// events, left by a level an earlier test did not leave, start afresh as in a new process.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("MAHJONG_PREFS", prefs);
         Environment.SetEnvironmentVariable("MAHJONG_VARIANT", null);
         EngineHost.Reset();
+        TutorialManager.State = TutorialManager.TutorialState.NONE;
         TutorialManager.onClickTarget = null;
         TutorialManager.onFullfillTarget = null;
     }

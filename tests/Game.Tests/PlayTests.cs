@@ -329,45 +329,51 @@ public class PlayTests : PlayTest
     }
 
     [Theory]
-    [InlineData("A", "cmm")]
-    [InlineData("B", "cmc")]
-    [InlineData("C", "cmm")]
-    public void J13_TheFirstTutorialOfEachDataVariantLeadsThroughItsSteps(string variant, string steps)
+    [InlineData("A", new[] { 0, 1, 3, 4, 6, 9, 11, 12, 17 })]
+    [InlineData("B", new[] { 0, 2, 7, 8, 11, 19, 29, 49, 50 })]
+    [InlineData("C", new[] { 0, 2, 7, 8, 11, 14, 19, 29, 49, 50 })]
+    public void J13_EachTutorialLevelOfEachDataVariantLeadsThroughItsSteps(string variant, int[] levels)
     {
         Boot(variant);
-        Play(0, 0);
-        var tutorial = TutorialManager.Instance;
-        var masks = Field<System.Collections.Generic.List<GameObject>>(tutorial, "maskObjects");
-        Host.Wait(1);
-
-        Assert.Equal(TutorialManager.TutorialState.ONGOING, TutorialManager.State);
-        Assert.StartsWith("Hi! I'm Rolly.", Field<tk2dTextMesh>(tutorial, "msg").text);
-        // The items wait while the tutorial is on.
-        Host.ClickOn("OnClickHint", "PlayItem", 0);
-        Assert.Empty(Scene.Popups);
-
-        // Messages go on with a tap on the curtain; a step with targets, with a tap on each mask.
-        foreach (var step in steps)
+        for (int i = 0; i < levels.Length; i++)
         {
-            if (step == 'c')
-            {
-                Host.Click(tutorial, "OnClickCurtain");
-            }
-            else
-            {
-                Host.Click(tutorial, "OnClickMask", masks[0].GetComponent<tk2dUIItem>() ?? masks[0].AddComponent<tk2dUIItem>());
-                Host.Click(tutorial, "OnClickMask", masks[1].GetComponent<tk2dUIItem>() ?? masks[1].AddComponent<tk2dUIItem>());
-            }
-            Host.Wait(1.5f);
-        }
+            Play(0, levels[i]);
+            var tutorial = TutorialManager.Instance;
+            var masks = Field<System.Collections.Generic.List<GameObject>>(tutorial, "maskObjects");
+            var items = Field<System.Collections.Generic.List<GameObject>>(tutorial, "items");
+            Host.Wait(1);
+            Assert.Equal(TutorialManager.TutorialState.ONGOING, TutorialManager.State);
+            // The items wait while the tutorial is on.
+            Host.ClickOn("OnClickHint", "PlayItem", 0);
+            Assert.Empty(Scene.Popups);
 
-        // With the steps done, the rest of the board is the player's; winning ends the tutorial.
-        Assert.Equal(TutorialManager.TutorialState.WAIT, TutorialManager.State);
-        MatchWhilePlaying();
-        Host.Wait(2);
-        Assert.Equal(Mahjong.GameState.WIN, Game.State);
-        Assert.Equal(TutorialManager.TutorialState.END, TutorialManager.State);
-        Assert.True(DataContainer<Data.Root>.Data.gameData.record.tutorialCleared[0]);
+            // A step shows an item to use, a message to tap away, or masks over the pair to take.
+            while (TutorialManager.State == TutorialManager.TutorialState.ONGOING)
+            {
+                var item = items.FirstOrDefault(o => o.activeSelf);
+                if (item != null)
+                {
+                    Host.Click(tutorial, "OnClickTutorialItem", item.GetComponent<tk2dUIItem>() ?? item.AddComponent<tk2dUIItem>());
+                }
+                else if (Field<GameObject>(tutorial, "tapToContinue").activeSelf)
+                {
+                    Host.Click(tutorial, "OnClickCurtain");
+                }
+                else
+                {
+                    Host.Click(tutorial, "OnClickMask", masks[0].GetComponent<tk2dUIItem>() ?? masks[0].AddComponent<tk2dUIItem>());
+                    Host.Click(tutorial, "OnClickMask", masks[1].GetComponent<tk2dUIItem>() ?? masks[1].AddComponent<tk2dUIItem>());
+                }
+                Host.Wait(4);
+            }
+
+            // With the steps done, the rest of the board is the player's; winning ends the tutorial.
+            MatchWhilePlaying();
+            Host.Wait(3);
+            Assert.Equal(Mahjong.GameState.WIN, Game.State);
+            Assert.Equal(TutorialManager.TutorialState.END, TutorialManager.State);
+            Assert.True(DataContainer<Data.Root>.Data.gameData.record.tutorialCleared[i]);
+        }
     }
 
     [Fact]
