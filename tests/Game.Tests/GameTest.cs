@@ -6,8 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Each test starts from a fresh engine with a PlayerPrefs file of its own, and fails if the game
-/// logged an error (a failed assert, or an exception in a frame). The tutorial's static state and
-/// events, left by a level an earlier test did not leave, start afresh as in a new process.
+/// logged an error (a failed assert, or an exception in a frame).
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -18,9 +17,6 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("MAHJONG_PREFS", prefs);
         Environment.SetEnvironmentVariable("MAHJONG_VARIANT", null);
         EngineHost.Reset();
-        TutorialManager.State = TutorialManager.TutorialState.NONE;
-        TutorialManager.onClickTarget = null;
-        TutorialManager.onFullfillTarget = null;
     }
 
     /// <summary>Boots the game as the example does.</summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// The branches the play jobs rest on: the ways a game ends and goes on, the items' edge cases,
-/// the clear popup's buttons, and the faults once found in them.
+/// the clear popup's buttons, and the faults once found in them (a daily continue is DailyTests').
 /// </summary>
 public class PlayRulesTests : PlayTest
 {
@@ -109,22 +109,6 @@ public class PlayRulesTests : PlayTest
         Assert.Equal(hearts - 1, HeartManager.GetHeartCount());
         Assert.NotSame(game, Game);
         Assert.Empty(Scene.Popups);
-    }
-
-    [Fact]
-    public void ContinuesOnADailyBoardAreCountedOnTheDailyLevel()
-    {
-        Boot();
-        var daily = DataContainer<Data.Root>.Data.dailyPacks[12].levels[0];
-        daily.tiles = new[] { "05000000", "01020000", "02040000", "01060000", "02080000", "05100000" };
-        Scene.ChangeTo("PlayScene", new object[] { 12, 0, true });
-        Host.Wait(2);
-
-        MatchPair();
-
-        Assert.Equal(new[] { "ContinuePopup" }, PopupNames());
-        Assert.Equal(1, daily.record.continueCount);
-        Assert.All(DataContainer<Data.Root>.Data.packages, p => Assert.All(p.levels, l => Assert.Equal(0, l.record.continueCount)));
     }
 
     [Fact]
