@@ -46,7 +46,8 @@ namespace UnityEngine
             {
                 if (waitUntil >= 0)
                 {
-                    if (Time.time < waitUntil) return;
+                    // Frames add time in float steps: a wait of whole frames ends on its frame.
+                    if (Time.time < waitUntil - 1e-4f) return;
                     waitUntil = -1;
                 }
                 if (waitFor != null)
