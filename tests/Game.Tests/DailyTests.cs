@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>J18-J21: the login reward, the daily spin, the daily game and gift levels, then the date
 /// rules they rest on: the day index, a new day, the month's pack and a day without content.</summary>
-public class DailyTests : GameTest
+public class DailyTests : PlayTest
 {
     /// <summary>Places the first run (BMPlatform.installed) that long ago; then the game boots.</summary>
     void BootInstalled(TimeSpan ago)
@@ -36,11 +36,8 @@ public class DailyTests : GameTest
     static void WinBoard()
     {
         Host.Wait(2);
-        foreach (var tile in EngineHost.FindAll<TileUI>().Where(t => t.gameObject.activeInHierarchy).ToArray())
-        {
-            Host.Click(tile, "OnClickTile");
-        }
-        Host.Wait(5);
+        MatchWhilePlaying();
+        Host.Wait(4);
     }
 
     static string[] Popups() { return Scene.Popups.Select(p => p.name).ToArray(); }

@@ -6,14 +6,9 @@ using Xunit;
 
 /// <summary>J22-J25: quests and their banner and rewards, the collection, the wardrobe, and the
 /// packages' themes; then the rules they rest on.</summary>
-public class ProgressTests : GameTest
+public class ProgressTests : PlayTest
 {
     static Data.Root Root { get { return DataContainer<Data.Root>.Data; } }
-
-    static T Field<T>(object owner, string name)
-    {
-        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-    }
 
     static void SetField(object owner, string name, object value)
     {
@@ -22,20 +17,10 @@ public class ProgressTests : GameTest
 
     /// <summary>Plays the level as ReadyPopup's Play opens it, clicking free pairs until the board
     /// is cleared, and lets the clear popup show its stars.</summary>
-    static void ClearLevel(int pack, int level)
+    void ClearLevel(int pack, int level)
     {
-        Scene.ChangeTo("PlayScene", new object[] { pack, level });
-        Host.Wait(2);
-        var game = Field<Mahjong>(Scene.CurrentScene().GetComponent<PlaySceneHandler>(), "mahjong");
-        while (!game.IsAllTileMatched())
-        {
-            foreach (Tile t in game.GetMatchablePair())
-            {
-                var pos = new Vector3(t.Ground.x, t.Ground.y, t.LayerIndex);
-                Host.Click(EngineHost.FindAll<TileUI>().Single(u => u.gameObject.activeInHierarchy && u.Pos == pos), "OnClickTile");
-            }
-            Host.Wait(1);
-        }
+        Play(pack, level);
+        MatchWhilePlaying();
         Host.Wait(3);
     }
 
