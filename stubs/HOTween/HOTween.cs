@@ -66,8 +66,6 @@ namespace Holoville.HOTween
 
         public static int Pause(string p_id) { return Each(WithId(p_id), t => t.Pause()); }
 
-        public static bool IsTweening(object p_target) { return With(p_target).Length > 0; }
-
         static int Each(ABSTweenComponent[] list, Action<ABSTweenComponent> action)
         {
             foreach (var t in list) action(t);

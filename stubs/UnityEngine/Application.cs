@@ -17,7 +17,7 @@ namespace UnityEngine
         public static int height { get { return 1280; } }
     }
 
-    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+    public enum AndroidActivityIndicatorStyle { Large }
 
     public static class Handheld
     {

@@ -1,19 +1,18 @@
-// Stand-in for UnityEngine.Input: the state the host sets (mouse position, buttons, keys). Presses
-// and releases last one frame.
+// Stand-in for UnityEngine.Input: the state the host sets (mouse position and buttons; there is no
+// keyboard). Presses and releases last one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, A = 97 }
+    public enum KeyCode { Space = 32, A = 97 }
 
     public static class Input
     {
         static readonly HashSet<int> held = new HashSet<int>(), down = new HashSet<int>(), up = new HashSet<int>();
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; set; }
 
-        public static bool anyKeyDown { get { return keysDown.Count > 0 || down.Count > 0; } }
+        public static bool anyKeyDown { get { return down.Count > 0; } }
 
         public static bool GetMouseButton(int button) { return held.Contains(button); }
 
@@ -21,9 +20,9 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) { return up.Contains(button); }
 
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKey(KeyCode key) { return false; }
 
-        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return false; }
 
         /// <summary>The host presses (true) or releases (false) a mouse button for the next frame.</summary>
         public static void SetMouseButton(int button, bool pressed)
@@ -32,19 +31,10 @@ namespace UnityEngine
             if (!pressed && held.Remove(button)) up.Add(button);
         }
 
-        /// <summary>The host presses a key for the next frame.</summary>
-        public static void PressKey(KeyCode key)
-        {
-            keys.Add(key);
-            keysDown.Add(key);
-        }
-
         internal static void EndFrame()
         {
             down.Clear();
             up.Clear();
-            keysDown.Clear();
-            keys.Clear();
         }
 
         internal static void Reset()

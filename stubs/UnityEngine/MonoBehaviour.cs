@@ -28,10 +28,5 @@ namespace UnityEngine
         {
             foreach (var c in EngineHost.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToArray()) c.Stop();
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in EngineHost.coroutines.Where(c => c.owner == this).ToArray()) c.Stop();
-        }
     }
 }

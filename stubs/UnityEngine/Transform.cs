@@ -54,10 +54,6 @@ namespace UnityEngine
             else if (!gameObject.destroyed) EngineHost.roots.Add(gameObject);
         }
 
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index) { return children[index]; }
-
         /// <summary>The child of that name, or a path of names separated by '/'. A placeholder
         /// stands in for missing content, so under one a missing child is made blank.</summary>
         public Transform Find(string path)
