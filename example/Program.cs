@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Starts the game and reads commands, one a line:
 ///   click METHOD                  a click on the handler in front (the top popup, else the scene)
-///   click CLASS N METHOD          a click on the N-th (from 0) active object of that class
+///   click CLASS N METHOD [K]      a click on the N-th (from 0) active object of that class (on
+///                                 the K-th of its list of buttons for the method)
 ///   click METHOD on CLASS N       a click on the N-th object of that class, a button that sends
 ///                                 the method to the handler in front
 ///   wait SECONDS                  let the game run
@@ -13,6 +14,7 @@ using UnityEngine;
 ///   pause / resume                the app goes to the background and comes back
 ///   show                          print the screen
 ///   mouse X Y [left|right]        the mouse moves to (X, Y), and clicks there with that button
+///   key NAME                      a key is pressed and released (Space)
 ///   quit
 /// An argument names a scene to open alone instead of the game: EditorScene is the level editor.
 /// </summary>
@@ -31,9 +33,11 @@ public static class Program
                 switch (word[0])
                 {
                     case "click":
-                        if (word.Length == 2) Host.Click(word[1]);
-                        else if (word[2] == "on") Host.ClickOn(word[1], word[3], int.Parse(word[4]));
-                        else Host.Click(word[1], int.Parse(word[2]), word[3]);
+                        bool tapped;
+                        if (word.Length == 2) tapped = Host.Click(word[1]);
+                        else if (word[2] == "on") tapped = Host.ClickOn(word[1], word[3], int.Parse(word[4]));
+                        else tapped = Host.Click(word[1], int.Parse(word[2]), word[3], word.Length > 4 ? int.Parse(word[4]) : -1);
+                        if (!tapped) Console.WriteLine("not clickable: " + line.Trim());
                         break;
                     case "wait": Host.Wait(float.Parse(word[1], CultureInfo.InvariantCulture)); break;
                     case "back": Scene.Escape(); EngineHost.Step(); break;
@@ -44,6 +48,7 @@ public static class Program
                         Host.Mouse(float.Parse(word[1], CultureInfo.InvariantCulture), float.Parse(word[2], CultureInfo.InvariantCulture),
                             word.Length < 4 ? -1 : word[3] == "right" ? 1 : 0);
                         break;
+                    case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), word[1])); break;
                     case "quit": EngineHost.Quit(); return 0;
                     default: Console.WriteLine("unknown command: " + word[0]); break;
                 }

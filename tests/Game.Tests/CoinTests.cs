@@ -20,14 +20,14 @@ public class CoinTests : GameTest
         Assert.Equal("---", Bar());
         CoinManager.Add(120, "game");
         CoinManager.Use(20, "Store_test");
-        Assert.Contains("MenuOverlay/coinCountText \"100\"", Host.Screen());
         Assert.Equal(100, PriveLio.Wallet.GetItemCount("coin"));
 
         Host.Click("OnClickPlay");
         Host.Click("OnClickClaim");
         Host.Wait(3);
         Assert.Equal("hcs", Bar());
-        Assert.Contains("MenuOverlay/starCountText \"" + DataContainer<Data.Root>.Data.TotalEarnedStarCount + "\"", Host.Screen());
+        Assert.Contains("MenuOverlay/coinRoot/coinCountText \"101\"", Host.Screen());
+        Assert.Contains("MenuOverlay/starRoot/starCountText \"" + DataContainer<Data.Root>.Data.TotalEarnedStarCount + "\"", Host.Screen());
 
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
         Assert.Equal("hc-", Bar());

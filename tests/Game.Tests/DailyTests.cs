@@ -136,7 +136,7 @@ public class DailyTests : PlayTest
         Assert.Equal("DailyScene", Scene.CurrentScene().name);
         screen = Host.Screen();
         Assert.DoesNotContain("DayItem#" + Today + "/dayText", screen);
-        Assert.Contains("DailyScene/calendar/DayItem#" + Today + "/stars_0 [star_daily_", screen);
+        Assert.Contains("DailyScene/calendar/DayItem#" + Today + "/starRoot/stars_0 [star_daily_", screen);
         var coins = CoinManager.Amount();
         Host.Click("DailyGameRewardItem", 0, "OnClickClaim");
         Host.Click("DailyGameRewardItem", 0, "OnClickClaim");

@@ -21,12 +21,12 @@ public class HeartTests : GameTest
         CoinManager.Add(100, "game");
         HeartManager.UseHeart(5);
         Host.Wait(1);
-        Assert.Contains("MenuOverlay/heartCount [num_heart_0]", Host.Screen());
-        Assert.Contains("MenuOverlay/heartTimeText \"24:59\"", Host.Screen());
 
         // A level's pause popup asks for a heart to restart.
         Scene.ShowPopup("PausePopup");
         Host.Click("OnClickRestart");
+        Assert.Contains("MenuOverlay/heartRoot/heartCount [num_heart_0]", Host.Screen());
+        Assert.Contains("MenuOverlay/heartRoot/heartTimeText \"24:59\"", Host.Screen());
         Assert.Contains("HeartPopup/titleText \"No more Hearts!\"", Host.Screen());
         Assert.False(Collider("freeBtn"));
         Host.Click("OnClickOne");
@@ -37,7 +37,7 @@ public class HeartTests : GameTest
         Host.Wait(1);
         Assert.Equal(10, CoinManager.Amount());
         Assert.Contains("HeartPopup/heartCount [heart_b_5]", Host.Screen());
-        Assert.Contains("MenuOverlay/heartTimeText \"FULL\"", Host.Screen());
+        Assert.Contains("MenuOverlay/heartRoot/heartTimeText \"FULL\"", Host.Screen());
         Assert.False(Collider("fullRefillPurchase"));
         Host.Click("OnClickClose");
         Host.Click("OnClickClose");
@@ -95,9 +95,10 @@ public class HeartTests : GameTest
         EngineHost.Pause(true);
 
         Boot();
+        Host.Click("OnClickPlay");
         Host.Wait(1);
         Assert.True(HeartManager.IsUnlimitedOn());
-        Assert.Contains("MenuOverlay/heartCount [num_heart_unlimited]", Host.Screen());
+        Assert.Contains("MenuOverlay/heartRoot/heartCount [num_heart_unlimited]", Host.Screen());
         HeartManager.UseHeart(1);
         Assert.Equal(3, HeartManager.GetHeartCount());
 
@@ -105,7 +106,7 @@ public class HeartTests : GameTest
         Host.Wait(3);
         Assert.False(HeartManager.IsUnlimitedOn());
         Assert.False(PlayerPrefs.HasKey("BM_HEART_UNLIMITED_END_TIME"));
-        Assert.Contains("MenuOverlay/heartCount [num_heart_3]", Host.Screen());
+        Assert.Contains("MenuOverlay/heartRoot/heartCount [num_heart_3]", Host.Screen());
         HeartManager.UseHeart(1);
         Assert.Equal(2, HeartManager.GetHeartCount());
     }

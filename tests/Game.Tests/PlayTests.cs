@@ -339,7 +339,6 @@ public class PlayTests : PlayTest
         {
             Play(0, levels[i]);
             var tutorial = TutorialManager.Instance;
-            var masks = Field<System.Collections.Generic.List<GameObject>>(tutorial, "maskObjects");
             var items = Field<System.Collections.Generic.List<GameObject>>(tutorial, "items");
             Host.Wait(1);
             Assert.Equal(TutorialManager.TutorialState.ONGOING, TutorialManager.State);
@@ -350,19 +349,18 @@ public class PlayTests : PlayTest
             // A step shows an item to use, a message to tap away, or masks over the pair to take.
             while (TutorialManager.State == TutorialManager.TutorialState.ONGOING)
             {
-                var item = items.FirstOrDefault(o => o.activeSelf);
-                if (item != null)
+                if (items.Any(o => o.activeSelf))
                 {
-                    Host.Click(tutorial, "OnClickTutorialItem", item.GetComponent<tk2dUIItem>() ?? item.AddComponent<tk2dUIItem>());
+                    Host.Click("TutorialManager", 0, "OnClickTutorialItem");
                 }
                 else if (Field<GameObject>(tutorial, "tapToContinue").activeSelf)
                 {
-                    Host.Click(tutorial, "OnClickCurtain");
+                    Host.Click("TutorialManager", 0, "OnClickCurtain");
                 }
                 else
                 {
-                    Host.Click(tutorial, "OnClickMask", masks[0].GetComponent<tk2dUIItem>() ?? masks[0].AddComponent<tk2dUIItem>());
-                    Host.Click(tutorial, "OnClickMask", masks[1].GetComponent<tk2dUIItem>() ?? masks[1].AddComponent<tk2dUIItem>());
+                    Host.Click("TutorialManager", 0, "OnClickMask", 0);
+                    Host.Click("TutorialManager", 0, "OnClickMask", 1);
                 }
                 Host.Wait(4);
             }

@@ -300,7 +300,7 @@ public class ProgressTests : PlayTest
         var record = Root.character.record;
         ToPackages();
         Host.Click("OnClickCharacter");
-        Assert.Contains("CharacterScene/contents/CharacterItem#0/price \"100\"", Host.Screen());
+        Assert.Contains("CharacterScene/contents/CharacterItem#0/priceRoot/price \"100\"", Host.Screen());
 
         // Tried on, then bought by the next click: without the coins the store opens.
         Host.Click(Tile("ribbon"), "OnClickItem");

@@ -17,7 +17,7 @@ public class StartTests : GameTest
         Assert.Equal("MainScene", Scene.CurrentScene().name);
         Assert.Equal(new[] { "MenuOverlay", "QuestBanner" }, Scene.Overlays.Select(o => o.name));
         Assert.Equal("bgm_main", BMSoundHelper.BGM);
-        Assert.Contains("MenuOverlay/heartTimeText \"FULL\"", Host.Screen());
+        Assert.DoesNotContain("MenuOverlay/", Host.Screen());
         // The managers nothing else starts are running: hearts are spent, the last level of every package is a gift.
         HeartManager.UseHeart(1);
         Assert.Equal(4, HeartManager.GetHeartCount());

@@ -17,27 +17,26 @@ public class StoreTests : GameTest
     public void StoreSellsForCoinsHasNoVideoAndRefusesPaidItems()
     {
         Boot();
-        CoinManager.Add(100, "game");
         HeartManager.UseHeart(2);
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
         Assert.Contains("StorePopup/bundleRoot/BundleStoreItem#1/titleText \"Premium Set 2\"", Host.Screen());
         Assert.True(Child("coinTap").activeSelf);
         Assert.False(Enabled(Video));
-        Host.Click("StoreItem", Video, "OnClickItem");
-        Assert.Equal(100, CoinManager.Amount());
+        Assert.False(Host.Click("StoreItem", Video, "OnClickItem"));
 
+        // Short of coins: back to the coin tab, nothing spent.
+        Host.Click("OnClickItemTap");
+        Host.Click("StoreItem", Refill, "OnClickItem");
+        Assert.True(Child("coinTap").activeSelf);
+        Assert.Equal(0, CoinManager.Amount());
+
+        CoinManager.Add(100, "game");
         Host.Click("OnClickItemTap");
         Assert.True(Child("itemTap").activeSelf);
         Host.Click("StoreItem", Refill, "OnClickItem");
         Assert.Equal(10, CoinManager.Amount());
         Assert.Equal(5, HeartManager.GetHeartCount());
         Assert.False(Enabled(Refill));
-
-        // Short of coins: back to the coin tab, nothing spent.
-        HeartManager.UseHeart(1);
-        Host.Click("StoreItem", Refill, "OnClickItem");
-        Assert.True(Child("coinTap").activeSelf);
-        Assert.Equal(10, CoinManager.Amount());
 
         Host.Click("StoreItem", Coins1350, "OnClickItem");
         Assert.False(Scene.IsLocked);
@@ -52,7 +51,7 @@ public class StoreTests : GameTest
         Host.Click("OnClickPlay");
         Host.Click("OnClickClaim");
         Host.Wait(3);
-        Assert.Contains("PackageScene/starterPackTime \"71:59:5", Host.Screen());
+        Assert.Contains("PackageScene/starterPackButton/starterPackTime \"71:59:5", Host.Screen());
 
         // Unpaid: the offer closes with true and nothing is granted.
         Host.Click("OnClickStarterPack");
