@@ -91,17 +91,45 @@ public static class Director
 		}
 	}
 
+	// A thumbnail's tile (ThumbTile) is a tenth of the board's, so a board about 28 cells wide
+	// fills LevelItem's 2.1 units, and a smaller one is zoomed up to them.
+	const float THUMB_SCALE = 0.1f;
+
 	/// <summary>
-	/// Makes the thumbnail mesh of every level of the package, then calls back.
+	/// Makes the thumbnail mesh of every level of the package, then calls back. The tiles are laid
+	/// out as UIController.InitTiles lays out the board, centred on its middle, each layer nudged by
+	/// the shadow gap; each is a quad over its 2x2 cells.
 	/// </summary>
 	public static void BuildLevelMeshDic(int packNum, Action onComplete)
 	{
 		levelMeshes.Clear();
 		Package pack = DataContainer<Root>.Data.packages[packNum];
+		Vector3 half = new Vector3(UIController.TILE_GAP_X, UIController.TILE_GAP_Y) * THUMB_SCALE;
 		for (int i = 0; i < pack.levels.Length; i++)
 		{
+			// x, y and layer: a tile's string is image, memorial flag, x, y and layer, two digits
+			// each, as Level reads it.
+			int[][] tiles = pack.levels[i].tiles.Select(t => new[] { int.Parse(t.Substring(4, 2)),
+				int.Parse(t.Substring(6, 2)), int.Parse(t.Substring(8, 2)) }).ToArray();
+			float centerX = (tiles.Min(t => t[0]) + tiles.Max(t => t[0])) / 2f;
+			float centerY = (tiles.Min(t => t[1]) + tiles.Max(t => t[1])) / 2f;
+
+			List<Vector3> vertices = new List<Vector3>();
+			List<int> triangles = new List<int>();
+			foreach (int[] t in tiles)
+			{
+				Vector3 pos = new Vector3((t[0] - centerX) * UIController.TILE_GAP_X + t[2] * UIController.SHADOW_GAP_X,
+					(t[1] - centerY) * UIController.TILE_GAP_Y + t[2] * UIController.SHADOW_GAP_Y) * THUMB_SCALE;
+
+				int first = vertices.Count;
+				vertices.AddRange(new[] { pos - half, pos + new Vector3(half.x, -half.y), pos + new Vector3(-half.x, half.y), pos + half });
+				triangles.AddRange(new[] { first, first + 2, first + 1, first + 1, first + 2, first + 3 });
+			}
+
 			string key = "lv_thumb_" + packNum + "_" + i;
-			levelMeshes[key] = new Mesh { name = key };
+			Mesh mesh = new Mesh { name = key, vertices = vertices.ToArray(), triangles = triangles.ToArray() };
+			mesh.RecalculateBounds();
+			levelMeshes[key] = mesh;
 		}
 
 		if (onComplete != null)

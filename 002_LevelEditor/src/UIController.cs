@@ -73,13 +73,13 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
     private Vector2 BOARD_BOUNDS = Vector2.zero;
 
-    private const float TILE_GAP_X = 0.75f;
+    public const float TILE_GAP_X = 0.75f;
 
-    private const float TILE_GAP_Y = 1.04f;
+    public const float TILE_GAP_Y = 1.04f;
     
-    private const float SHADOW_GAP_X = - 0.15f;
+    public const float SHADOW_GAP_X = - 0.15f;
 
-    private const float SHADOW_GAP_Y = 0.24f;
+    public const float SHADOW_GAP_Y = 0.24f;
 
     private const float START_Z = 2f;
 

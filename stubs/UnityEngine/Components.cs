@@ -108,7 +108,21 @@ namespace UnityEngine
 
     public sealed class Mesh : Object
     {
+        public Vector3[] vertices { get; set; }
+        public int[] triangles { get; set; }
         public Bounds bounds { get; set; }
+
+        /// <summary>The bounds become the box around the vertices.</summary>
+        public void RecalculateBounds()
+        {
+            Vector3 min = vertices[0], max = vertices[0];
+            foreach (Vector3 v in vertices)
+            {
+                min = new Vector3(System.Math.Min(min.x, v.x), System.Math.Min(min.y, v.y), System.Math.Min(min.z, v.z));
+                max = new Vector3(System.Math.Max(max.x, v.x), System.Math.Max(max.y, v.y), System.Math.Max(max.z, v.z));
+            }
+            bounds = new Bounds((min + max) / 2, max - min);
+        }
     }
 
     public class Material : Object

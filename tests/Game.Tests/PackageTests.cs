@@ -91,6 +91,10 @@ public class PackageTests : GameTest
         Assert.True(Shown("lockedUI", Host.Find("LevelItem", 1)));
         Assert.False(Shown("giftIcon", Host.Find("LevelItem", 0)));
         Assert.True(Shown("giftIcon", Host.Find("LevelItem", Packs[0].levels.Length - 1)));
+        // Levels 1 and 3 differ in extent, and so do their thumbnails' scales.
+        var scales = new[] { 0, 2 }.Select(i => Host.Find("LevelItem", i).transform.Find("thumb").localScale.x).ToArray();
+        Assert.All(scales, s => Assert.True(float.IsFinite(s)));
+        Assert.NotEqual(scales[0], scales[1]);
 
         Host.Click("LevelItem", 1, "OnClickLevelItem");
         Assert.Empty(Scene.Popups);
