@@ -101,34 +101,40 @@ public class ProgressTests : PlayTest
         {
             Assert.Contains("CollectionSceneItem#1/counts_" + i + " \"" + pack.record.collectCount[i] + "/20\"", screen);
         }
-        Assert.Contains("CollectionSceneItem#1/rewardImage [4_reward_s]", screen);
+        Assert.Contains("CollectionSceneItem#1/rewardImage [4_strawberry_s]", screen);
 
         Host.Click("OnClickHelp");
         Assert.Equal("CollectionHelpPopup", Scene.CurrentPopup().name);
         Host.Click("OnClickOK");
         Assert.Null(Scene.CurrentPopup());
 
-        // The package list's badge tells of a completed package until its reward is claimed.
-        pack.record.collectCount = new[] { 20, 20, 20, 20 };
-        pack.SaveContext();
+        // The package list's badge tells of a completed package until its reward is claimed; each
+        // package gives its own wardrobe item.
+        var packs = new[] { pack, Root.packages[2] };
+        foreach (var p in packs)
+        {
+            p.record.collectCount = new[] { 20, 20, 20, 20 };
+            p.SaveContext();
+        }
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
         Assert.True(Active(Scene.CurrentScene().transform, "collectionBadge"));
         Host.Click("OnClickCollection");
-        var item = EngineHost.FindAll<CollectionSceneItem>().Single(c => c.gameObject.activeInHierarchy && c.PackIndex == 1);
-        Host.Click(item, "OnClickClaim");
+        var items = EngineHost.FindAll<CollectionSceneItem>().Where(c => c.gameObject.activeInHierarchy && c.PackIndex > 0 && c.PackIndex < 3).ToList();
+        items.ForEach(item => Host.Click(item, "OnClickClaim"));
 
-        var reward = Root.GetCharacterItemWithName("reward");
-        Assert.True(reward.record.isCollected);
-        Assert.True(Active(item, "claimedRoot"));
-        Assert.Equal(1f, Field<tk2dBaseSprite>(item, "rewardImage").color.a);
+        var names = new[] { "strawberry", "blossom" };
+        Assert.All(names, name => Assert.True(Root.GetCharacterItemWithName(name).record.isCollected));
+        Assert.All(packs, p => Assert.True(p.record.hasRewardReceived));
+        Assert.All(items, item => Assert.True(Active(item, "claimedRoot")));
+        Assert.All(items, item => Assert.Equal(1f, Field<tk2dBaseSprite>(item, "rewardImage").color.a));
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
         Assert.False(Active(Scene.CurrentScene().transform, "collectionBadge"));
 
-        // The reward is the player's in the wardrobe, after a restart too.
+        // The rewards are the player's in the wardrobe, after a restart too.
         Host.Start(prefs);
         ToPackages();
         Host.Click("OnClickCharacter");
-        Assert.False(Active(Tile("reward"), "typeMark"));
+        Assert.All(names, name => Assert.False(Active(Tile(name), "typeMark")));
     }
 
     [Fact]
