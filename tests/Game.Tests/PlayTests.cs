@@ -147,8 +147,8 @@ public class PlayTests : PlayTest
         var screen = Host.Screen();
         Assert.Equal("40", Text(screen, "UIController#0/scoreText"));
         Assert.Contains("comboCounter [combo_2]", screen);
-        Assert.Equal(new[] { "star_ui", "star_ui", "star_ui" }, Stars());
-        Assert.Equal(3, Game.CurrentLevel.StarCount);
+        Assert.Equal(new[] { "star_ui", "star_ui", "star_ui_d" }, Stars());
+        Assert.Equal(2, Game.CurrentLevel.StarCount);
 
         // Left alone, the combo runs out.
         Host.Wait(8);
@@ -292,6 +292,10 @@ public class PlayTests : PlayTest
             Assert.Equal(new[] { "ClearPopup" }, PopupNames());
             var screen = Host.Screen();
             Assert.Contains("ClearPopup/lvNumTitle \"Level 1\"", screen);
+            // A pair a second scores 60, short of the third star (70): Replay is offered beside Next.
+            Assert.Equal(new[] { 60, 2 }, new[] { Game.Score, Game.CurrentLevel.StarCount });
+            Assert.Contains("ClearPopup/normalBtnRoot/RetryRoot/Next/Text \"Next\"", screen);
+            Assert.True(Field<GameObject>(Host.Front(), "replayBtn").activeInHierarchy);
             Assert.Contains("ClearPopup/scoreText \"" + Game.Score + "\"", screen);
             var record = LevelData(1, 0).record;
             Assert.Equal(new[] { 1, Game.CurrentLevel.StarCount, Game.Score }, new[] { record.clearCount, record.earnedStar, record.bestScore });
