@@ -388,6 +388,11 @@ public class UIController : MonoBehaviour, IMahjongInterface
         scoreProgress.Clear();
 
         StopTimer();
+        // The items' coroutines, started by name, end with the board they work on.
+        StopCoroutine("CoBomb");
+        StopCoroutine("CoShuffle");
+        StopCoroutine("CoSpreadTwoTiles");
+        StopCoroutine("CoIncreaseTime");
 
         foreach (TileUI t in tiles)
         {
@@ -793,7 +798,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
             mahjong.TimerUsed++;
         }
 
-        StartCoroutine(CoIncreaseTime(timeAdded));
+        StartCoroutine("CoIncreaseTime", timeAdded);
         timerEffect.Play();
     }
 
@@ -872,7 +877,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
         // by the guard above.
         mahjong.IsBombOn = true;
 
-        StartCoroutine(CoBomb(purchaseOnPlay));
+        StartCoroutine("CoBomb", purchaseOnPlay);
     }
 
     private IEnumerator CoBomb(bool purchaseOnPlay)
@@ -971,11 +976,11 @@ public class UIController : MonoBehaviour, IMahjongInterface
         // of shuffled.
         if (mahjong != null && mahjong.State == Mahjong.GameState.STUCK)
         {
-            StartCoroutine(CoSpreadTwoTiles());
+            StartCoroutine("CoSpreadTwoTiles");
         }
         else
         {
-            StartCoroutine(CoShuffle());
+            StartCoroutine("CoShuffle");
         }
     }
     

@@ -137,6 +137,24 @@ public class PlayRulesTests : PlayTest
     }
 
     [Fact]
+    public void ARestartDuringABombDealsTheWholeBoardAgain()
+    {
+        Boot();
+        Wallet.Gain("bomb", 1);
+        Play(1, 0);
+
+        Host.ClickOn("OnClickBomb", "PlayItem", 2);
+        Host.Click("OnClickPause");
+        Host.Wait(1);
+        Host.Click("OnClickRestart");
+        Host.Click("OnClickYes");
+        Host.Wait(3);
+
+        Assert.Equal(8, Game.RemainTileCount());
+        Assert.Equal(0, Game.Score);
+    }
+
+    [Fact]
     public void ABabyBirdFreeAtTheStartIsCollectedAsTheBoardLands()
     {
         Boot();
