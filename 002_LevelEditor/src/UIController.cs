@@ -873,6 +873,8 @@ public class UIController : MonoBehaviour, IMahjongInterface
             selectedTile = null;
         }
 
+        if (mahjong.IsHintOn) HintOff();
+
         // Raised here, before the coroutine starts, so a second tap in the same frame is rejected
         // by the guard above.
         mahjong.IsBombOn = true;

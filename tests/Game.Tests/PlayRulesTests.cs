@@ -155,6 +155,22 @@ public class PlayRulesTests : PlayTest
     }
 
     [Fact]
+    public void TheBombTurnsTheHintOffSoTheNextHintShowsTheLastPair()
+    {
+        Boot();
+        Wallet.Gain("hint", 2);
+        Wallet.Gain("bomb", 1);
+        Play(1, 0);
+
+        Host.ClickOn("OnClickHint", "PlayItem", 0);
+        Host.ClickOn("OnClickBomb", "PlayItem", 2);
+        Host.Wait(3);
+        Host.ClickOn("OnClickHint", "PlayItem", 0);
+
+        Assert.All(Game.Tiles.Where(t => t.State != Tile.TileState.MATCHED), t => Assert.True(UI(t).IsHintOn));
+    }
+
+    [Fact]
     public void ABabyBirdFreeAtTheStartIsCollectedAsTheBoardLands()
     {
         Boot();
