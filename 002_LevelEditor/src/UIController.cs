@@ -381,7 +381,8 @@ public class UIController : MonoBehaviour, IMahjongInterface
     public void Reset()
     {
         comboTimer.ResetTimer();
-        if (TutorialManager.State == TutorialManager.TutorialState.ONGOING || TutorialManager.State == TutorialManager.TutorialState.WAIT)
+        if (TutorialManager.State == TutorialManager.TutorialState.ONGOING || TutorialManager.State == TutorialManager.TutorialState.WAIT ||
+            TutorialManager.State == TutorialManager.TutorialState.READY)
             TutorialManager.QuitTutorial();
         // Unsubscribed here because InitOverlay subscribes again on every setup.
         scoreProgress.onChangeStarCount -= OnChangeStarCount;

@@ -171,6 +171,23 @@ public class PlayRulesTests : PlayTest
     }
 
     [Fact]
+    public void ATutorialLeftBeforeItStartsDoesNotStartOnTheNextLevel()
+    {
+        Boot();
+        Scene.ChangeTo("PlayScene", new object[] { 0, 0 });
+        Assert.Equal(TutorialManager.TutorialState.READY, TutorialManager.State);
+        Host.Click("OnEscape");
+        Host.Click("OnClickExit");
+        Host.Click("OnClickYes");
+        Host.Click("OnClickClose");
+
+        Play(1, 0);
+        Host.Wait(1);
+
+        Assert.Equal(TutorialManager.TutorialState.END, TutorialManager.State);
+    }
+
+    [Fact]
     public void ABabyBirdFreeAtTheStartIsCollectedAsTheBoardLands()
     {
         Boot();
