@@ -517,8 +517,12 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 	}
 
 	void OnEscape(){
-		// Escape is ignored until a box is opened, the same rule the buttons apply.
+		// Escape is ignored until a box is opened, and claims once, the same rules the buttons apply.
 		if(boxOpened == 0){ return; }
+		if(hasClaimed){ return; }
+
+		hasClaimed = true;
+		SealBoxes();
 
 		StartCoroutine(CoGatherPrizes(()=>{
 			this.OnBeforeClosePopup();

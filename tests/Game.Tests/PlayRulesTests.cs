@@ -248,6 +248,31 @@ public class PlayRulesTests : PlayTest
     }
 
     [Fact]
+    public void BackTwiceOnTheClearPopupPaysItsPrizesOnce()
+    {
+        Boot();
+        Layout(1, 0, Row(1, 1));
+        Play(1, 0);
+        MatchPair();
+        Host.Wait(3);
+        Host.Click("PrizeBox", 0, "OnClickPrizeBox");
+        Host.Wait(1);
+        var prizes = EngineHost.FindAll<PrizeItem>().Count(p => p.gameObject.activeInHierarchy);
+        var wealth = Wealth();
+
+        Host.Click("OnEscape");
+        Host.Click("OnEscape");
+        Host.Wait(2);
+
+        Assert.Equal(wealth + prizes, Wealth());
+    }
+
+    static int Wealth()
+    {
+        return CoinManager.Amount() + DataContainer<Data.Root>.Data.packages[1].record.collectCount.Sum() + new[] { "hint", "shuffle", "bomb", "timer" }.Sum(Wallet.GetItemCount);
+    }
+
+    [Fact]
     public void TheTimeLimitTutorialOfSetBHoldsTheClockTillTheCurtainIsTapped()
     {
         Boot("B");
