@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// Singleton that refills hearts one per HEART_EARN_TIME seconds up to MaxHeartCount, spends them,
-/// and tracks an unlimited period; the timer state is written to PlayerPrefs on pause so time spent
-/// away still counts.
+/// and tracks an unlimited period; the timer state is written to PlayerPrefs on pause and on quit so
+/// time spent away still counts.
 /// </summary>
 public class HeartManager : SingletonMonoBehaviour<HeartManager>
 {
@@ -140,6 +140,7 @@ public class HeartManager : SingletonMonoBehaviour<HeartManager>
 
 	void OnApplicationQuit()
 	{
+		SaveCurrentValues();
 	}
 
     private void SaveCurrentValues()

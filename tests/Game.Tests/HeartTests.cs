@@ -87,6 +87,22 @@ public class HeartTests : GameTest
     }
 
     [Fact]
+    public void AQuitSavesTheHeartTimeSoTheTimeAwayCountsOnce()
+    {
+        Boot();
+        HeartManager.UseHeart(3);
+        Away(1800, 0);
+        for (int run = 0; run < 2; run++)
+        {
+            Boot();
+            Assert.Equal(3, HeartManager.GetHeartCount());
+            Scene.Escape();
+            Host.Click("OnClickQuit");
+            EngineHost.Quit();
+        }
+    }
+
+    [Fact]
     public void UnlimitedHeartsOutliveARunThenRunOut()
     {
         Boot();
