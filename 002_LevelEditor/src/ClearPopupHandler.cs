@@ -510,6 +510,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 	public void OnLeavePopup ()
 	{
 		BMSoundHelper.Play("popup_out");
+		GiftPopupHandler.onClickReward -= OnClickReward;
 		coinViewItem.gameObject.SetActive(false);
 		if(rolly != null){
 			rolly.Rebind();

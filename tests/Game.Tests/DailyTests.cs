@@ -235,6 +235,23 @@ public class DailyTests : PlayTest
     }
 
     [Fact]
+    public void AGiftsRewardButtonIsAnsweredByTheClearPopupInFrontOnly()
+    {
+        Boot();
+        OnePair(Root.packages[1].levels[59], false);
+        Scene.ChangeTo("PlayScene", new object[] { 1, 59 });
+        for (int clear = 1; clear <= 2; clear++)
+        {
+            WinBoard();
+            Host.Click("OnClickReward");
+            Assert.Equal(clear, EngineHost.Log.Count(l => l.Contains("RewardAds GiftPopup, RequestFail")));
+            Host.Click("PrizeBox", 0, "OnClickPrizeBox");
+            Host.Click("OnClickReplay");
+            Host.Wait(2);
+        }
+    }
+
+    [Fact]
     public void TheLoginDayIsWholeDaysSinceTheFirstRunAndPastDaysShowClaimedOrMissed()
     {
         BootInstalled(TimeSpan.FromDays(4));
