@@ -7,12 +7,12 @@ using Data;
 /// The daily game's calendar: a DayItem for each day of a month's daily pack (a day without a
 /// level has none), laid out by weekday, and the month's three rewards. Entered with PrevScene.PACKAGE it shows this month with today
 /// picked; after a daily board, with object[] { PrevScene.PLAY, int month, int day }, it shows that
-/// month with that day picked. The picked day's board is played in PlayScene; back returns to the
-/// scene it was entered from: the package list, or that day's board.
+/// month with that day picked. The picked day's board is played in PlayScene; back leaves for the
+/// package list, however the calendar was entered.
 /// </summary>
 public class DailySceneHandler : MonoBehaviour, IGameScene
 {
-	/// <summary>The scene the calendar was entered from, where back returns to.</summary>
+	/// <summary>The scene the calendar was entered from.</summary>
 	public enum PrevScene
 	{
 		PACKAGE,
@@ -25,9 +25,7 @@ public class DailySceneHandler : MonoBehaviour, IGameScene
 	[SerializeField] private GameObject calendar;
 	[SerializeField] private DailyGameRewardItem[] rewardItems;
 
-	private PrevScene prevScene;
 	private int monthIndex;
-	private int prevDayIndex;
 	private DayItem selectedDay;
 	private List<DayItem> dayList = new List<DayItem>();
 
@@ -50,17 +48,14 @@ public class DailySceneHandler : MonoBehaviour, IGameScene
 		if (param is object[])
 		{
 			object[] args = (object[])param;
-			prevScene = (PrevScene)args[0];
 			monthIndex = (int)args[1];
 			dayIndex = (int)args[2];
 		}
 		else
 		{
-			prevScene = (PrevScene)param;
 			monthIndex = DailyGameManager.GetCurrentDailyMonth();
 			dayIndex = CommonFunc.Today.Day - 1;
 		}
-		prevDayIndex = dayIndex;
 
 		// A month past the data has no pack: no days to play and no rewards.
 		DailyPack pack = null;
@@ -170,18 +165,11 @@ public class DailySceneHandler : MonoBehaviour, IGameScene
 	// Sent by the menu bar's back button, which plays the click sound.
 	private void OnClickBack()
 	{
-		OnEscape();
+		Scene.ChangeTo("PackageScene");
 	}
 
 	private void OnEscape()
 	{
-		if (prevScene == PrevScene.PLAY)
-		{
-			Scene.ChangeTo("PlayScene", new object[] { monthIndex, prevDayIndex, true });
-		}
-		else
-		{
-			Scene.ChangeTo("PackageScene");
-		}
+		Scene.ChangeTo("PackageScene");
 	}
 }

@@ -150,12 +150,9 @@ public class DailyTests : PlayTest
         Host.Click("OnClickOK");
         Assert.Empty(Popups());
 
-        // Entered from the board, back returns to it; next time the package list has no daily badge.
+        // Entered from the board, back leaves for the package list, where the daily badge is off.
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
-        Assert.Equal("PlayScene", Scene.CurrentScene().name);
-        Assert.Contains("Analytics start " + CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Today.Month) + "_" + Today, EngineHost.Log.Last(l => l.StartsWith("Analytics start")));
-        Boot();
-        Host.Click("OnClickPlay");
+        Assert.Equal("PackageScene", Scene.CurrentScene().name);
         Assert.False(Child(Scene.CurrentScene(), "dailyBadge").activeSelf);
     }
 
