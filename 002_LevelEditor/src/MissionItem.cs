@@ -157,7 +157,7 @@ public class MissionItem : BMRecycler {
         if (state == Mission.MState.ONGOING) {
             // Dropping to ten seconds or less starts the pulse once, and onWarning keeps it from
             // restarting on every tick. Going back above ten stops it, and so does any state other
-            // than PLAYING.
+            // than ONGOING.
             if (timeSpan.TotalSeconds <= 10 && !onWarning) {
                 if (!isIncrease) {
                     BMSoundHelper.Play("time_alert", false, 1);
