@@ -322,7 +322,7 @@ public class CommonFunc
 
 					if (UncleBill.IsRich)
 					{
-						PriveLio.Context.AdManager.Stop();
+						AdManager.Stop();
 						if (BannerAnchor.BannerActive) {
 							BannerAnchor.BannerActive = false;
 						}
@@ -349,7 +349,7 @@ public class CommonFunc
 
 				if (success)
 				{
-					PriveLio.Context.AdManager.Stop();
+					AdManager.Stop();
 					if (BannerAnchor.BannerActive) {
 						BannerAnchor.BannerActive = false;
 					}
@@ -397,7 +397,7 @@ public class CommonFunc
 						Wallet.Save();
 					}
 
-					PriveLio.Context.AdManager.Stop();
+					AdManager.Stop();
 					if (BannerAnchor.BannerActive)	{
 						BannerAnchor.BannerActive = false;
 					}
@@ -532,7 +532,7 @@ public class CommonFunc
 	}
     
 	public static bool HasNextReward() {
-		DateTime installed = (PriveLio.Context.BMPlatform.installed).ToLocalTime();
+		DateTime installed = (BMPlatform.installed).ToLocalTime();
 		TimeSpan interval = DateTime.Now.ToLocalTime() - installed;
 		// The install day counts as day 1, so this is true through day 7 of play.
 		int daysPast = interval.Days + 1;
@@ -541,7 +541,7 @@ public class CommonFunc
 	}
 
 	public static bool IsSevenDayRewardExpired() {
-		DateTime installed = (PriveLio.Context.BMPlatform.installed).ToLocalTime();
+		DateTime installed = (BMPlatform.installed).ToLocalTime();
 		TimeSpan interval = DateTime.Now.ToLocalTime() - installed;
 		int daysPast = interval.Days; 
 		return daysPast >= 7;
