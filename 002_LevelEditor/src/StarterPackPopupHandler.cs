@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The starter pack offer. Buy closes with true, and the caller starts the purchase; close and escape close
+/// The starter pack offer, and as WeekendSalePopupHandler the weekend sale's; each closes under its
+/// own popup name. Buy closes with true, and the caller starts the purchase; close and escape close
 /// with false.
 /// </summary>
 public class StarterPackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
@@ -23,20 +24,20 @@ public class StarterPackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 	}
 
 	private void OnEscape() {
-		Scene.ClosePopup("StarterPackPopup", false);
+		Scene.ClosePopup(name, false);
 	}
 
 	private void OnClickClose() {
 		if (Scene.IsPopupShowing == true) return;
 		BMSoundHelper.Play("button_common");
 
-		Scene.ClosePopup("StarterPackPopup", false);
+		Scene.ClosePopup(name, false);
 	}
 
 	private void OnClickBuy() {
 		if (Scene.IsPopupShowing == true) return;
 		BMSoundHelper.Play("button_common");
 
-		Scene.ClosePopup("StarterPackPopup", true);
+		Scene.ClosePopup(name, true);
 	}
 }
