@@ -563,18 +563,16 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 		string action = (string)obj;
 
 		mahjong.HasContinue += 1;
+		// Asking for an ad with no video to show gives up.
+		if (action == "ShowAd" && !AdManager.IsPossibleToShowVideo()) {
+            DWATTHelper.logEvent("RewardAds", new object[] { "ContinuePopup", "RequestFail" });
+            action = "GiveUp";
+		}
 		if (action == "GiveUp") {
             DWATTHelper.endStageEvent (false); // 로그
             object[] args = new object[]{ mahjong.CurrentLevel, isDaily };
 			Scene.ShowPopup ("FailPopup", args, OnCloseFailPopup);
 		}else if (action == "ShowAd") {
-            if (!AdManager.IsPossibleToShowVideo()) {
-                DWATTHelper.logEvent("RewardAds", new object[] { "ContinuePopup", "RequestFail" });
-                DWATTHelper.endStageEvent(false);
-                Scene.ShowPopup("FailPopup", new object[] { mahjong.CurrentLevel, isDaily }, OnCloseFailPopup);
-                return;
-            }
-
             //보상형 광고 보기
             try {
                 AdManager.ShowVideo("videoReward", new System.Action<bool>((bool success) => {
