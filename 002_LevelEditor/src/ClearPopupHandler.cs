@@ -510,6 +510,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 	public void OnLeavePopup ()
 	{
 		BMSoundHelper.Play("popup_out");
+		GiftPopupHandler.onClickReward -= OnClickReward;
 		coinViewItem.gameObject.SetActive(false);
 		if(rolly != null){
 			rolly.Rebind();
@@ -517,8 +518,12 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 	}
 
 	void OnEscape(){
-		// Escape is ignored until a box is opened, the same rule the buttons apply.
+		// Escape is ignored until a box is opened, and claims once, the same rules the buttons apply.
 		if(boxOpened == 0){ return; }
+		if(hasClaimed){ return; }
+
+		hasClaimed = true;
+		SealBoxes();
 
 		StartCoroutine(CoGatherPrizes(()=>{
 			this.OnBeforeClosePopup();

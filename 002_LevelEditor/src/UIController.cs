@@ -381,13 +381,19 @@ public class UIController : MonoBehaviour, IMahjongInterface
     public void Reset()
     {
         comboTimer.ResetTimer();
-        if (TutorialManager.State == TutorialManager.TutorialState.ONGOING || TutorialManager.State == TutorialManager.TutorialState.WAIT)
+        if (TutorialManager.State == TutorialManager.TutorialState.ONGOING || TutorialManager.State == TutorialManager.TutorialState.WAIT ||
+            TutorialManager.State == TutorialManager.TutorialState.READY)
             TutorialManager.QuitTutorial();
         // Unsubscribed here because InitOverlay subscribes again on every setup.
         scoreProgress.onChangeStarCount -= OnChangeStarCount;
         scoreProgress.Clear();
 
         StopTimer();
+        // The items' coroutines, started by name, end with the board they work on.
+        StopCoroutine("CoBomb");
+        StopCoroutine("CoShuffle");
+        StopCoroutine("CoSpreadTwoTiles");
+        StopCoroutine("CoIncreaseTime");
 
         foreach (TileUI t in tiles)
         {
@@ -793,7 +799,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
             mahjong.TimerUsed++;
         }
 
-        StartCoroutine(CoIncreaseTime(timeAdded));
+        StartCoroutine("CoIncreaseTime", timeAdded);
         timerEffect.Play();
     }
 
@@ -868,11 +874,13 @@ public class UIController : MonoBehaviour, IMahjongInterface
             selectedTile = null;
         }
 
+        if (mahjong.IsHintOn) HintOff();
+
         // Raised here, before the coroutine starts, so a second tap in the same frame is rejected
         // by the guard above.
         mahjong.IsBombOn = true;
 
-        StartCoroutine(CoBomb(purchaseOnPlay));
+        StartCoroutine("CoBomb", purchaseOnPlay);
     }
 
     private IEnumerator CoBomb(bool purchaseOnPlay)
@@ -971,11 +979,11 @@ public class UIController : MonoBehaviour, IMahjongInterface
         // of shuffled.
         if (mahjong != null && mahjong.State == Mahjong.GameState.STUCK)
         {
-            StartCoroutine(CoSpreadTwoTiles());
+            StartCoroutine("CoSpreadTwoTiles");
         }
         else
         {
-            StartCoroutine(CoShuffle());
+            StartCoroutine("CoShuffle");
         }
     }
     

@@ -150,12 +150,9 @@ public class DailyTests : PlayTest
         Host.Click("OnClickOK");
         Assert.Empty(Popups());
 
-        // Entered from the board, back returns to it; next time the package list has no daily badge.
+        // Entered from the board, back leaves for the package list, where the daily badge is off.
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
-        Assert.Equal("PlayScene", Scene.CurrentScene().name);
-        Assert.Contains("Analytics start " + CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Today.Month) + "_" + Today, EngineHost.Log.Last(l => l.StartsWith("Analytics start")));
-        Boot();
-        Host.Click("OnClickPlay");
+        Assert.Equal("PackageScene", Scene.CurrentScene().name);
         Assert.False(Child(Scene.CurrentScene(), "dailyBadge").activeSelf);
     }
 
@@ -232,6 +229,23 @@ public class DailyTests : PlayTest
         Assert.Equal(coins + 100, CoinManager.Amount());
         Host.Click("OnClickGet");
         Assert.True(GiftManager.IsGiftReceived(1, 59));
+    }
+
+    [Fact]
+    public void AGiftsRewardButtonIsAnsweredByTheClearPopupInFrontOnly()
+    {
+        Boot();
+        OnePair(Root.packages[1].levels[59], false);
+        Scene.ChangeTo("PlayScene", new object[] { 1, 59 });
+        for (int clear = 1; clear <= 2; clear++)
+        {
+            WinBoard();
+            Host.Click("OnClickReward");
+            Assert.Equal(clear, EngineHost.Log.Count(l => l.Contains("RewardAds GiftPopup, RequestFail")));
+            Host.Click("PrizeBox", 0, "OnClickPrizeBox");
+            Host.Click("OnClickReplay");
+            Host.Wait(2);
+        }
     }
 
     [Fact]

@@ -137,6 +137,57 @@ public class PlayRulesTests : PlayTest
     }
 
     [Fact]
+    public void ARestartDuringABombDealsTheWholeBoardAgain()
+    {
+        Boot();
+        Wallet.Gain("bomb", 1);
+        Play(1, 0);
+
+        Host.ClickOn("OnClickBomb", "PlayItem", 2);
+        Host.Click("OnClickPause");
+        Host.Wait(1);
+        Host.Click("OnClickRestart");
+        Host.Click("OnClickYes");
+        Host.Wait(3);
+
+        Assert.Equal(8, Game.RemainTileCount());
+        Assert.Equal(0, Game.Score);
+    }
+
+    [Fact]
+    public void TheBombTurnsTheHintOffSoTheNextHintShowsTheLastPair()
+    {
+        Boot();
+        Wallet.Gain("hint", 2);
+        Wallet.Gain("bomb", 1);
+        Play(1, 0);
+
+        Host.ClickOn("OnClickHint", "PlayItem", 0);
+        Host.ClickOn("OnClickBomb", "PlayItem", 2);
+        Host.Wait(3);
+        Host.ClickOn("OnClickHint", "PlayItem", 0);
+
+        Assert.All(Game.Tiles.Where(t => t.State != Tile.TileState.MATCHED), t => Assert.True(UI(t).IsHintOn));
+    }
+
+    [Fact]
+    public void ATutorialLeftBeforeItStartsDoesNotStartOnTheNextLevel()
+    {
+        Boot();
+        Scene.ChangeTo("PlayScene", new object[] { 0, 0 });
+        Assert.Equal(TutorialManager.TutorialState.READY, TutorialManager.State);
+        Host.Click("OnEscape");
+        Host.Click("OnClickExit");
+        Host.Click("OnClickYes");
+        Host.Click("OnClickClose");
+
+        Play(1, 0);
+        Host.Wait(1);
+
+        Assert.Equal(TutorialManager.TutorialState.END, TutorialManager.State);
+    }
+
+    [Fact]
     public void ABabyBirdFreeAtTheStartIsCollectedAsTheBoardLands()
     {
         Boot();
@@ -194,6 +245,31 @@ public class PlayRulesTests : PlayTest
         MatchPair();
         Host.Wait(3);
         Assert.Equal(2, data.record.clearCount);
+    }
+
+    [Fact]
+    public void BackTwiceOnTheClearPopupPaysItsPrizesOnce()
+    {
+        Boot();
+        Layout(1, 0, Row(1, 1));
+        Play(1, 0);
+        MatchPair();
+        Host.Wait(3);
+        Host.Click("PrizeBox", 0, "OnClickPrizeBox");
+        Host.Wait(1);
+        var prizes = EngineHost.FindAll<PrizeItem>().Count(p => p.gameObject.activeInHierarchy);
+        var wealth = Wealth();
+
+        Host.Click("OnEscape");
+        Host.Click("OnEscape");
+        Host.Wait(2);
+
+        Assert.Equal(wealth + prizes, Wealth());
+    }
+
+    static int Wealth()
+    {
+        return CoinManager.Amount() + DataContainer<Data.Root>.Data.packages[1].record.collectCount.Sum() + new[] { "hint", "shuffle", "bomb", "timer" }.Sum(Wallet.GetItemCount);
     }
 
     [Fact]
