@@ -165,7 +165,7 @@ public class DailySceneHandler : MonoBehaviour, IGameScene
 	// Sent by the menu bar's back button, which plays the click sound.
 	private void OnClickBack()
 	{
-		Scene.ChangeTo("PackageScene");
+		OnEscape();
 	}
 
 	private void OnEscape()
