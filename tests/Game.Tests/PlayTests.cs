@@ -391,11 +391,13 @@ public class PlayTests : PlayTest
         Assert.True(rolly.activeSelf);
         Assert.True(lure.activeSelf);
 
-        Input.SetMouseButton(0, true);
-        Host.Wait(0.5f);
-        Input.SetMouseButton(0, false);
-
-        Assert.False(rolly.activeSelf);
-        Assert.False(lure.activeSelf);
+        // A tap hides them and starts the wait again: taps 3 s apart keep them away.
+        for (int i = 0; i < 4; i++)
+        {
+            Click(Game.GetMatchablePair()[0]);
+            Host.Wait(3);
+            Assert.False(rolly.activeSelf);
+            Assert.False(lure.activeSelf);
+        }
     }
 }
