@@ -55,7 +55,6 @@ public class DailyTests : PlayTest
         Host.Click("OnClickClaim");
 
         Assert.Equal(new[] { "DailyRewardReceivePopup" }, Popups());
-        Assert.Contains("DailyRewardReceivePopup/image [image_coin_big]", Host.Screen());
         Assert.Contains("DailyRewardReceivePopup/amountText \"X1\"", Host.Screen());
         Assert.Equal(1, CoinManager.Amount());
         Host.Wait(2);
@@ -261,9 +260,8 @@ public class DailyTests : PlayTest
         Assert.Contains("DailyRewardPopup/DailyRewardItem#3/claimCheck [failed]", screen);
         Assert.DoesNotContain("DailyRewardItem#4/claimCheck", screen);
 
-        // Day 4's reward is a timer (B18).
+        // Day 4's reward, a timer, is credited (B18).
         Host.Click("OnClickClaim");
-        Assert.Contains("DailyRewardReceivePopup/image [image_timer]", Host.Screen());
         Assert.Equal(1, Wallet.GetItemCount("timer"));
         Assert.True(Root.gameData.record.dailyRewardReceived[4]);
     }

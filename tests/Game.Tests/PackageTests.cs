@@ -203,12 +203,15 @@ public class PackageTests : GameTest
         Assert.Equal("LevelScene", Scene.CurrentScene().name);
         Assert.Empty(Scene.Popups);
 
-        // A bundle bought here tells the level list that ads are gone (SwitchUIWithAd).
+        // A bundle bought here tells the level list that ads are gone: it reaches down to the
+        // bottom, where it stood above the banner (the stand-in has none, so it is placed there).
+        var list = Scene.CurrentScene().transform.Find("scroll");
+        list.localPosition = Vector3.up;
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
         UncleBill.AnswerPaid(true);
         Host.Click("BundleStoreItem", 0, "OnClickItem");
-        Assert.DoesNotContain(EngineHost.Log, l => l.Contains("SwitchUIWithAd"));
         Host.Click("OnClickClose");
+        Assert.Equal(Vector3.zero, list.localPosition);
 
         BarBack();
         Assert.Equal("PackageScene", Scene.CurrentScene().name);

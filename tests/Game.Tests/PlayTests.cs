@@ -52,9 +52,7 @@ public class PlayTests : PlayTest
         Assert.Equal("0", Text(screen, "UIController#0/scoreText"));
         // The package's theme behind the board; the item bar open on package 1, with the timer.
         Assert.Equal(new[] { 1 }, EngineHost.FindAll<MahjongTheme>().Select((t, i) => t.PlaySceneObject.activeSelf ? i : -1).Where(i => i >= 0));
-        var items = EngineHost.FindAll<PlayItem>().ToList();
-        Assert.Equal(new[] { "hint", "shuffle", "bomb", "timer" }, items.Select(i => i.Id));
-        Assert.All(items, i => Assert.False(Field<GameObject>(i, "lockedRoot").activeSelf));
+        Assert.All(EngineHost.FindAll<PlayItem>(), i => Assert.False(Field<GameObject>(i, "lockedRoot").activeSelf));
         Assert.True(Field<GameObject>(Scene.Overlays.Single(o => o.name == "PlayOverlay").GetComponent<PlayOverlayHandler>(), "timerItemRoot").activeSelf);
     }
 

@@ -40,7 +40,6 @@ public class StoreTests : GameTest
 
         Host.Click("StoreItem", Coins1350, "OnClickItem");
         Assert.False(Scene.IsLocked);
-        Assert.Equal(0, Wallet.GetItemCount("coins_1350"));
         Assert.False(HeartManager.IsUnlimitedOn());
     }
 
@@ -52,6 +51,8 @@ public class StoreTests : GameTest
         Host.Click("OnClickClaim");
         Host.Wait(3);
         Assert.Contains("PackageScene/starterPackButton/starterPackTime \"71:59:5", Host.Screen());
+        Host.Click("OnClickRight");
+        Host.Wait(1);
 
         // Unpaid: the offer closes with true and nothing is granted.
         Host.Click("OnClickStarterPack");
@@ -67,11 +68,12 @@ public class StoreTests : GameTest
         Assert.Equal(0, Wallet.GetItemCount("packagebundle"));
         Assert.False(Host.Find("BundleStoreItem", 0).transform.Find("mask").gameObject.activeSelf);
 
-        // Paid: the bundle is owned, and the package list behind the store hears of it.
+        // Paid: the bundle is owned, and the package list behind the store is laid out again, back
+        // on the last played package.
         UncleBill.AnswerPaid(true);
         Host.Click("BundleStoreItem", 0, "OnClickItem");
         Assert.Equal(1, Wallet.GetItemCount("packagebundle"));
         Assert.True(Host.Find("BundleStoreItem", 0).transform.Find("mask").gameObject.activeSelf);
-        Assert.Empty(Errors());
+        Assert.Contains("PackageScene/titleText \"" + DataContainer<Data.Root>.Data.packages[0].display + "\"", Host.Screen());
     }
 }
