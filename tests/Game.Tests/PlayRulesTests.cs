@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The branches the play jobs rest on: the ways a game ends and goes on, the items' edge cases,
-/// the clear popup's buttons, and the faults once found in them (a daily continue is DailyTests').
+/// the tiles of their own kinds and the faces dealt, the clear popup's buttons, and the faults once
+/// found in them (a daily continue is DailyTests').
 /// </summary>
 public class PlayRulesTests : PlayTest
 {
@@ -94,9 +95,10 @@ public class PlayRulesTests : PlayTest
     public void AFreeGoldTileWithoutAPartnerFailsAtOnceAndReplayCostsAHeart()
     {
         Boot();
-        // No mission data: the level has one CLEAR mission, shown failed.
-        Layout(1, 0, new[] { "9900000000", "0100040000", "0100080000" });
+        // No mission or star data: the level has one CLEAR mission, shown failed, and no star scores.
+        Layout(1, 0, new[] { "9900000000", "0100040000", "0100080000" }).starScores = null;
         Play(1, 0);
+        Assert.Equal(new[] { 0, 0, 0 }, Game.CurrentLevel.StarScores);
         var hearts = HeartManager.GetHeartCount();
         var game = Game;
 
@@ -185,6 +187,75 @@ public class PlayRulesTests : PlayTest
         Host.Wait(1);
 
         Assert.Equal(TutorialManager.TutorialState.END, TutorialManager.State);
+    }
+
+    [Fact]
+    public void HiddenFacesBabyBirdsAndGoldPairsPlayAsCoded()
+    {
+        Boot();
+
+        // A hidden face shows while its tile is selected.
+        Play(1, 4);
+        var hidden = Game.Tiles.First(t => t.IsMemorialTile && t.State == Tile.TileState.MATCHABLE);
+        Assert.Equal("tile_94", Sprite(hidden));
+        Click(hidden);
+        Host.Wait(0.5f);
+        Assert.Equal("tile_" + hidden.ImageIndex, Sprite(hidden));
+        Click(hidden);
+        Host.Wait(0.5f);
+        Assert.Equal("tile_94", Sprite(hidden));
+
+        // The baby bird is never masked; it is collected once free, for 100 points and its mission,
+        // which wins the level: the tiles left go for 25 each.
+        Play(1, 3);
+        var bird = Game.Tiles.Single(t => t.Type == Tile.TileType.BABYBIRD);
+        Assert.False(Masked(bird));
+        while (bird.State != Tile.TileState.MATCHED) MatchPair();
+        Assert.Contains("babybird_get", BMSoundHelper.TakeEffects());
+        Assert.Equal(Mission.MState.SUCCESS, Game.CurrentLevel.Missions[0].State);
+        Assert.Equal(Mahjong.GameState.WIN, Game.State);
+        var score = Game.Score;
+        var left = Game.RemainTileCount();
+        Host.Wait(4);
+        Assert.Equal(score + 25 * left, Game.Score);
+        Assert.Contains("ClearPopup", PopupNames());
+
+        // Gold pairs with gold for 500; its mission done, the level is won.
+        Play(1, 2);
+        Assert.Equal(2, Game.Tiles.Count(t => Sprite(t) == "tile_99"));
+        MatchWhilePlaying();
+        Assert.Equal(Mahjong.GameState.WIN, Game.State);
+        Assert.All(Game.Tiles.Where(t => t.Type == Tile.TileType.GOLD), t => Assert.Equal(Tile.TileState.MATCHED, t.State));
+        Assert.True(Game.Score >= 500);
+        Assert.Contains("goldtile_match", BMSoundHelper.TakeEffects());
+    }
+
+    [Fact]
+    public void SeasonsAndFlowersPairByKindAndBlanksTakeTheLevelsFaces()
+    {
+        Boot();
+        // A season and a flower, all four tiles free: they are no pair, and none is left once the
+        // other pair is gone.
+        Layout(1, 0, new[] { "3500000000", "4200040000", "0100080000", "0100120000" });
+        Play(1, 0);
+        Click(Game[0, 0, 0]);
+        Click(Game[4, 0, 0]);
+        MatchPair();
+        Assert.Equal(Mahjong.GameState.LOSE, Game.State);
+
+        // Two seasons of other faces pair, then two flowers.
+        Layout(1, 0, Row(35, 39, 42, 38));
+        Play(1, 0);
+        MatchPair();
+        MatchPair();
+        Assert.Equal(Mahjong.GameState.WIN, Game.State);
+
+        // Blanks are dealt from the level's own faces, without seasons and flowers where it has none.
+        var data = Layout(1, 0, Row(0, 0, 0, 0));
+        data.tileSet = new[] { 7 };
+        data.spTileSet = new[] { false, false };
+        Play(1, 0);
+        Assert.All(Game.Tiles, t => Assert.Equal("tile_7", Sprite(t)));
     }
 
     [Fact]

@@ -61,6 +61,8 @@ public class PlayTests : PlayTest
     {
         Boot();
         Play(1, 0);
+        // Free: nothing on it and a side open. Only the two on top are, over the two rows of three.
+        Assert.Equal(2, Game.Tiles.Count(t => t.State == Tile.TileState.MATCHABLE));
         var blocked = Game.Tiles.First(t => t.State == Tile.TileState.UNMATCHABLE);
         BMSoundHelper.TakeEffects();
 
@@ -81,51 +83,10 @@ public class PlayTests : PlayTest
 
         Assert.All(pair, t => Assert.Equal(Tile.TileState.MATCHED, t.State));
         Assert.Equal(6, EngineHost.FindAll<TileUI>().Count(t => t.gameObject.activeInHierarchy));
-        // The tiles under the pair are free now, and unmasked.
+        // The ends of the rows under the pair are free now, and unmasked; the middles are not.
         Assert.All(Game.Tiles.Where(t => t.State != Tile.TileState.MATCHED), t => Assert.Equal(t.State == Tile.TileState.UNMATCHABLE, Masked(t)));
-        Assert.Contains(Game.Tiles, t => t.State == Tile.TileState.MATCHABLE);
+        Assert.Equal(4, Game.Tiles.Count(t => t.State == Tile.TileState.MATCHABLE));
         Assert.Contains("goalText \"X6\"", Host.Screen());
-    }
-
-    [Fact]
-    public void J7_HiddenFacesBabyBirdsAndGoldPairsPlayAsCoded()
-    {
-        Boot();
-
-        // A hidden face shows while its tile is selected.
-        Play(1, 4);
-        var hidden = Game.Tiles.First(t => t.IsMemorialTile && t.State == Tile.TileState.MATCHABLE);
-        Assert.Equal("tile_94", Sprite(hidden));
-        Click(hidden);
-        Host.Wait(0.5f);
-        Assert.Equal("tile_" + hidden.ImageIndex, Sprite(hidden));
-        Click(hidden);
-        Host.Wait(0.5f);
-        Assert.Equal("tile_94", Sprite(hidden));
-
-        // The baby bird is never masked; it is collected once free, for 100 points and its mission,
-        // which wins the level: the tiles left go for 25 each.
-        Play(1, 3);
-        var bird = Game.Tiles.Single(t => t.Type == Tile.TileType.BABYBIRD);
-        Assert.False(Masked(bird));
-        while (bird.State != Tile.TileState.MATCHED) MatchPair();
-        Assert.Contains("babybird_get", BMSoundHelper.TakeEffects());
-        Assert.Equal(Mission.MState.SUCCESS, Game.CurrentLevel.Missions[0].State);
-        Assert.Equal(Mahjong.GameState.WIN, Game.State);
-        var score = Game.Score;
-        var left = Game.RemainTileCount();
-        Host.Wait(4);
-        Assert.Equal(score + 25 * left, Game.Score);
-        Assert.Contains("ClearPopup", PopupNames());
-
-        // Gold pairs with gold for 500; its mission done, the level is won.
-        Play(1, 2);
-        Assert.Equal(2, Game.Tiles.Count(t => Sprite(t) == "tile_99"));
-        MatchWhilePlaying();
-        Assert.Equal(Mahjong.GameState.WIN, Game.State);
-        Assert.All(Game.Tiles.Where(t => t.Type == Tile.TileType.GOLD), t => Assert.Equal(Tile.TileState.MATCHED, t.State));
-        Assert.True(Game.Score >= 500);
-        Assert.Contains("goldtile_match", BMSoundHelper.TakeEffects());
     }
 
     [Fact]
