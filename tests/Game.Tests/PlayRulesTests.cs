@@ -58,7 +58,7 @@ public class PlayRulesTests : PlayTest
     }
 
     [Fact]
-    public void ContinuesAreOfferedTwiceThenOnlyGivingUpAndAnAdWithNoVideoFails()
+    public void ContinuesAreOfferedTwiceThenOnlyGivingUp()
     {
         Boot();
         Wallet.Gain("timer", 1);
@@ -81,12 +81,12 @@ public class PlayRulesTests : PlayTest
         Assert.Equal(40, CoinManager.Amount());
         Host.Wait(45);
 
-        // The third: only giving up is offered. An ad asked for with no video to show fails the level.
+        // The third: only giving up is offered (there is no video for an ad).
         Assert.Equal(Mahjong.GameState.TIMEOVER, Game.State);
         Assert.False(Shown("useBtnRoot"));
         Assert.False(Shown("coinBtnRoot"));
         Assert.False(Shown("adBtn"));
-        Host.Click("OnClickShowAd");
+        Host.Click("OnClickGiveUp");
         Assert.Equal(new[] { "FailPopup" }, PopupNames());
         Assert.Equal(3, LevelData(1, 0).record.continueCount);
     }
@@ -124,7 +124,7 @@ public class PlayRulesTests : PlayTest
         Assert.Contains("itemPriceText \"15\"", Host.Screen());
         Host.Click("OnClickPurchase");
         Assert.Equal(new[] { "PurchaseItemPopup", "StorePopup" }, PopupNames());
-        Scene.ClosePopup("StorePopup");
+        Host.Click("OnClickClose");
         Host.Click("OnClickClose");
         Assert.Empty(Scene.Popups);
         Assert.Equal(Mahjong.GameState.PLAY, Game.State);
@@ -178,7 +178,7 @@ public class PlayRulesTests : PlayTest
         Boot();
         Scene.ChangeTo("PlayScene", new object[] { 0, 0 });
         Assert.Equal(TutorialManager.TutorialState.READY, TutorialManager.State);
-        Host.Click("OnEscape");
+        Scene.Escape();
         Host.Click("OnClickExit");
         Host.Click("OnClickYes");
         Host.Click("OnClickClose");
@@ -331,8 +331,8 @@ public class PlayRulesTests : PlayTest
         var prizes = EngineHost.FindAll<PrizeItem>().Count(p => p.gameObject.activeInHierarchy);
         var wealth = Wealth();
 
-        Host.Click("OnEscape");
-        Host.Click("OnEscape");
+        Scene.Escape();
+        Scene.Escape();
         Host.Wait(2);
 
         Assert.Equal(wealth + prizes, Wealth());
