@@ -25,14 +25,7 @@ public class DailyTests : PlayTest
 
     static GameObject Child(GameObject root, string name) { return root.transform.Find(name).gameObject; }
 
-    /// <summary>Gives the level one pair of free tiles of face 1 and its one CLEAR mission.</summary>
-    static void OnePair(Data.Level level, bool daily)
-    {
-        level.tiles = daily ? new[] { "01000000", "01020000" } : new[] { "0100000000", "0100020000" };
-        level.missionTypes = level.missionAmounts = null;
-    }
-
-    /// <summary>Lets the board land, matches its pair, and waits for the clear popup's stars.</summary>
+    /// <summary>Lets the board land, matches its pairs, and waits for the clear popup's stars.</summary>
     static void WinBoard()
     {
         Host.Wait(2);
@@ -106,9 +99,6 @@ public class DailyTests : PlayTest
     {
         Boot();
         var pack = Root.dailyPacks[Month];
-        OnePair(pack.levels[Today], true);
-        pack.rewardTypes[0] = "coin";
-        pack.rewardAmounts[0] = 10;
         foreach (var day in Enumerable.Range(0, 10).Where(d => d != Today).Take(9)) pack.levels[day].record.clearCount = 1;
         Host.Click("OnClickPlay");
         Host.Click("OnClickClaim");
@@ -131,7 +121,8 @@ public class DailyTests : PlayTest
         Host.Click("OnClickClose");
         Host.Wait(2);
 
-        // Back on the calendar: today shows its stars, and the 10th clear opens the first reward.
+        // Back on the calendar: today shows its stars, and the 10th clear opens the first reward,
+        // 100 coins.
         Assert.Equal("DailyScene", Scene.CurrentScene().name);
         screen = Host.Screen();
         Assert.DoesNotContain("DayItem#" + Today + "/dayText", screen);
@@ -140,7 +131,7 @@ public class DailyTests : PlayTest
         Host.Click("DailyGameRewardItem", 0, "OnClickClaim");
         Host.Click("DailyGameRewardItem", 0, "OnClickClaim");
         Host.Click("DailyGameRewardItem", 1, "OnClickClaim");
-        Assert.Equal(coins + 10, CoinManager.Amount());
+        Assert.Equal(coins + 100, CoinManager.Amount());
         Assert.Equal(new[] { true, false, false }, pack.record.isRewardReceived);
         Assert.Contains("\"isRewardReceived\":[true,false,false]", PlayerPrefs.GetString(pack.key, ""));
 
@@ -160,14 +151,11 @@ public class DailyTests : PlayTest
     {
         Boot();
         var pack = Root.dailyPacks[Month];
-        var cloth = Root.characterItems.First(c => c.IsDailyReward());
-        pack.rewardTypes[2] = "cloth";
-        pack.rewardAmounts[2] = cloth.category * 100 + cloth.number;
+        var cloth = Root.GetCharacterItemWithNumber(pack.rewardAmounts[2] / 100, pack.rewardAmounts[2] % 100);
         foreach (var level in pack.levels.Skip(1)) level.record.clearCount = 1;
         Scene.ChangeTo("DailyScene", DailySceneHandler.PrevScene.PACKAGE);
         Assert.Contains("DailyGameRewardItem#2/rewardImage [" + cloth.category + "_" + cloth.name + "_s]", Host.Screen());
-        Host.Click("DailyGameRewardItem", 2, "OnClickClaim");
-        Assert.False(cloth.record.isCollected);
+        Assert.False(Host.Click("DailyGameRewardItem", 2, "OnClickClaim"));
 
         pack.levels[0].record.clearCount = 1;
         Scene.ChangeTo("DailyScene", DailySceneHandler.PrevScene.PACKAGE);
@@ -182,7 +170,6 @@ public class DailyTests : PlayTest
     {
         Boot();
         Assert.True(GiftManager.IsGiftLevel(0, 15));
-        OnePair(Root.packages[0].levels[15], false);
         Scene.ChangeTo("PlayScene", new object[] { 0, 15 });
         WinBoard();
 
@@ -206,21 +193,26 @@ public class DailyTests : PlayTest
     {
         Boot();
         var levels = Root.packages[1].levels;
-        OnePair(levels[59], false);
         Scene.ChangeTo("PlayScene", new object[] { 1, 59 });
-        WinBoard();
-        Assert.Contains("GiftPopup/titleText \"Rolly's Gift!\"", Host.Screen());
-        Assert.Contains("GiftPopup/amountText \"x100\"", Host.Screen());
-        Host.Click("OnClickReward");
-        Assert.Equal(new[] { "ClearPopup" }, Popups());
-        Assert.Equal(0, CoinManager.Amount());
+        // Offered again on a replay, where only the clear popup in front answers its button.
+        for (int clear = 1; clear <= 2; clear++)
+        {
+            WinBoard();
+            Assert.Contains("GiftPopup/titleText \"Rolly's Gift!\"", Host.Screen());
+            Assert.Contains("GiftPopup/amountText \"x100\"", Host.Screen());
+            var before = CoinManager.Amount();
+            Host.Click("OnClickReward");
+            Assert.Equal(clear, EngineHost.Log.Count(l => l.Contains("RewardAds GiftPopup, RequestFail")));
+            Assert.Equal(new[] { "ClearPopup" }, Popups());
+            Assert.Equal(before, CoinManager.Amount());
+            Host.Click("PrizeBox", 0, "OnClickPrizeBox");
+            Host.Click("OnClickReplay");
+            Host.Wait(2);
+        }
         Assert.False(GiftManager.IsGiftReceived(1, 59));
 
         // Every other level of the package cleared: the package's first clear gives the gift with Get.
         foreach (var level in levels.Take(59)) level.record.clearCount = 1;
-        Host.Click("PrizeBox", 0, "OnClickPrizeBox");
-        Host.Click("OnClickReplay");
-        Host.Wait(2);
         var coins = CoinManager.Amount();
         WinBoard();
         Assert.Contains("GiftPopup/titleText \"Package Clear!\"", Host.Screen());
@@ -228,23 +220,6 @@ public class DailyTests : PlayTest
         Assert.Equal(coins + 100, CoinManager.Amount());
         Host.Click("OnClickGet");
         Assert.True(GiftManager.IsGiftReceived(1, 59));
-    }
-
-    [Fact]
-    public void AGiftsRewardButtonIsAnsweredByTheClearPopupInFrontOnly()
-    {
-        Boot();
-        OnePair(Root.packages[1].levels[59], false);
-        Scene.ChangeTo("PlayScene", new object[] { 1, 59 });
-        for (int clear = 1; clear <= 2; clear++)
-        {
-            WinBoard();
-            Host.Click("OnClickReward");
-            Assert.Equal(clear, EngineHost.Log.Count(l => l.Contains("RewardAds GiftPopup, RequestFail")));
-            Host.Click("PrizeBox", 0, "OnClickPrizeBox");
-            Host.Click("OnClickReplay");
-            Host.Wait(2);
-        }
     }
 
     [Fact]
