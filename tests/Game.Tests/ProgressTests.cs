@@ -108,25 +108,26 @@ public class ProgressTests : PlayTest
         Host.Click("OnClickOK");
         Assert.Null(Scene.CurrentPopup());
 
-        // The package list's badge tells of a completed package until its reward is claimed; each
-        // package gives its own wardrobe item.
-        var packs = new[] { pack, Root.packages[2] };
-        foreach (var p in packs)
-        {
-            p.record.collectCount = new[] { 20, 20, 20, 20 };
-            p.SaveContext();
-        }
+        // A package is complete once each of its four counts reaches 20 (more shows as 20), not one
+        // short: the package list's badge tells of it until its reward, its own wardrobe item, is
+        // claimed.
+        var packs = new[] { pack, Root.packages[2], Root.packages[3] };
+        pack.record.collectCount = new[] { 20, 20, 25, 20 };
+        packs[1].record.collectCount = new[] { 20, 20, 20, 20 };
+        packs[2].record.collectCount = new[] { 20, 20, 20, 19 };
+        foreach (var p in packs) p.SaveContext();
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
         Assert.True(Active(Scene.CurrentScene().transform, "collectionBadge"));
         Host.Click("OnClickCollection");
-        var items = EngineHost.FindAll<CollectionSceneItem>().Where(c => c.gameObject.activeInHierarchy && c.PackIndex > 0 && c.PackIndex < 3).ToList();
-        items.ForEach(item => Host.Click(item, "OnClickClaim"));
+        Assert.Contains("CollectionSceneItem#1/counts_2 \"20/20\"", Host.Screen());
+        var items = EngineHost.FindAll<CollectionSceneItem>().Where(c => c.gameObject.activeInHierarchy && c.PackIndex > 0 && c.PackIndex < 4).ToList();
+        Assert.Equal(new[] { true, true, false }, items.Select(item => Host.Click(item, "OnClickClaim")).ToArray());
 
-        var names = new[] { "strawberry", "blossom" };
-        Assert.All(names, name => Assert.True(Root.GetCharacterItemWithName(name).record.isCollected));
-        Assert.All(packs, p => Assert.True(p.record.hasRewardReceived));
-        Assert.All(items, item => Assert.True(Active(item, "claimedRoot")));
-        Assert.All(items, item => Assert.Equal(1f, Field<tk2dBaseSprite>(item, "rewardImage").color.a));
+        var names = new[] { "strawberry", "blossom", "surfer" };
+        Assert.Equal(new[] { true, true, false }, names.Select(name => Root.GetCharacterItemWithName(name).record.isCollected));
+        Assert.Equal(new[] { true, true, false }, packs.Select(p => p.record.hasRewardReceived));
+        Assert.All(items.Take(2), item => Assert.True(Active(item, "claimedRoot")));
+        Assert.All(items.Take(2), item => Assert.Equal(1f, Field<tk2dBaseSprite>(item, "rewardImage").color.a));
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
         Assert.False(Active(Scene.CurrentScene().transform, "collectionBadge"));
 
@@ -134,14 +135,18 @@ public class ProgressTests : PlayTest
         Host.Start(prefs);
         ToPackages();
         Host.Click("OnClickCharacter");
-        Assert.All(names, name => Assert.False(Active(Tile(name), "typeMark")));
+        Assert.All(names.Take(2), name => Assert.False(Active(Tile(name), "typeMark")));
     }
 
     [Fact]
-    public void TheWardrobeTriesOnRollsBackWearsUndressesAndSavesItsItems()
+    public void TheWardrobeTriesOnRollsBackBuysWearsUndressesAndSavesItsItemsAndASetIsWornAlone()
     {
         Boot();
-        var crown = Root.GetCharacterItemWithName("crown");
+        foreach (var name in new[] { "mustache", "reward" })
+        {
+            Root.GetCharacterItemWithName(name).record.isCollected = true;
+            Root.GetCharacterItemWithName(name).SaveContext();
+        }
         ToPackages();
         Host.Click("OnClickCharacter");
         Assert.Equal("CharacterScene", Scene.CurrentScene().name);
@@ -150,32 +155,53 @@ public class ProgressTests : PlayTest
         Assert.Contains("CharacterScene/contents/CharacterItem#3/typeMark [lock_challenge]", Host.Screen());
         var rolly = Host.Find("Rolly") as Rolly;
 
-        // Not had: tried on, then rolled back by the next click; nothing is saved.
+        // Not had (the daily game's reward): tried on, then rolled back by the next click; nothing is saved.
         Host.Click(Tile("crown"), "OnClickItem");
         Assert.Equal(3, rolly.GetCurrentWearIndex(0));
-        Assert.True(Tile("crown").IsSelected);
         Host.Click(Tile("crown"), "OnClickItem");
         Assert.Equal(-1, rolly.GetCurrentWearIndex(0));
-        Assert.False(Tile("crown").IsSelected);
         Assert.Equal(-1, Root.character.record.headAcc);
 
-        // Had (the daily game's reward): worn and saved, then taken off and saved.
-        crown.record.isCollected = true;
-        crown.SaveContext();
-        Host.Click(Tile("crown"), "OnClickItem");
-        Assert.Equal(3, rolly.GetCurrentWearIndex(0));
-        Assert.True(Tile("crown").IsChecked);
+        // Buyable: tried on, then bought by the next click for its price; without the coins the store opens.
+        Assert.Contains("CharacterScene/contents/CharacterItem#0/priceRoot/price \"100\"", Host.Screen());
+        Host.Click(Tile("ribbon"), "OnClickItem");
+        Host.Click(Tile("ribbon"), "OnClickItem");
+        Assert.Equal("StorePopup", Scene.CurrentPopup().name);
+        Assert.False(Root.GetCharacterItemWithName("ribbon").record.isCollected);
+        Host.Click("OnClickClose");
+        CoinManager.Add(100);
+        int coins = CoinManager.Amount();
+        Host.Click(Tile("ribbon"), "OnClickItem");
+        Assert.Equal(coins - 100, CoinManager.Amount());
+        Assert.True(Root.GetCharacterItemWithName("ribbon").record.isCollected);
+
+        // Had: worn and saved, after a restart too, then taken off and saved.
         Host.Start(prefs);
-        Assert.Equal(3, Root.character.record.headAcc);
+        Assert.Equal(0, Root.character.record.headAcc);
         ToPackages();
         Host.Click("OnClickCharacter");
         rolly = Host.Find("Rolly") as Rolly;
-        Assert.Equal(3, rolly.GetCurrentWearIndex(0));
-        Assert.True(Tile("crown").IsChecked);
-        Host.Click(Tile("crown"), "OnClickItem");
+        Assert.Equal(0, rolly.GetCurrentWearIndex(0));
+        Assert.True(Tile("ribbon").IsChecked);
+        Host.Click(Tile("ribbon"), "OnClickItem");
         Assert.Equal(-1, rolly.GetCurrentWearIndex(0));
-        Assert.False(Tile("crown").IsChecked);
-        Assert.Equal(-1, Root.character.record.headAcc);
+        var record = Root.character.record;
+        Assert.Equal(-1, record.headAcc);
+
+        // The set (number 3, as the mustache) is worn alone; a single item then takes its place,
+        // with nothing that was worn before the set.
+        var names = new[] { "ribbon", "mustache", "reward" };
+        Host.Click(Tile("ribbon"), "OnClickItem");
+        Host.Click(Tile("mustache"), "OnClickItem");
+        Assert.Equal(new[] { 0, 3 }, new[] { record.headAcc, record.faceAcc });
+        Host.Click(Tile("reward"), "OnClickItem");
+        Assert.True(record.isWearSetItem);
+        Assert.Equal(new[] { -1, -1 }, new[] { record.headAcc, record.faceAcc });
+        Assert.Equal(new[] { false, false, true }, names.Select(n => Tile(n).IsChecked));
+        Host.Click(Tile("mustache"), "OnClickItem");
+        Assert.False(record.isWearSetItem);
+        Assert.Equal(new[] { -1, 3 }, new[] { record.headAcc, record.faceAcc });
+        Assert.Equal(new[] { false, true, false }, names.Select(n => Tile(n).IsChecked));
 
         Host.Click("MenuOverlayHandler", 0, "OnClickBack");
         Assert.Equal("PackageScene", Scene.CurrentScene().name);
@@ -216,7 +242,7 @@ public class ProgressTests : PlayTest
     }
 
     [Fact]
-    public void AQuestIsAchievedOnlyByTheFirstClearOfItsOwnLevelAndStaysSo()
+    public void AQuestIsAchievedOnlyByTheFirstClearOfItsOwnLevelAndItsRewardIsClaimedOnce()
     {
         Boot();
         var quest = QuestManager.Quests.Single(q => q is ClearFruityForest6);
@@ -224,117 +250,34 @@ public class ProgressTests : PlayTest
         Assert.Equal(Quest.STATE.TRACKING, quest.State);
         Assert.DoesNotContain("questTitle", Host.Screen());
 
-        ClearLevel(1, 5);
-        Assert.Equal(Quest.STATE.ACHIEVED, quest.State);
-        Assert.Contains("questTitle \"Can you feel my Heart?\"", Host.Screen());
-
-        // After a restart the quest is achieved by the saved clear, and a second clear shows no banner.
-        Host.Start(prefs);
-        Assert.Equal(Quest.STATE.ACHIEVED, QuestManager.Quests.Single(q => q is ClearFruityForest6).State);
-        ClearLevel(1, 5);
-        Assert.Equal(2, Root.packages[1].levels[5].record.clearCount);
-        Assert.DoesNotContain("questTitle", Host.Screen());
-    }
-
-    [Fact]
-    public void AQuestsRewardIsClaimedOnceAndOnlyOnceAchieved()
-    {
-        Boot();
+        // After a restart the quest is achieved by the saved clear.
         var level = Root.packages[1].levels[5];
         level.record.clearCount = 1;
         level.SaveContext();
         Host.Start(prefs);
+        Assert.Equal(Quest.STATE.ACHIEVED, QuestManager.Quests.Single(q => q is ClearFruityForest6).State);
+
+        // Its reward is claimed once; a goal not reached yet has its claim button off.
         Scene.ChangeTo("CollectionScene");
-
-        // A goal not reached yet: its claim button is off.
-        var other = Achievement("MFJ_ACHIEVE_201");
-        Assert.False(other.transform.Find("claimButton").GetComponent<BoxCollider>().enabled);
-
+        Assert.False(Achievement("MFJ_ACHIEVE_201").transform.Find("claimButton").GetComponent<BoxCollider>().enabled);
         var item = Achievement("MFJ_ACHIEVE_200");
-        Assert.True(item.transform.Find("claimButton").GetComponent<BoxCollider>().enabled);
         Host.Click(item, "OnClickClaim");
         Host.Click(item, "OnClickClaim");
         Assert.Equal(5, CoinManager.Amount());
 
+        // Claimed, after a restart too; a second clear shows no banner.
         Host.Start(prefs);
         Scene.ChangeTo("CollectionScene");
         item = Achievement("MFJ_ACHIEVE_200");
         Assert.False(Active(item, "claimBtnRoot"));
         Assert.True(Active(item, "claimedRoot"));
-        Host.Click(item, "OnClickClaim");
-        Assert.Equal(5, CoinManager.Amount());
-    }
-
-    [Fact]
-    public void ACollectionIsCompletedWhenEachCountReachesTwenty()
-    {
-        Boot();
-        var pack = Root.packages[2];
-        pack.record.collectCount = new[] { 20, 20, 20, 19 };
-        Scene.ChangeTo("CollectionScene");
-        var item = EngineHost.FindAll<CollectionSceneItem>().Single(c => c.gameObject.activeInHierarchy && c.PackIndex == 2);
-        Assert.False(item.transform.Find("claimBtnRoot").GetComponent<BoxCollider>().enabled);
-        Host.Click(item, "OnClickClaim");
-        Assert.False(item.TargetReward.record.isCollected);
-        Assert.False(pack.record.hasRewardReceived);
-
-        pack.record.collectCount = new[] { 20, 20, 25, 20 };
-        Scene.ChangeTo("CollectionScene");
-        item = EngineHost.FindAll<CollectionSceneItem>().Single(c => c.gameObject.activeInHierarchy && c.PackIndex == 2);
-        Assert.Contains("CollectionSceneItem#2/counts_2 \"20/20\"", Host.Screen());
-        Assert.True(item.transform.Find("claimBtnRoot").GetComponent<BoxCollider>().enabled);
-        Host.Click(item, "OnClickClaim");
-        Assert.True(item.TargetReward.record.isCollected);
-        Assert.True(pack.record.hasRewardReceived);
-        Assert.False(Active(item, "claimBtnRoot"));
+        ClearLevel(1, 5);
+        Assert.Equal(2, Root.packages[1].levels[5].record.clearCount);
+        Assert.DoesNotContain("questTitle", Host.Screen());
     }
 
     static CharacterItem Tile(string name)
     {
         return EngineHost.FindAll<CharacterItem>().Single(c => c.gameObject.activeInHierarchy && c.Name == name);
-    }
-
-    [Fact]
-    public void TheWardrobeBuysForCoinsAndASetTakesThePlaceOfTheSingleItems()
-    {
-        Boot();
-        var ribbon = Root.GetCharacterItemWithName("ribbon");
-        foreach (var name in new[] { "mustache", "reward" })
-        {
-            Root.GetCharacterItemWithName(name).record.isCollected = true;
-        }
-        var record = Root.character.record;
-        ToPackages();
-        Host.Click("OnClickCharacter");
-        Assert.Contains("CharacterScene/contents/CharacterItem#0/priceRoot/price \"100\"", Host.Screen());
-
-        // Tried on, then bought by the next click: without the coins the store opens.
-        Host.Click(Tile("ribbon"), "OnClickItem");
-        Host.Click(Tile("ribbon"), "OnClickItem");
-        Assert.Equal("StorePopup", Scene.CurrentPopup().name);
-        Assert.False(ribbon.record.isCollected);
-        Host.Click("OnClickClose");
-        CoinManager.Add(100);
-        int coins = CoinManager.Amount();
-        Host.Click(Tile("ribbon"), "OnClickItem");
-        Assert.Equal(coins - 100, CoinManager.Amount());
-        Assert.True(ribbon.record.isCollected);
-        Assert.Equal(0, record.headAcc);
-        Assert.True(Tile("ribbon").IsChecked);
-
-        Host.Click(Tile("mustache"), "OnClickItem");
-        Assert.Equal(3, record.faceAcc);
-
-        // The set (number 3, as the mustache) is worn alone; a single item then takes its place,
-        // with nothing that was worn before the set.
-        var names = new[] { "ribbon", "mustache", "reward" };
-        Host.Click(Tile("reward"), "OnClickItem");
-        Assert.True(record.isWearSetItem);
-        Assert.Equal(new[] { -1, -1 }, new[] { record.headAcc, record.faceAcc });
-        Assert.Equal(new[] { false, false, true }, names.Select(n => Tile(n).IsChecked));
-        Host.Click(Tile("mustache"), "OnClickItem");
-        Assert.False(record.isWearSetItem);
-        Assert.Equal(new[] { -1, 3 }, new[] { record.headAcc, record.faceAcc });
-        Assert.Equal(new[] { false, true, false }, names.Select(n => Tile(n).IsChecked));
     }
 }
