@@ -35,8 +35,9 @@ public class CoinTests : GameTest
         Host.Click("OnClickClose");
         Assert.Equal("hcs", Bar());
 
-        // Back to the title, where the bar stays hidden after the exit question is declined.
-        Scene.Escape();
+        // The bar's back leads to the title, where the bar stays hidden after the exit question is declined.
+        Host.Click("MenuOverlayHandler", 0, "OnClickBack");
+        Assert.Equal("MainScene", Scene.CurrentScene().name);
         Assert.Equal("---", Bar());
         Scene.Escape();
         Host.Click("OnClickPlayOn");

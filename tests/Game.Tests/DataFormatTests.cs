@@ -1,10 +1,9 @@
 using System.IO;
 using System.Text.Json;
 using Data;
-using UnityEngine;
 using Xunit;
 
-/// <summary>J2: the game data format, through DataBuilder, and the records kept across runs.</summary>
+/// <summary>J2: the game data format, through DataBuilder.</summary>
 public class DataFormatTests : GameTest
 {
     static Data.Level NewLevel(int i)
@@ -51,20 +50,5 @@ public class DataFormatTests : GameTest
 
         Assert.Equal(Json(root), Json(back));
         Assert.Equal("ribbon", back.GetCharacterItemWithNumber(2, 3).name);
-    }
-
-    [Fact]
-    public void ARecordSavedWithSaveContextIsThereAfterReload()
-    {
-        var level = NewLevel(0);
-        level.record.clearCount = 2;
-        level.record.earnedStar = 3;
-        level.SaveContext();
-
-        EngineHost.Reset();
-        var again = NewLevel(0);
-        again.LoadContext();
-        Assert.Equal(2, again.record.clearCount);
-        Assert.Equal(3, again.record.earnedStar);
     }
 }

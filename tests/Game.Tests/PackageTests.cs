@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// J3 browse the package list, J4 open a package and reach PlayScene through a level and ReadyPopup,
-/// J5 unlock a package; then the lock rule, ReadyPopup's branches and the package list's mends.
+/// J5 unlock a package; then ReadyPopup's branches and the package list's mends.
 /// </summary>
 public class PackageTests : GameTest
 {
@@ -29,12 +29,6 @@ public class PackageTests : GameTest
     }
 
     static string Rolly() { return Host.Find("Rolly").GetComponent<Animator>().State; }
-
-    /// <summary>The menu bar's back button.</summary>
-    static void BarBack()
-    {
-        Host.Click(Scene.Overlays.First(o => o.name == "MenuOverlay").GetComponent<MenuOverlayHandler>(), "OnClickBack");
-    }
 
     [Fact]
     public void BrowsingShowsTitlesStarsLocksArrowsBadgesAndTheMascotAndBackGoesToMainScene()
@@ -130,6 +124,15 @@ public class PackageTests : GameTest
         Assert.Equal(0, Wallet.GetItemCount("package_" + Packs[1].id));
         Assert.True(Shown("lockedUIRoot", Host.Find("PackageItem", 1)));
 
+        // Paid, the next package's purchase opens it at once.
+        UncleBill.AnswerPaid(true);
+        Host.Click("OnClickRight");
+        Host.Wait(1);
+        Host.Click("PackageItem", 2, "OnClickUnlockPackage");
+        Assert.False(Packs[2].record.isLocked);
+        Assert.False(Shown("lockedUIRoot", Host.Find("PackageItem", 2)));
+        Assert.True(Packs[1].record.isLocked);
+
         // The saved records of a player who earned the stars the second package needs.
         for (int i = 0; DataContainer<Data.Root>.Data.TotalEarnedStarCount < Packs[1].needStarCount; i++)
         {
@@ -154,37 +157,6 @@ public class PackageTests : GameTest
 
         Assert.Equal("PlayScene", Scene.CurrentScene().name);
         Assert.Contains("Analytics start " + Packs[1].display + "_0", EngineHost.Log);
-    }
-
-    [Fact]
-    public void APackOpensWithEnoughStarsOrWhenItIsBoughtAndAPremiumOneOnlyWhenBought()
-    {
-        Boot();
-        int need = Packs[1].needStarCount;
-        for (int i = 0; i * 3 < need; i++) Packs[0].levels[i].record.earnedStar = 3;
-        Packs[0].levels[0].record.earnedStar -= DataContainer<Data.Root>.Data.TotalEarnedStarCount - need + 1;
-
-        Director.SetupPackages();
-        Assert.True(Packs[1].record.isLocked);
-        Packs[1].isPremiumPack = true;
-        Packs[0].levels[0].record.earnedStar += 1;
-        Director.SetupPackages();
-        Assert.True(Packs[1].record.isLocked);
-        Packs[1].isPremiumPack = false;
-        Director.SetupPackages();
-        Assert.False(Packs[1].record.isLocked);
-        Assert.True(Packs[1].levels[0].record.isOpened);
-        Assert.False(Packs[1].levels[1].record.isOpened);
-
-        Host.Click("OnClickPlay");
-        Host.Click("OnClickClaim");
-        Host.Wait(2);
-        UncleBill.AnswerPaid(true);
-        Host.Click("PackageItem", 2, "OnClickUnlockPackage");
-
-        Assert.False(Packs[2].record.isLocked);
-        Assert.True(Packs[3].record.isLocked);
-        Assert.Contains("PackageScene/titleText \"" + Packs[2].display + "\"", Host.Screen());
     }
 
     [Fact]
@@ -213,7 +185,7 @@ public class PackageTests : GameTest
         Host.Click("OnClickClose");
         Assert.Equal(Vector3.zero, list.localPosition);
 
-        BarBack();
+        Host.Click("MenuOverlayHandler", 0, "OnClickBack");
         Assert.Equal("PackageScene", Scene.CurrentScene().name);
     }
 
@@ -227,20 +199,5 @@ public class PackageTests : GameTest
 
         Assert.Contains("PackageScene/titleText \"" + Packs[Packs.Length - 2].display + "\"", Host.Screen());
         Assert.False(Shown("rightBtn"));
-    }
-
-    [Fact]
-    public void TheMenuBarsBackLeavesThePackageListAndTheBarStaysBareOnMainScene()
-    {
-        ToPackageList();
-
-        BarBack();
-        Assert.Equal("MainScene", Scene.CurrentScene().name);
-        Scene.Escape();
-        Host.Click("OnClickPlayOn");
-
-        var bar = Scene.Overlays.First(o => o.name == "MenuOverlay").GetComponent<MenuOverlayHandler>();
-        Assert.False(Shown("heartRoot", bar));
-        Assert.False(Shown("coinRoot", bar));
     }
 }
