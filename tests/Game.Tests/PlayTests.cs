@@ -211,11 +211,14 @@ public class PlayTests : PlayTest
         Assert.Equal(Mahjong.GameState.PLAY, Game.State);
         Assert.Empty(Scene.Popups);
 
-        // Restart asks first, then costs a heart and deals the level again.
+        // Restart asks first (No goes back to the pause menu), then costs a heart and deals the level again.
         var game = Game;
         Host.Click("OnClickPause");
         Host.Click("OnClickRestart");
         Assert.Contains("NewBoardPopup/title \"Restart Game?\"", Host.Screen());
+        Host.Click("OnClickNo");
+        Assert.Equal(new[] { "PausePopup" }, PopupNames());
+        Host.Click("OnClickRestart");
         Host.Click("OnClickYes");
         Assert.NotSame(game, Game);
         Assert.Equal(hearts - 1, HeartManager.GetHeartCount());
@@ -224,6 +227,7 @@ public class PlayTests : PlayTest
         // Exit asks first, then leads to FailPopup.
         Host.Click("OnClickPause");
         Host.Click("OnClickExit");
+        Assert.Contains("NewBoardPopup/title \"Quit Game?\"", Host.Screen());
         Host.Click("OnClickYes");
         Assert.Equal(new[] { "FailPopup" }, PopupNames());
 

@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J26: the exit popup on the main scene's back key, NewBoardPopup from the pause menu, and
-/// the results the rate-us and package-clear popups close with.</summary>
+/// <summary>J26: the exit popup on the main scene's back key, and the results the rate-us and
+/// package-clear popups close with (NewBoardPopup is J11's).</summary>
 public class PopupTests : GameTest
 {
     object result;
@@ -26,29 +26,6 @@ public class PopupTests : GameTest
         Host.Click("OnClickQuit");
 
         Assert.True(EngineHost.QuitRequested);
-    }
-
-    [Fact]
-    public void ThePauseMenuClosesWithRestartOrExitOnlyWhenNewBoardPopupSaysYes()
-    {
-        Boot();
-        Show("PausePopup");
-        Host.Click("OnClickRestart");
-        Assert.Contains("NewBoardPopup/title \"Restart Game?\"", Host.Screen());
-        Host.Click("OnClickNo");
-        Assert.Equal("PausePopup", Scene.CurrentPopup().name);
-        Assert.Null(result);
-
-        Host.Click("OnClickExit");
-        Assert.Contains("NewBoardPopup/btnText \"Quit\"", Host.Screen());
-        Host.Click("OnClickYes");
-        Assert.Equal("Exit", result);
-
-        Show("PausePopup");
-        Host.Click("OnClickRestart");
-        Host.Click("OnClickYes");
-        Assert.Equal("Restart", result);
-        Assert.Null(Scene.CurrentPopup());
     }
 
     [Fact]
