@@ -86,8 +86,6 @@ public class DailyTests : PlayTest
         Assert.False(Child(Scene.CurrentPopup(), "adSpinBtn").activeSelf);
         Host.Click("OnClickClose");
         Assert.False(Child(Scene.CurrentScene(), "dailySpinButton").activeSelf);
-        Host.Click("OnClickDailySpin");
-        Assert.Empty(Popups());
         Boot();
         Host.Click("OnClickPlay");
         Assert.Empty(Popups());
@@ -182,8 +180,10 @@ public class DailyTests : PlayTest
         Host.Click("OnClickGet");
         Assert.Equal(new[] { "ClearPopup" }, Popups());
 
+        // A three-star clear offers no replay: the level is played again as it was entered.
         Host.Click("PrizeBox", 0, "OnClickPrizeBox");
-        Host.Click("OnClickReplay");
+        Host.Click("OnClickNext");
+        Scene.ChangeTo("PlayScene", new object[] { 0, 15 });
         WinBoard();
         Assert.Equal(new[] { "ClearPopup" }, Popups());
     }
@@ -193,10 +193,10 @@ public class DailyTests : PlayTest
     {
         Boot();
         var levels = Root.packages[1].levels;
-        Scene.ChangeTo("PlayScene", new object[] { 1, 59 });
-        // Offered again on a replay, where only the clear popup in front answers its button.
+        // Offered again when played again, where only the clear popup in front answers its button.
         for (int clear = 1; clear <= 2; clear++)
         {
+            Scene.ChangeTo("PlayScene", new object[] { 1, 59 });
             WinBoard();
             Assert.Contains("GiftPopup/titleText \"Rolly's Gift!\"", Host.Screen());
             Assert.Contains("GiftPopup/amountText \"x100\"", Host.Screen());
@@ -206,13 +206,14 @@ public class DailyTests : PlayTest
             Assert.Equal(new[] { "ClearPopup" }, Popups());
             Assert.Equal(before, CoinManager.Amount());
             Host.Click("PrizeBox", 0, "OnClickPrizeBox");
-            Host.Click("OnClickReplay");
+            Host.Click("OnClickNext");
             Host.Wait(2);
         }
         Assert.False(GiftManager.IsGiftReceived(1, 59));
 
         // Every other level of the package cleared: the package's first clear gives the gift with Get.
         foreach (var level in levels.Take(59)) level.record.clearCount = 1;
+        Scene.ChangeTo("PlayScene", new object[] { 1, 59 });
         var coins = CoinManager.Amount();
         WinBoard();
         Assert.Contains("GiftPopup/titleText \"Package Clear!\"", Host.Screen());

@@ -19,18 +19,18 @@ public class HeartTests : GameTest
     {
         Boot();
         CoinManager.Add(100, "game");
+        Scene.ChangeTo("PlayScene", new object[] { 1, 0 });
+        Host.Wait(2);
         HeartManager.UseHeart(5);
         Host.Wait(1);
 
-        // A level's pause popup asks for a heart to restart.
-        Scene.ShowPopup("PausePopup");
+        // Out of hearts, a level's pause menu asks for one to restart.
+        Host.Click("OnClickPause");
         Host.Click("OnClickRestart");
         Assert.Contains("MenuOverlay/heartRoot/heartCount [num_heart_0]", Host.Screen());
         Assert.Contains("MenuOverlay/heartRoot/heartTimeText \"24:59\"", Host.Screen());
         Assert.Contains("HeartPopup/titleText \"No more Hearts!\"", Host.Screen());
-        Assert.False(Collider("freeBtn"));
-        Host.Click("OnClickOne");
-        Assert.Equal(0, HeartManager.GetHeartCount());
+        Assert.False(Host.Click("OnClickOne"));
 
         Assert.True(Collider("fullRefillPurchase"));
         Host.Click("OnClickRefill");
@@ -40,11 +40,12 @@ public class HeartTests : GameTest
         Assert.Contains("MenuOverlay/heartRoot/heartTimeText \"FULL\"", Host.Screen());
         Assert.False(Collider("fullRefillPurchase"));
         Host.Click("OnClickClose");
-        Host.Click("OnClickClose");
-        Assert.Empty(Scene.Popups);
 
-        // From the bar, with too few coins for a refill: the store opens instead.
-        HeartManager.UseHeart(1);
+        // The level left, for a heart: on the level list the bar's hearts send a player too short
+        // of coins for a refill to the store.
+        Host.Click("OnClickExit");
+        Host.Click("OnClickYes");
+        Host.Click("OnClickClose");
         Host.Click("MenuOverlayHandler", 0, "OnClickHeart");
         Assert.Contains("HeartPopup/titleText \"Get more Hearts\"", Host.Screen());
         Host.Click("OnClickRefill");

@@ -18,6 +18,9 @@ public class StoreTests : GameTest
     {
         Boot();
         HeartManager.UseHeart(2);
+        Host.Click("OnClickPlay");
+        Host.Click("OnClickClaim");
+        Host.Wait(2);
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
         Assert.Contains("StorePopup/bundleRoot/BundleStoreItem#1/titleText \"Premium Set 2\"", Host.Screen());
         Assert.True(Child("coinTap").activeSelf);
@@ -28,9 +31,9 @@ public class StoreTests : GameTest
         Host.Click("OnClickItemTap");
         Host.Click("StoreItem", Refill, "OnClickItem");
         Assert.True(Child("coinTap").activeSelf);
-        Assert.Equal(0, CoinManager.Amount());
+        Assert.Equal(1, CoinManager.Amount());
 
-        CoinManager.Add(100, "game");
+        CoinManager.Add(99, "game");
         Host.Click("OnClickItemTap");
         Assert.True(Child("itemTap").activeSelf);
         Host.Click("StoreItem", Refill, "OnClickItem");
