@@ -127,8 +127,8 @@ public class DailyTests : PlayTest
         Assert.Contains("DailyScene/calendar/DayItem#" + Today + "/starRoot/stars_0 [star_daily_", screen);
         var coins = CoinManager.Amount();
         Host.Click("DailyGameRewardItem", 0, "OnClickClaim");
-        Host.Click("DailyGameRewardItem", 0, "OnClickClaim");
-        Host.Click("DailyGameRewardItem", 1, "OnClickClaim");
+        Assert.False(Host.Click("DailyGameRewardItem", 0, "OnClickClaim"));
+        Assert.False(Host.Click("DailyGameRewardItem", 1, "OnClickClaim"));
         Assert.Equal(coins + 100, CoinManager.Amount());
         Assert.Equal(new[] { true, false, false }, pack.record.isRewardReceived);
         Assert.Contains("\"isRewardReceived\":[true,false,false]", PlayerPrefs.GetString(pack.key, ""));

@@ -309,9 +309,8 @@ public class PlayTests : PlayTest
             var items = Field<System.Collections.Generic.List<GameObject>>(tutorial, "items");
             Host.Wait(1);
             Assert.Equal(TutorialManager.TutorialState.ONGOING, TutorialManager.State);
-            // The items wait while the tutorial is on.
-            Host.ClickOn("OnClickHint", "PlayItem", 0);
-            Assert.Empty(Scene.Popups);
+            // The tutorial's curtain covers the items.
+            Assert.False(Host.ClickOn("OnClickHint", "PlayItem", 0));
 
             // A step shows an item to use, a message to tap away, or masks over the pair to take.
             while (TutorialManager.State == TutorialManager.TutorialState.ONGOING)

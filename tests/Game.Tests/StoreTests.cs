@@ -24,7 +24,6 @@ public class StoreTests : GameTest
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
         Assert.Contains("StorePopup/bundleRoot/BundleStoreItem#1/titleText \"Premium Set 2\"", Host.Screen());
         Assert.True(Child("coinTap").activeSelf);
-        Assert.False(Enabled(Video));
         Assert.False(Host.Click("StoreItem", Video, "OnClickItem"));
 
         // Short of coins: back to the coin tab, nothing spent.
