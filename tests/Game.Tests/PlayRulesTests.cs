@@ -106,7 +106,7 @@ public class PlayRulesTests : PlayTest
 
         Assert.Equal(Mahjong.GameState.FAIL, Game.State);
         Assert.Equal(new[] { "FailPopup" }, PopupNames());
-        Assert.Single(Host.Screen().Split('\n').Where(l => l.StartsWith("FailPopup/") && l.EndsWith("stateImage [failed]")));
+        Assert.Single(Host.Screen().Split('\n'), l => l.StartsWith("FailPopup/") && l.EndsWith("stateImage [failed]"));
         Host.Click("OnClickReplay");
         Assert.Equal(hearts - 1, HeartManager.GetHeartCount());
         Assert.NotSame(game, Game);
