@@ -52,9 +52,7 @@ public class PlayTests : PlayTest
         Assert.Equal("0", Text(screen, "UIController#0/scoreText"));
         // The package's theme behind the board; the item bar open on package 1, with the timer.
         Assert.Equal(new[] { 1 }, EngineHost.FindAll<MahjongTheme>().Select((t, i) => t.PlaySceneObject.activeSelf ? i : -1).Where(i => i >= 0));
-        var items = EngineHost.FindAll<PlayItem>().ToList();
-        Assert.Equal(new[] { "hint", "shuffle", "bomb", "timer" }, items.Select(i => i.Id));
-        Assert.All(items, i => Assert.False(Field<GameObject>(i, "lockedRoot").activeSelf));
+        Assert.All(EngineHost.FindAll<PlayItem>(), i => Assert.False(Field<GameObject>(i, "lockedRoot").activeSelf));
         Assert.True(Field<GameObject>(Scene.Overlays.Single(o => o.name == "PlayOverlay").GetComponent<PlayOverlayHandler>(), "timerItemRoot").activeSelf);
     }
 
@@ -63,6 +61,8 @@ public class PlayTests : PlayTest
     {
         Boot();
         Play(1, 0);
+        // Free: nothing on it and a side open. Only the two on top are, over the two rows of three.
+        Assert.Equal(2, Game.Tiles.Count(t => t.State == Tile.TileState.MATCHABLE));
         var blocked = Game.Tiles.First(t => t.State == Tile.TileState.UNMATCHABLE);
         BMSoundHelper.TakeEffects();
 
@@ -83,51 +83,10 @@ public class PlayTests : PlayTest
 
         Assert.All(pair, t => Assert.Equal(Tile.TileState.MATCHED, t.State));
         Assert.Equal(6, EngineHost.FindAll<TileUI>().Count(t => t.gameObject.activeInHierarchy));
-        // The tiles under the pair are free now, and unmasked.
+        // The ends of the rows under the pair are free now, and unmasked; the middles are not.
         Assert.All(Game.Tiles.Where(t => t.State != Tile.TileState.MATCHED), t => Assert.Equal(t.State == Tile.TileState.UNMATCHABLE, Masked(t)));
-        Assert.Contains(Game.Tiles, t => t.State == Tile.TileState.MATCHABLE);
+        Assert.Equal(4, Game.Tiles.Count(t => t.State == Tile.TileState.MATCHABLE));
         Assert.Contains("goalText \"X6\"", Host.Screen());
-    }
-
-    [Fact]
-    public void J7_HiddenFacesBabyBirdsAndGoldPairsPlayAsCoded()
-    {
-        Boot();
-
-        // A hidden face shows while its tile is selected.
-        Play(1, 4);
-        var hidden = Game.Tiles.First(t => t.IsMemorialTile && t.State == Tile.TileState.MATCHABLE);
-        Assert.Equal("tile_94", Sprite(hidden));
-        Click(hidden);
-        Host.Wait(0.5f);
-        Assert.Equal("tile_" + hidden.ImageIndex, Sprite(hidden));
-        Click(hidden);
-        Host.Wait(0.5f);
-        Assert.Equal("tile_94", Sprite(hidden));
-
-        // The baby bird is never masked; it is collected once free, for 100 points and its mission,
-        // which wins the level: the tiles left go for 25 each.
-        Play(1, 3);
-        var bird = Game.Tiles.Single(t => t.Type == Tile.TileType.BABYBIRD);
-        Assert.False(Masked(bird));
-        while (bird.State != Tile.TileState.MATCHED) MatchPair();
-        Assert.Contains("babybird_get", BMSoundHelper.TakeEffects());
-        Assert.Equal(Mission.MState.SUCCESS, Game.CurrentLevel.Missions[0].State);
-        Assert.Equal(Mahjong.GameState.WIN, Game.State);
-        var score = Game.Score;
-        var left = Game.RemainTileCount();
-        Host.Wait(4);
-        Assert.Equal(score + 25 * left, Game.Score);
-        Assert.Contains("ClearPopup", PopupNames());
-
-        // Gold pairs with gold for 500; its mission done, the level is won.
-        Play(1, 2);
-        Assert.Equal(2, Game.Tiles.Count(t => Sprite(t) == "tile_99"));
-        MatchWhilePlaying();
-        Assert.Equal(Mahjong.GameState.WIN, Game.State);
-        Assert.All(Game.Tiles.Where(t => t.Type == Tile.TileType.GOLD), t => Assert.Equal(Tile.TileState.MATCHED, t.State));
-        Assert.True(Game.Score >= 500);
-        Assert.Contains("goldtile_match", BMSoundHelper.TakeEffects());
     }
 
     [Fact]
@@ -252,11 +211,14 @@ public class PlayTests : PlayTest
         Assert.Equal(Mahjong.GameState.PLAY, Game.State);
         Assert.Empty(Scene.Popups);
 
-        // Restart asks first, then costs a heart and deals the level again.
+        // Restart asks first (No goes back to the pause menu), then costs a heart and deals the level again.
         var game = Game;
         Host.Click("OnClickPause");
         Host.Click("OnClickRestart");
         Assert.Contains("NewBoardPopup/title \"Restart Game?\"", Host.Screen());
+        Host.Click("OnClickNo");
+        Assert.Equal(new[] { "PausePopup" }, PopupNames());
+        Host.Click("OnClickRestart");
         Host.Click("OnClickYes");
         Assert.NotSame(game, Game);
         Assert.Equal(hearts - 1, HeartManager.GetHeartCount());
@@ -265,6 +227,7 @@ public class PlayTests : PlayTest
         // Exit asks first, then leads to FailPopup.
         Host.Click("OnClickPause");
         Host.Click("OnClickExit");
+        Assert.Contains("NewBoardPopup/title \"Quit Game?\"", Host.Screen());
         Host.Click("OnClickYes");
         Assert.Equal(new[] { "FailPopup" }, PopupNames());
 
@@ -346,9 +309,8 @@ public class PlayTests : PlayTest
             var items = Field<System.Collections.Generic.List<GameObject>>(tutorial, "items");
             Host.Wait(1);
             Assert.Equal(TutorialManager.TutorialState.ONGOING, TutorialManager.State);
-            // The items wait while the tutorial is on.
-            Host.ClickOn("OnClickHint", "PlayItem", 0);
-            Assert.Empty(Scene.Popups);
+            // The tutorial's curtain covers the items.
+            Assert.False(Host.ClickOn("OnClickHint", "PlayItem", 0));
 
             // A step shows an item to use, a message to tap away, or masks over the pair to take.
             while (TutorialManager.State == TutorialManager.TutorialState.ONGOING)

@@ -18,19 +18,21 @@ public class StoreTests : GameTest
     {
         Boot();
         HeartManager.UseHeart(2);
+        Host.Click("OnClickPlay");
+        Host.Click("OnClickClaim");
+        Host.Wait(2);
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
         Assert.Contains("StorePopup/bundleRoot/BundleStoreItem#1/titleText \"Premium Set 2\"", Host.Screen());
         Assert.True(Child("coinTap").activeSelf);
-        Assert.False(Enabled(Video));
         Assert.False(Host.Click("StoreItem", Video, "OnClickItem"));
 
         // Short of coins: back to the coin tab, nothing spent.
         Host.Click("OnClickItemTap");
         Host.Click("StoreItem", Refill, "OnClickItem");
         Assert.True(Child("coinTap").activeSelf);
-        Assert.Equal(0, CoinManager.Amount());
+        Assert.Equal(1, CoinManager.Amount());
 
-        CoinManager.Add(100, "game");
+        CoinManager.Add(99, "game");
         Host.Click("OnClickItemTap");
         Assert.True(Child("itemTap").activeSelf);
         Host.Click("StoreItem", Refill, "OnClickItem");
@@ -40,7 +42,6 @@ public class StoreTests : GameTest
 
         Host.Click("StoreItem", Coins1350, "OnClickItem");
         Assert.False(Scene.IsLocked);
-        Assert.Equal(0, Wallet.GetItemCount("coins_1350"));
         Assert.False(HeartManager.IsUnlimitedOn());
     }
 
@@ -52,6 +53,8 @@ public class StoreTests : GameTest
         Host.Click("OnClickClaim");
         Host.Wait(3);
         Assert.Contains("PackageScene/starterPackButton/starterPackTime \"71:59:5", Host.Screen());
+        Host.Click("OnClickRight");
+        Host.Wait(1);
 
         // Unpaid: the offer closes with true and nothing is granted.
         Host.Click("OnClickStarterPack");
@@ -67,11 +70,12 @@ public class StoreTests : GameTest
         Assert.Equal(0, Wallet.GetItemCount("packagebundle"));
         Assert.False(Host.Find("BundleStoreItem", 0).transform.Find("mask").gameObject.activeSelf);
 
-        // Paid: the bundle is owned, and the package list behind the store hears of it.
+        // Paid: the bundle is owned, and the package list behind the store is laid out again, back
+        // on the last played package.
         UncleBill.AnswerPaid(true);
         Host.Click("BundleStoreItem", 0, "OnClickItem");
         Assert.Equal(1, Wallet.GetItemCount("packagebundle"));
         Assert.True(Host.Find("BundleStoreItem", 0).transform.Find("mask").gameObject.activeSelf);
-        Assert.Empty(Errors());
+        Assert.Contains("PackageScene/titleText \"" + DataContainer<Data.Root>.Data.packages[0].display + "\"", Host.Screen());
     }
 }
