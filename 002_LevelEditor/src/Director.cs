@@ -98,7 +98,7 @@ public static class Director
 	/// <summary>
 	/// Makes the thumbnail mesh of every level of the package, then calls back. The tiles are laid
 	/// out as UIController.InitTiles lays out the board, centred on its middle, each layer nudged by
-	/// the shadow gap; each gives the corners of its 2x2 cells.
+	/// the shadow gap; each is a quad over its 2x2 cells.
 	/// </summary>
 	public static void BuildLevelMeshDic(int packNum, Action onComplete)
 	{
@@ -115,16 +115,19 @@ public static class Director
 			float centerY = (tiles.Min(t => t[1]) + tiles.Max(t => t[1])) / 2f;
 
 			List<Vector3> vertices = new List<Vector3>();
+			List<int> triangles = new List<int>();
 			foreach (int[] t in tiles)
 			{
 				Vector3 pos = new Vector3((t[0] - centerX) * UIController.TILE_GAP_X + t[2] * UIController.SHADOW_GAP_X,
 					(t[1] - centerY) * UIController.TILE_GAP_Y + t[2] * UIController.SHADOW_GAP_Y) * THUMB_SCALE;
 
+				int first = vertices.Count;
 				vertices.AddRange(new[] { pos - half, pos + new Vector3(half.x, -half.y), pos + new Vector3(-half.x, half.y), pos + half });
+				triangles.AddRange(new[] { first, first + 2, first + 1, first + 1, first + 2, first + 3 });
 			}
 
 			string key = "lv_thumb_" + packNum + "_" + i;
-			Mesh mesh = new Mesh { name = key, vertices = vertices.ToArray() };
+			Mesh mesh = new Mesh { name = key, vertices = vertices.ToArray(), triangles = triangles.ToArray() };
 			mesh.RecalculateBounds();
 			levelMeshes[key] = mesh;
 		}

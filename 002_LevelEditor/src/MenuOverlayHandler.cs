@@ -89,11 +89,11 @@ public class MenuOverlayHandler : MonoBehaviour, IUIOverlay, IHandlerBase
 		heartRoot.SetActive (true);
 		starRoot.SetActive (true);
 		coinRoot.SetActive (true);
+		// The star total, whichever type shows it.
+		starCountText.text = DataContainer<Data.Root>.Data.TotalEarnedStarCount.ToString();
 
 		if (type == Type.PACK)
         {
-			// Only PACK sets the star text; other types leave whatever value was last written.
-			starCountText.text = DataContainer<Data.Root>.Data.TotalEarnedStarCount.ToString();
         }
         else if (type == Type.LEVEL)
         {

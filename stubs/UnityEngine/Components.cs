@@ -109,6 +109,7 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; }
+        public int[] triangles { get; set; }
         public Bounds bounds { get; set; }
 
         /// <summary>The bounds become the box around the vertices.</summary>

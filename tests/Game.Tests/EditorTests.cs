@@ -9,7 +9,7 @@ public class EditorTests : GameTest
 
     void Open()
     {
-        Host.Start(prefs, null, "EditorScene");
+        Boot(scene: "EditorScene");
         editor = (EditorSceneHandler)Host.Front();
     }
 

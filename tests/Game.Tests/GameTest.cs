@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Each test starts from a fresh engine, with the game's statics as in a new process and a PlayerPrefs
-/// file of its own, and fails if the game logged an error (a failed assert, or an exception in a frame).
+/// Each test starts from a fresh engine and a PlayerPrefs file of its own, boots the game as a new process
+/// does, and fails if the game logged an error (a failed assert, or an exception in a frame).
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -18,8 +18,13 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("MAHJONG_PREFS", prefs);
         Environment.SetEnvironmentVariable("MAHJONG_VARIANT", null);
         EngineHost.Reset();
-        // As in a new process: the game's static events have no listeners and its static states
-        // (enums) are at their first value.
+    }
+
+    /// <summary>Boots the game as the example does (a scene given is opened alone instead), as in a
+    /// new process: the game's static events have no listeners and its static states (enums) are at
+    /// their first value.</summary>
+    protected void Boot(string variant = null, string scene = null)
+    {
         foreach (var f in typeof(Director).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
         {
             if (!f.IsLiteral && !f.IsInitOnly && (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.FieldType.IsEnum))
@@ -27,12 +32,7 @@ public abstract class GameTest : IDisposable
                 f.SetValue(null, f.FieldType.IsEnum ? Activator.CreateInstance(f.FieldType) : null);
             }
         }
-    }
-
-    /// <summary>Boots the game as the example does.</summary>
-    protected void Boot(string variant = null)
-    {
-        Host.Start(prefs, variant);
+        Host.Start(prefs, variant, scene);
     }
 
     protected static string[] Errors()

@@ -293,6 +293,9 @@ public class PlayTests : PlayTest
         Boot();
         Assert.Equal(1, LevelData(1, 0).record.clearCount);
         Assert.True(LevelData(1, 1).record.isOpened);
+        // The level list's bar shows the star total.
+        Director.BuildLevelMeshDic(1, () => Scene.ChangeTo("LevelScene", new object[] { 1, 0 }));
+        Assert.Contains("MenuOverlay/starRoot/starCountText \"2\"", Host.Screen());
     }
 
     [Theory]

@@ -132,7 +132,7 @@ public class ProgressTests : PlayTest
         Assert.False(Active(Scene.CurrentScene().transform, "collectionBadge"));
 
         // The rewards are the player's in the wardrobe, after a restart too.
-        Host.Start(prefs);
+        Boot();
         ToPackages();
         Host.Click("OnClickCharacter");
         Assert.All(names.Take(2), name => Assert.False(Active(Tile(name), "typeMark")));
@@ -176,7 +176,7 @@ public class ProgressTests : PlayTest
         Assert.True(Root.GetCharacterItemWithName("ribbon").record.isCollected);
 
         // Had: worn and saved, after a restart too, then taken off and saved.
-        Host.Start(prefs);
+        Boot();
         Assert.Equal(0, Root.character.record.headAcc);
         ToPackages();
         Host.Click("OnClickCharacter");
@@ -254,7 +254,7 @@ public class ProgressTests : PlayTest
         var level = Root.packages[1].levels[5];
         level.record.clearCount = 1;
         level.SaveContext();
-        Host.Start(prefs);
+        Boot();
         Assert.Equal(Quest.STATE.ACHIEVED, QuestManager.Quests.Single(q => q is ClearFruityForest6).State);
 
         // Its reward is claimed once; a goal not reached yet has its claim button off.
@@ -266,7 +266,7 @@ public class ProgressTests : PlayTest
         Assert.Equal(5, CoinManager.Amount());
 
         // Claimed, after a restart too; a second clear shows no banner.
-        Host.Start(prefs);
+        Boot();
         Scene.ChangeTo("CollectionScene");
         item = Achievement("MFJ_ACHIEVE_200");
         Assert.False(Active(item, "claimBtnRoot"));
