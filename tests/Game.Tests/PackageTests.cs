@@ -37,7 +37,7 @@ public class PackageTests : GameTest
 
         var screen = Host.Screen();
         Assert.Contains("PackageScene/titleText \"" + Packs[0].display + "\"", screen);
-        Assert.Contains("PackageScene/starCount \"0 / " + Packs[0].TotalStarCount + "\"", screen);
+        Assert.Contains("PackageScene/starCountRoot/starCount \"0 / " + Packs[0].TotalStarCount + "\"", screen);
         Assert.Contains("PackageItem#0/packImage [packImage_0]", screen);
         Assert.Contains("PackageItem#1/needStarCount \"" + Packs[1].needStarCount + "\"", screen);
         Assert.True(Shown("starCountRoot"));
@@ -181,6 +181,7 @@ public class PackageTests : GameTest
         list.localPosition = Vector3.up;
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
         UncleBill.AnswerPaid(true);
+        Host.Click("OnClickItemTap");
         Host.Click("BundleStoreItem", 0, "OnClickItem");
         Host.Click("OnClickClose");
         Assert.Equal(Vector3.zero, list.localPosition);

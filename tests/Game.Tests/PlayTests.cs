@@ -172,7 +172,7 @@ public class PlayTests : PlayTest
         Assert.Equal(new[] { "ContinuePopup" }, PopupNames());
         var screen = Host.Screen();
         Assert.Contains("ContinuePopup/titleText \"Out of Time!\"", screen);
-        Assert.Contains("ContinuePopup/coinAmount \"60\"", screen);
+        Assert.Contains("ContinuePopup/normalBtnRoot/coinBtnRoot/coinAmount \"60\"", screen);
         Assert.Equal(1, LevelData(1, 1).record.continueCount);
 
         Host.Click("OnClickGiveUp");
@@ -271,7 +271,7 @@ public class PlayTests : PlayTest
             Assert.Equal(new[] { "ClearPopup" }, PopupNames());
             Host.Click("PrizeBox", 0, "OnClickPrizeBox");
             Host.Wait(1);
-            Assert.Contains("PrizeBox#1/priceText \"30\"", Host.Screen());
+            Assert.Contains("PrizeBox#1/priceBtnRoot/priceText \"30\"", Host.Screen());
             Host.Click("OnClickNext");
             Host.Wait(2);
 

@@ -259,7 +259,7 @@ public class ProgressTests : PlayTest
 
         // Its reward is claimed once; a goal not reached yet has its claim button off.
         Scene.ChangeTo("CollectionScene");
-        Assert.False(Achievement("MFJ_ACHIEVE_201").transform.Find("claimButton").GetComponent<BoxCollider>().enabled);
+        Assert.False(Achievement("MFJ_ACHIEVE_201").transform.Find("claimBtnRoot/claimButton").GetComponent<BoxCollider>().enabled);
         var item = Achievement("MFJ_ACHIEVE_200");
         Host.Click(item, "OnClickClaim");
         Host.Click(item, "OnClickClaim");

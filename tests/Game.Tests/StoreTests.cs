@@ -6,8 +6,9 @@ using Xunit;
 /// <summary>J17: the store's coin, video and paid items, the bundles, and the starter pack offer.</summary>
 public class StoreTests : GameTest
 {
-    // The store's items in the order the host gives them.
-    const int Video = 0, Refill = 2, Coins1350 = 3;
+    // The store's items by their place on their tab: coins_10 and coins_1350 on the coin tab,
+    // heart_refill on the item tab.
+    const int Video = 0, Refill = 1, Coins1350 = 1;
 
     static GameObject Child(string name) { return Scene.CurrentPopup().transform.Find(name).gameObject; }
 
@@ -22,12 +23,12 @@ public class StoreTests : GameTest
         Host.Click("OnClickClaim");
         Host.Wait(2);
         Host.Click("MenuOverlayHandler", 0, "OnClickStore");
-        Assert.Contains("StorePopup/bundleRoot/BundleStoreItem#1/titleText \"Premium Set 2\"", Host.Screen());
         Assert.True(Child("coinTap").activeSelf);
         Assert.False(Host.Click("StoreItem", Video, "OnClickItem"));
 
         // Short of coins: back to the coin tab, nothing spent.
         Host.Click("OnClickItemTap");
+        Assert.Contains("StorePopup/itemTap/bundleRoot/BundleStoreItem#1/titleText \"Premium Set 2\"", Host.Screen());
         Host.Click("StoreItem", Refill, "OnClickItem");
         Assert.True(Child("coinTap").activeSelf);
         Assert.Equal(1, CoinManager.Amount());
@@ -40,6 +41,7 @@ public class StoreTests : GameTest
         Assert.Equal(5, HeartManager.GetHeartCount());
         Assert.False(Enabled(Refill));
 
+        Host.Click("OnClickCoinTap");
         Host.Click("StoreItem", Coins1350, "OnClickItem");
         Assert.False(Scene.IsLocked);
         Assert.False(HeartManager.IsUnlimitedOn());
@@ -65,6 +67,7 @@ public class StoreTests : GameTest
         Assert.False(HeartManager.IsUnlimitedOn());
 
         Host.Click("OnClickStore");
+        Host.Click("OnClickItemTap");
         Host.Click("BundleStoreItem", 0, "OnClickItem");
         Assert.False(Scene.IsLocked);
         Assert.Equal(0, Wallet.GetItemCount("packagebundle"));
