@@ -476,12 +476,13 @@ public class Level
     List<int> lastRoundTiles        = new List<int>();
     List<int> sourceIndexes         = new List<int>();
     sourceIndexes.AddRange(_tilePool);
-    // The extras are drawn without repeats, so no face gets more than one pair beyond the full
-    // passes.
+    // The extras are drawn without repeats while faces remain, so no face gets more than one pair
+    // beyond the full passes; a pool of fewer faces than extras gives the rest from all its faces.
     while (lastRoundTileCounter < lastRoundTileCount)
     {
-      currentIndex = sourceIndexes[UnityEngine.Random.Range(0, sourceIndexes.Count)];
-      if (lastRoundTiles.Contains(currentIndex) == false)
+      currentIndex = sourceIndexes.Count > 0 ? sourceIndexes[UnityEngine.Random.Range(0, sourceIndexes.Count)]
+                                             : _tilePool[UnityEngine.Random.Range(0, _tilePool.Count)];
+      if (lastRoundTiles.Contains(currentIndex) == false || sourceIndexes.Count == 0)
       {
         lastRoundTiles.Add(currentIndex);
         ++lastRoundTileCounter;

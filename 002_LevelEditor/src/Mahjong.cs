@@ -238,8 +238,11 @@ public class Mahjong : ITileListener
 
     public void Hint()
 	{
-        // GetMatchablePair returns two null entries when fewer than two free tiles exist; the
-        // assert checks length only, not content.
+        // GetMatchablePair needs a free pair, which a board that is ending may lack; then there
+        // is nothing to show.
+        if (GetMatchablePairCount() == 0)
+            return;
+
         Tile[] matches = GetMatchablePair();
 		Debugger.Assert(matches.Length == 2);	
 
@@ -303,6 +306,12 @@ public class Mahjong : ITileListener
                     matchables.Add(tile);
                 }
             }
+        }
+
+        // A lone free tile gets the first still-blocked tile as its partner, as after each pair.
+        if (matchables.Count == 1)
+        {
+            matchables.Add(shuffleTiles.Find((t) => { return t.State == Tile.TileState.UNMATCHABLE; }));
         }
 
         System.Random rnd = new System.Random();

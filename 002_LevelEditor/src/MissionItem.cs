@@ -269,8 +269,9 @@ public class MissionItem : BMRecycler {
             return;
         }
 
-        // Pausing by id reaches every tween with this id, including those on other mission items.
-        Holoville.HOTween.HOTween.Pause("missionWarning");
+        // Killing by id reaches every tween with this id, including those on other mission items;
+        // the next tick at ten seconds or less starts a new one.
+        Holoville.HOTween.HOTween.Kill("missionWarning");
         goalText.transform.localScale = Vector3.one;
         // Resets to the TIME text tint, not to textOriginColor.
         goalText.color = new Color32(245, 255, 137, 255);
@@ -282,7 +283,7 @@ public class MissionItem : BMRecycler {
     /// is set.
     /// </summary>
     private void StopTimeWarningEffect() {
-        Holoville.HOTween.HOTween.Pause("missionWarning");
+        Holoville.HOTween.HOTween.Kill("missionWarning");
         goalText.transform.localScale = Vector3.one;
         goalText.color = new Color32(245, 255, 137, 255);
         onWarning = false;

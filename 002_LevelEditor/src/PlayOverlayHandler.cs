@@ -242,6 +242,8 @@ public class PlayOverlayHandler : UnityEngine.MonoBehaviour, IUIOverlay, IHandle
 		default:
 			break;
 		}
+
+		SetSubGadget(index);
 	}
 
     void SetSubGadget(int index)

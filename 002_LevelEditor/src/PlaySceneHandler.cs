@@ -63,7 +63,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 	void Update ()
 	{
 #if UNITY_EDITOR
-        if (Input.GetKey (KeyCode.A)) {
+        if (Input.GetKeyDown (KeyCode.A)) {
 			StartCoroutine (CoLevelStartTest ());
 		}
 #endif
@@ -75,7 +75,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
             RestartGame ();
             yield return new WaitForSeconds (3f);
 #if UNITY_EDITOR
-            Debug.LogError ("CoLevelStartTest " + i + 1);
+            Debug.LogError ("CoLevelStartTest " + (i + 1));
 #endif
         }
         Time.timeScale = 1f;
@@ -225,7 +225,9 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
     }
 
     void OnApplicationQuit() {
-        HeartManager.UseHeart(1);
+        // Quitting a level costs a heart, unless it was won.
+        if (mahjong == null || mahjong.State != Mahjong.GameState.WIN)
+            HeartManager.UseHeart(1);
     }
 
 	void PauseGame () {

@@ -77,9 +77,9 @@ public class Tile {
 	{
 		tileState = TileState.UNMATCHABLE;
 
-		// Reset undoes shuffles by restoring the image index, but the type from the last shuffle
-		// is kept.
+		// Reset undoes shuffles by restoring the image index and the type it gives.
 		imageIndex = originImageIndex;
+		SetTypeByIndex(imageIndex);
 
 		SetMatchable(false);
 	}

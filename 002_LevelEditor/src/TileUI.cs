@@ -284,6 +284,8 @@ public class TileUI : BMRecycler
 
         if (isHintOn)
         {
+            // The hint's colour tween is stopped, or it would later paint over the select colour.
+            HOTween.Kill("tileHint" + X.ToString() + "_" + Y.ToString() + "_" + Z.ToString());
             tileImage.color = Color.white;
             hintEffectRoot.SetActive(false);
         }
@@ -348,10 +350,9 @@ public class TileUI : BMRecycler
         tileImage.color = HINT_START_COLOR;
 
         Sequence seq = new Sequence();
-        // The ID joins X, Y and Z with no separator, so different positions can share an ID
-        // (1,12,0 and 11,2,0 both give "tileHint1120"); Kill by this ID then stops every sequence
-        // with that ID.
-        string tweenID = "tileHint" + X.ToString() + Y.ToString() + Z.ToString();
+        // The ID joins X, Y and Z with separators, so each position has its own ID ("tileHint1_12_0"
+        // and "tileHint11_2_0"); Kill by this ID stops this tile's sequence only.
+        string tweenID = "tileHint" + X.ToString() + "_" + Y.ToString() + "_" + Z.ToString();
         seq.id = tweenID;
         seq.AppendCallback(() =>
         {
@@ -374,7 +375,7 @@ public class TileUI : BMRecycler
     // couroutine for hint animation
     private IEnumerator CoHintAnim()
     {
-        string tweenID = "tileHint" + X.ToString() + Y.ToString() + Z.ToString();
+        string tweenID = "tileHint" + X.ToString() + "_" + Y.ToString() + "_" + Z.ToString();
         HOTween.Kill(tweenID);
 
         hintEffectRoot.SetActive(true);
@@ -389,7 +390,7 @@ public class TileUI : BMRecycler
     {
         isHintOn = false;
 
-        string tweenID = "tileHint" + X.ToString() + Y.ToString() + Z.ToString();
+        string tweenID = "tileHint" + X.ToString() + "_" + Y.ToString() + "_" + Z.ToString();
         HOTween.Kill(tweenID);
 
         tileImage.color = Color.white;

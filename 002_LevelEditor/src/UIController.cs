@@ -310,7 +310,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
             else
             {
                 missionItem = BMPool.GetItem("MissionItem", missionRoot.transform).GetComponent<MissionItem>();
-                missionItem.transform.localPosition = positions[i];
+                missionItem.transform.localPosition = positions[missionItems.Count(m => m.Type != Mission.MType.TIME)];
                 missionItem.transform.localScale = new Vector3(0.65f, 0.65f, 1f);
             }
             
@@ -941,6 +941,13 @@ public class UIController : MonoBehaviour, IMahjongInterface
                 while (mahjong.State == Mahjong.GameState.PAUSE)
                 {
                     yield return new WaitForSeconds(0.1f);
+                }
+
+                // A game that ended during the bomb ends the bomb too.
+                if (mahjong.State != Mahjong.GameState.PLAY)
+                {
+                    mahjong.IsBombOn = false;
+                    yield break;
                 }
             }
         }

@@ -136,6 +136,26 @@ public class PlayRulesTests : PlayTest
         Host.Wait(3);
         Assert.Equal(0, Game.RemainTileCount());
         Assert.Equal(Mahjong.GameState.WIN, Game.State);
+
+        // A bomb the time runs out on stops with its first pair; the board it leaves, with no free
+        // pair, is played on with more time, and a hint there shows nothing.
+        Wallet.Gain("bomb", 1);
+        Wallet.Gain("timer", 1);
+        Wallet.Gain("hint", 1);
+        Layout(1, 0, Row(5, 1, 2, 3, 4, 1, 2, 3, 4, 5), 1, 60);
+        Play(1, 0);
+        while (Game.CurrentLevel.Missions[0].GetRemainAmount() > 1) Host.Wait(0.1f);
+        Host.Wait(0.8f);
+        Host.ClickOn("OnClickBomb", "PlayItem", 2);
+        Host.Wait(1);
+        Assert.Equal(Mahjong.GameState.TIMEOVER, Game.State);
+        Assert.Equal(8, Game.RemainTileCount());
+        Host.Click("OnClickUse");
+        Host.Wait(1);
+        Assert.Equal(Mahjong.GameState.PLAY, Game.State);
+        Host.ClickOn("OnClickHint", "PlayItem", 0);
+        Assert.Equal(0, Wallet.GetItemCount("hint"));
+        Assert.DoesNotContain(Game.Tiles, t => t.State != Tile.TileState.MATCHED && UI(t).IsHintOn);
     }
 
     [Fact]
@@ -170,6 +190,12 @@ public class PlayRulesTests : PlayTest
         Host.ClickOn("OnClickHint", "PlayItem", 0);
 
         Assert.All(Game.Tiles.Where(t => t.State != Tile.TileState.MATCHED), t => Assert.True(UI(t).IsHintOn));
+
+        // A glowing tile selected keeps the select colour once the glow has run its course.
+        var tile = UI(Game.Tiles.First(t => t.State != Tile.TileState.MATCHED));
+        Host.Click(tile, "OnClickTile");
+        Host.Wait(3);
+        Assert.Equal(Field<Color>(tile, "SELECT_COLOR"), Field<tk2dSlicedSprite>(tile, "tileImage").color);
     }
 
     [Fact]
@@ -254,6 +280,11 @@ public class PlayRulesTests : PlayTest
         var data = Layout(1, 0, Row(0, 0, 0, 0));
         data.tileSet = new[] { 7 };
         data.spTileSet = new[] { false, false };
+        Play(1, 0);
+        Assert.All(Game.Tiles, t => Assert.Equal("tile_7", Sprite(t)));
+
+        // A set that lists a face again gives it again.
+        data.tileSet = new[] { 7, 7, 7 };
         Play(1, 0);
         Assert.All(Game.Tiles, t => Assert.Equal("tile_7", Sprite(t)));
     }

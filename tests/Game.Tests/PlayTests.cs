@@ -157,6 +157,15 @@ public class PlayTests : PlayTest
         Assert.Equal(80, CoinManager.Amount());
         Assert.Equal(150, Game.CurrentLevel.Missions[1].TargetAmount);
         Assert.Equal(new[] { 0, 1, 0, 1 }, new[] { Game.HintUsed, Game.ShuffleUsed, Game.BombUsed, Game.TimerUsed });
+
+        // A shuffle with one plain tile free beside a gold pair deals it a pair with the tile it blocks.
+        Wallet.Gain("shuffle", 1);
+        Layout(1, 0, new[] { "0100000000", "0100020000", "9900040000", "9900080000" });
+        Play(1, 0);
+        Host.ClickOn("OnClickShuffle", "PlayItem", 1);
+        Host.Wait(3);
+        Assert.False(Game.IsShuffleOn);
+        Assert.Equal(new[] { 1, 1, 99, 99 }, Game.Tiles.Select(t => t.ImageIndex).OrderBy(f => f).ToArray());
     }
 
     [Fact]
