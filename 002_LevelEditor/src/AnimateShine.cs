@@ -9,11 +9,11 @@ using PriveLio.Diagnostics;
 public class AnimateShine : MonoBehaviour {
 
 	void OnEnable() {
-		StartCoroutine (CoAnimateShine ());
+		StartCoroutine ("CoAnimateShine");
 	}
 
 	void OnDisable() {
-		StopCoroutine (CoAnimateShine ());
+		StopCoroutine ("CoAnimateShine");
 	}
 
 	IEnumerator CoAnimateShine() {

@@ -537,7 +537,7 @@ public class CommonFunc
 		// The install day counts as day 1, so this is true through day 7 of play.
 		int daysPast = interval.Days + 1;
 
-		return daysPast < 7;
+		return daysPast <= 7;
 	}
 
 	public static bool IsSevenDayRewardExpired() {

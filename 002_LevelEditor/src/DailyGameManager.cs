@@ -92,8 +92,8 @@ public class DailyGameManager : SingletonMonoBehaviour<DailyGameManager>
 
     public int GetDayIndexByDateInternal(System.DateTime target)
     {
-        int targetMonth = calendar.AddMonths(target, -DAILY_START_DATE.Month).Month;
-        targetMonth = targetMonth == 12 ? 0 : targetMonth;
+        int targetMonth = (target.Year - DAILY_START_DATE.Year) * 12 + target.Month - DAILY_START_DATE.Month;
+        targetMonth = targetMonth < 0 ? 0 : targetMonth;
 
         return targetMonth;
     }

@@ -131,7 +131,7 @@ public class DailySpinPopupHandler : MonoBehaviour, IPopupWnd
         {
             DWATTHelper.logEvent("RewardAds", new object[] { "DailySpinPopup", "Show" });
         }
-        else
+        else if (isRewardSpin)
         {
             DWATTHelper.logEvent("RewardAds", new object[] { "DailySpinPopup", "RequestFail" });
         }

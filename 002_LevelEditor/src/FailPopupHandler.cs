@@ -62,7 +62,7 @@ public class FailPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 				lvNumTitle.text = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(month) + " " + (level.LevelNumber + 1);
 
 				// 버튼 상태 설정
-				bool isTodayBoard = (level.LevelNumber + 1 == CommonFunc.Today.Day);
+				bool isTodayBoard = (level.PackNumber == DailyGameManager.GetCurrentDailyMonth() && level.LevelNumber + 1 == CommonFunc.Today.Day);
 				bool isNormalPlayed = lvData.record.clearCount > 0;
 
 				// Today's board, or one already cleared, gets a plain retry. Any other daily board

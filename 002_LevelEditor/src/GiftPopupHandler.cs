@@ -75,6 +75,10 @@ public class GiftPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 				itemType = (string)args[1];
 				itemAmount = (int)args[2];
 			}
+			else {
+				itemType = null;
+				itemAmount = 0;
+			}
 		}
 
 		SetUI();

@@ -280,9 +280,12 @@ public class HeartManager : SingletonMonoBehaviour<HeartManager>
 
     public float ExpectedHeartFullTime()
     {
-        // Example: 3 of 5 hearts with 300 s remaining gives 2 × 1500 + 300 = 3300 s.
+        // Example: 3 of 5 hearts with 300 s remaining on the heart in progress gives 300 + 1500 =
+        // 1800 s; full hearts need none.
         int needHearts = MaxHeartCount - HeartCount;
-        float needTime = needHearts * HEART_EARN_TIME;
+        if (needHearts <= 0)
+            return 0;
+        float needTime = (needHearts - 1) * HEART_EARN_TIME;
         return needTime + RemainTime;
     }
 
@@ -380,6 +383,9 @@ public class HeartManager : SingletonMonoBehaviour<HeartManager>
         if (DateTime.TryParse(savedTimeString, out savedTime))
         {
             TimeSpan gap = DateTime.Now - savedTime;
+            // A clock set back gives no time away rather than a negative one.
+            if (gap < TimeSpan.Zero)
+                gap = TimeSpan.Zero;
             int savedElapsed = PlayerPrefs.GetInt(PREFIX + "HEART_ELAPSED", 0);
 
             // Time away plus saved progress: 3200 s away + 400 s saved = 3600 s, giving 2 hearts

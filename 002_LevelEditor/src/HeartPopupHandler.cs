@@ -196,6 +196,7 @@ public class HeartPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 
 			CoinManager.Use(FULL_REFILL_PRICE, "Heart_refill");
 			HeartManager.GainHeart(6);
+			SetFreeBtn();
 		}
 	}
 }

@@ -36,13 +36,14 @@ public class RandomPrizePicker {
     private RandomPrizePicker() {
     }
 
+    static System.Random picker = new System.Random();
+
     /// <summary>
-    /// A new generator is made on every access, seeded from only the low 16 bits of the clock, so
-    /// rolls made close together may share a seed.
+    /// One generator, seeded once, makes every roll, so rolls made close together differ.
     /// </summary>
     static System.Random Picker {
         get {
-            return new System.Random((int)DateTime.Now.Ticks & 0x0000FFFF);
+            return picker;
         }
     }
 

@@ -402,7 +402,7 @@ public class Rolly : BMRecycler
 		}
 		else if(item.category == Data.CharacterItem.Category.Set)
 		{
-			UndressAll();
+			Undress(item);
 
 			for(int i=0;i<(int)Data.CharacterItem.Category.Set;++i)
 			{
