@@ -600,7 +600,7 @@ public sealed class DataBuilder: TypeModel {
             ProtoWriter.WriteFieldHeader(2, WireType.String, writer);
             ProtoWriter.WriteString(obj.display, writer);
         }
-        // NeedStarCount and maxBoardSize are omitted when zero, and isPublished and isPremiumPack
+        // needStarCount and maxBoardSize are omitted when zero, and isPublished and isPremiumPack
         // when false. On load these stay at whatever value obj already holds.
         if(obj.needStarCount != default(int)) {
             ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
@@ -796,9 +796,8 @@ public sealed class DataBuilder: TypeModel {
                 // existing instance rather than replacing it. A new instance is created only when
                 // none exists.
                 var __gameData = obj.gameData;
-                var __tmp_gameData = __gameData;
                 SubItemToken __tmp_token0 = ProtoReader.StartSubItem(reader);
-                __gameData = Read(__tmp_gameData, reader);
+                __gameData = Read(__gameData, reader);
                 ProtoReader.EndSubItem(__tmp_token0, reader);
                 // A null result leaves the existing gameData in place.
                 if(__gameData != null) obj.gameData = __gameData;
@@ -830,9 +829,8 @@ public sealed class DataBuilder: TypeModel {
                 if(obj == null) ProtoReader.NoteObject(obj = new Data.Root(), reader);
                 // As with gameData, the existing character is merged into rather than replaced.
                 var __character = obj.character;
-                var __tmp_character = __character;
                 SubItemToken __tmp_token1 = ProtoReader.StartSubItem(reader);
-                __character = Read(__tmp_character, reader);
+                __character = Read(__character, reader);
                 ProtoReader.EndSubItem(__tmp_token1, reader);
                 if(__character != null) obj.character = __character;
                 break;
