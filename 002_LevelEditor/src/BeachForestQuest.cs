@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// Quest met once level 7 of package 3 (index 6) has been cleared at least once.
 /// </summary>
@@ -45,11 +43,11 @@ public class ClearBeachForest7 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             // These asserts only report bad indices; the lookup below still throws if one is out
             // of range.
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -61,14 +59,14 @@ public class ClearBeachForest7 : MahjongQuest
     {
         // Each call adds a handler, so a second call without EndTracking makes OnClearedLevel run
         // twice for each event.
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
         // A new delegate to the same method on the same instance compares equal, so this removes
         // the handler added in BeginTracking.
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -96,9 +94,7 @@ public class ClearBeachForest7 : MahjongQuest
         // count is 0 and the first clear is missed.
         if (clearedData.record.clearCount == 1)
         {
-            // Compares against the literal 6, which equals LV_INDEX, and 3, which equals PACKAGE;
-            // change these together.
-            if (level.PackNumber == 3 && level.LevelNumber == 6)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -141,9 +137,9 @@ public class ClearBeachForest13 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -153,12 +149,12 @@ public class ClearBeachForest13 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -181,7 +177,7 @@ public class ClearBeachForest13 : MahjongQuest
         {
             // LevelNumber is compared with the zero-based LV_INDEX, the same as in
             // ClearBeachForest7.
-            if (level.PackNumber == 3 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -223,9 +219,9 @@ public class ClearBeachForest35 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -235,12 +231,12 @@ public class ClearBeachForest35 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -261,7 +257,7 @@ public class ClearBeachForest35 : MahjongQuest
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 3 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -303,9 +299,9 @@ public class ClearBeachForest52 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -315,12 +311,12 @@ public class ClearBeachForest52 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -341,7 +337,7 @@ public class ClearBeachForest52 : MahjongQuest
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 3 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -384,9 +380,9 @@ public class ClearBeachForest58 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -396,12 +392,12 @@ public class ClearBeachForest58 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -422,7 +418,7 @@ public class ClearBeachForest58 : MahjongQuest
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 3 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }

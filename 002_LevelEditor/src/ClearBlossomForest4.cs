@@ -51,10 +51,10 @@ public class ClearBlossomForest4 : MahjongQuest
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
 
-            PriveLio.Diagnostics.Debugger.Assert(3 >= 0);
-            PriveLio.Diagnostics.Debugger.Assert(3 < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
 
-            return DataContainer<Data.Root>.Data.packages[PACKAGE].levels[3].record.clearCount > 0;
+            return DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record.clearCount > 0;
         }
     }
 
@@ -84,12 +84,12 @@ public class ClearBlossomForest4 : MahjongQuest
 
     void OnClearedLevel(Level level)
     {
-        var lv = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[3];
+        var lv = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Reacts only to the first clear (clearCount == 1) of pack 2, level index 3. It relies on
         // the count being incremented before the event.
         if (lv.record.clearCount == 1 &&
             level.PackNumber == PACKAGE &&
-            level.LevelNumber == 3)
+            level.LevelNumber == LV_INDEX)
         {
             State = PriveLio.Quest.STATE.ACHIEVED;
         }

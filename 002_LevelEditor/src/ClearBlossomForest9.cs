@@ -54,7 +54,7 @@ public class ClearBlossomForest9 : MahjongQuest
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
 
-            return DataContainer<Data.Root>.Data.packages[PACKAGE].levels[8].record.clearCount > 0;
+            return DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record.clearCount > 0;
         }
     }
 
@@ -85,12 +85,12 @@ public class ClearBlossomForest9 : MahjongQuest
 
     void OnClearedLevel(Level level)
     {
-        var lv = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[8];
+        var lv = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Only the first clear (clearCount == 1) of pack 2, level index 8 sets ACHIEVED. This
         // relies on the record being updated before the event.
         if (lv.record.clearCount == 1 &&
             level.PackNumber == PACKAGE &&
-            level.LevelNumber == 8)
+            level.LevelNumber == LV_INDEX)
         {
             State = PriveLio.Quest.STATE.ACHIEVED;
         }

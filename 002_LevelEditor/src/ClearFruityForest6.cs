@@ -51,10 +51,10 @@ public class ClearFruityForest6 : MahjongQuest
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
 
-            PriveLio.Diagnostics.Debugger.Assert(5 >= 0);
-            PriveLio.Diagnostics.Debugger.Assert(5 < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
 
-            return DataContainer<Data.Root>.Data.packages[PACKAGE].levels[5].record.clearCount > 0;
+            return DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record.clearCount > 0;
         }
     }
 
@@ -85,12 +85,12 @@ public class ClearFruityForest6 : MahjongQuest
 
     void OnClearedLevel(Level level)
     {
-        var lv = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[5];
+        var lv = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Reacts only to the first clear (clearCount == 1) of pack 1, level index 5. The count
         // must already be incremented when the event is raised.
         if (lv.record.clearCount == 1 &&
             level.PackNumber == PACKAGE &&
-            level.LevelNumber == 5)
+            level.LevelNumber == LV_INDEX)
         {
             State = PriveLio.Quest.STATE.ACHIEVED;
         }

@@ -52,7 +52,7 @@ public class ClearGreenForest25 : MahjongQuest
 		get 
 		{
 			Debugger.Assert(DataContainer<Data.Root>.Data != null);
-			Debugger.Assert(0 < DataContainer<Data.Root>.Data.packages.Length);
+			Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
 			Debugger.Assert(DataContainer<Data.Root>.Data.packages[PACKAGE] != null);
 			Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
 			return DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record.clearCount > 0;	
@@ -72,10 +72,10 @@ public class ClearGreenForest25 : MahjongQuest
 	
 	public override string GetProgress()
 	{
-		int A = IsAchieved ? 1 : 0;
-		int B = 1;
+		int cur = IsAchieved ? 1 : 0;
+		int max = 1;
 		// The total is always one: "1/1" after any clear, otherwise "0/1".
-		return string.Format("{0}/{1}", A, B);
+		return string.Format("{0}/{1}", cur, max);
 	}
 	
 	void OnAchieved()

@@ -72,10 +72,10 @@ public class ClearMagicalForest22 : MahjongQuest
 	
 	public override string GetProgress()
 	{
-		int A = IsAchieved ? 1 : 0;
-		int B = 1;
+		int cur = IsAchieved ? 1 : 0;
+		int max = 1;
 		// The total is always one: "1/1" after any clear, otherwise "0/1".
-		return string.Format("{0}/{1}", A, B);
+		return string.Format("{0}/{1}", cur, max);
 	}
 	
 	void OnAchieved()

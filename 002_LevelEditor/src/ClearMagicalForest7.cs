@@ -72,10 +72,10 @@ public class ClearMagicalForest7 : MahjongQuest
 	
 	public override string GetProgress()
 	{
-		int A = IsAchieved ? 1 : 0;
-		int B = 1;
+		int cur = IsAchieved ? 1 : 0;
+		int max = 1;
 		// The total is always one: "1/1" after any clear, otherwise "0/1".
-		return string.Format("{0}/{1}", A, B);
+		return string.Format("{0}/{1}", cur, max);
 	}
 	
 	void OnAchieved()
@@ -90,9 +90,9 @@ public class ClearMagicalForest7 : MahjongQuest
 	void OnClearedLevel(Level level)
 	{
 		//  This is the clear count, we want to check after the first clear.
-		if(DataContainer<Data.Root>.Data.packages[PACKAGE].levels[6].record.clearCount==1
+		if(DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record.clearCount==1
 			&& level.PackNumber==PACKAGE
-			&& level.LevelNumber==6)
+			&& level.LevelNumber==LV_INDEX)
 		{
 			this.State = STATE.ACHIEVED;
 		}

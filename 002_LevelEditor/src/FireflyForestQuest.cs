@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// Quest met once level 5 of package 4 (index 4) has been cleared at least once; all quests in this
 /// file use group 5.
@@ -46,11 +44,11 @@ public class ClearFireflyForest5 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             // Debugger asserts only report bad indices; the array access below still throws on
             // one.
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -61,14 +59,14 @@ public class ClearFireflyForest5 : MahjongQuest
     public override void BeginTracking()
     {
         // Each call adds another handler, so calls must be paired one to one with EndTracking.
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
         // Delegates to the same method and instance compare equal, so this new delegate removes
         // the earlier one.
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -96,9 +94,8 @@ public class ClearFireflyForest5 : MahjongQuest
         // achieved.
         if (clearedData.record.clearCount == 1)
         {
-            // The literal 4 duplicates PACKAGE, and LevelNumber is matched to the zero-based
-            // LV_INDEX; keep both in step with the constants.
-            if (level.PackNumber == 4 && level.LevelNumber == LV_INDEX)
+            // LevelNumber is matched to the zero-based LV_INDEX.
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -140,9 +137,9 @@ public class ClearFireflyForest10 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -152,12 +149,12 @@ public class ClearFireflyForest10 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -178,7 +175,7 @@ public class ClearFireflyForest10 : MahjongQuest
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 4 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -220,9 +217,9 @@ public class ClearFireflyForest17 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -232,12 +229,12 @@ public class ClearFireflyForest17 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -258,7 +255,7 @@ public class ClearFireflyForest17 : MahjongQuest
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 4 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -300,9 +297,9 @@ public class ClearFireflyForest21 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -312,12 +309,12 @@ public class ClearFireflyForest21 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -338,7 +335,7 @@ public class ClearFireflyForest21 : MahjongQuest
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 4 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -380,9 +377,9 @@ public class ClearFireflyForest45 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -392,12 +389,12 @@ public class ClearFireflyForest45 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -418,7 +415,7 @@ public class ClearFireflyForest45 : MahjongQuest
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 4 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -460,9 +457,9 @@ public class ClearFireflyForest50 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -472,12 +469,12 @@ public class ClearFireflyForest50 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -498,7 +495,7 @@ public class ClearFireflyForest50 : MahjongQuest
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 4 && level.LevelNumber == LV_INDEX)
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }

@@ -55,7 +55,7 @@ public class ClearLotusForest11 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -89,7 +89,7 @@ public class ClearLotusForest11 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Equality with 1 limits the change to the first clear of this level; later clears read 2
         // or more and leave State alone. Pack and level must both match the zero-based constants.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
@@ -137,7 +137,7 @@ public class ClearLotusForest22 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -164,7 +164,7 @@ public class ClearLotusForest22 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[21] in pack 8; a repeat clear reads 2 and is
         // skipped.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
@@ -211,7 +211,7 @@ public class ClearLotusForest31 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -238,7 +238,7 @@ public class ClearLotusForest31 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[30] in pack 8; repeat clears are skipped.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
         {
@@ -288,7 +288,7 @@ public class ClearLotusForest37 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -315,7 +315,7 @@ public class ClearLotusForest37 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[36] in pack 8; repeat clears are skipped.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
         {
@@ -332,8 +332,7 @@ public class ClearLotusForest4 : MahjongQuest
 {
     private const int PACKAGE = 8;  /* 연꽃 숲 */
     /// <summary>
-    /// Zero-based: level 4 is levels[3]. Description and ID use 4, and the getters below use the
-    /// literal 3, so all of them move together.
+    /// Zero-based: level 4 is levels[3]. Description and ID use 4 and must move with it.
     /// </summary>
     private const int LV_INDEX = 3;
 
@@ -366,9 +365,7 @@ public class ClearLotusForest4 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            // The literal 3 is the same slot LV_INDEX names, and it is the slot the asserts above
-            // check.
-            return vPack.levels[3].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -395,10 +392,10 @@ public class ClearLotusForest4 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[3];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[3] in pack 8; repeat clears read 2 or more and
         // are skipped.
-        if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == 3)          // 대상 Lv면
+        if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
         {
             State = STATE.ACHIEVED;                                                                                 /* 완료 : OnAchieved() */
         }
@@ -443,7 +440,7 @@ public class ClearLotusForest50 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -470,7 +467,7 @@ public class ClearLotusForest50 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[49] in pack 8; repeat clears are skipped.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
         {

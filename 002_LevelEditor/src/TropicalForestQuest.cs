@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// Quest met once level 16 of package 5 has been cleared at least once. LV_INDEX is zero-based, so
 /// 15 is the 16th level shown to the player.
@@ -49,10 +47,10 @@ public class ClearTropicalForest16 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             // Debugger asserts only report a bad index; the array access below still fails on one.
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -64,14 +62,14 @@ public class ClearTropicalForest16 : MahjongQuest
     {
         // Each call adds one more handler, so OnClearedLevel runs once per BeginTracking call
         // until EndTracking removes it.
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
         // Removal works on a new delegate because delegates to the same method on the same
         // instance compare equal.
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -93,15 +91,12 @@ public class ClearTropicalForest16 : MahjongQuest
     /// </summary>
     void OnClearedLevel(Level level)
     {
-        // Level numbers here are one-based; the event compares against clearLevel - 1, that is 15.
-        int clearLevel = 16;
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Needs the record to be updated before this handler runs; a count of 2 or more never sets
         // the state here, and IsAchieved covers those cases.
         if (clearedData.record.clearCount == 1)
         {
-            // PackNumber 5 repeats PACKAGE and must change along with it.
-            if (level.PackNumber == 5 && level.LevelNumber == (clearLevel - 1))
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }
@@ -143,9 +138,9 @@ public class ClearTropicalForest27 : MahjongQuest
     {
         get
         {
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(PACKAGE >= 0);
             PriveLio.Diagnostics.Debugger.Assert(PACKAGE < DataContainer<Data.Root>.Data.packages.Length);
-            PriveLio.Diagnostics.Debugger.Assert(true);
+            PriveLio.Diagnostics.Debugger.Assert(LV_INDEX >= 0);
             PriveLio.Diagnostics.Debugger.Assert(LV_INDEX < DataContainer<Data.Root>.Data.packages[PACKAGE].levels.Length);
             Data.Level.Record levelRecord = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX].record;
 
@@ -155,12 +150,12 @@ public class ClearTropicalForest27 : MahjongQuest
 
     public override void BeginTracking()
     {
-        ClearPopupHandler.onClearedLevel += new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel += OnClearedLevel;
     }
 
     public override void EndTracking()
     {
-        ClearPopupHandler.onClearedLevel -= new Action<Level>(OnClearedLevel);
+        ClearPopupHandler.onClearedLevel -= OnClearedLevel;
     }
 
     public override string GetProgress()
@@ -178,12 +173,10 @@ public class ClearTropicalForest27 : MahjongQuest
 
     void OnClearedLevel(Level level)
     {
-        // 27 - 1 = 26, which matches LV_INDEX.
-        int clearLevel = 27;
         Data.Level clearedData = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         if (clearedData.record.clearCount == 1)
         {
-            if (level.PackNumber == 5 && level.LevelNumber == (clearLevel - 1))
+            if (level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)
             {
                 State = PriveLio.Quest.STATE.ACHIEVED;
             }

@@ -55,7 +55,7 @@ public class ClearWinterForest21 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -89,7 +89,7 @@ public class ClearWinterForest21 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Equality with 1 limits the change to the first clear of this level; later clears read 2
         // or more and leave State alone. Pack and level must both match the zero-based constants.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
@@ -139,7 +139,7 @@ public class ClearWinterForest28 : MahjongQuest
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
             // True for any recorded clear, including clears made while the event was not
             // subscribed.
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -166,7 +166,7 @@ public class ClearWinterForest28 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[27] in pack 7; a repeat clear reads 2 and is
         // skipped.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
@@ -213,7 +213,7 @@ public class ClearWinterForest37 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -240,7 +240,7 @@ public class ClearWinterForest37 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[36] in pack 7; repeat clears are skipped.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
         {
@@ -287,7 +287,7 @@ public class ClearWinterForest52 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -314,7 +314,7 @@ public class ClearWinterForest52 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[51] in pack 7; repeat clears are skipped.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
         {
@@ -360,7 +360,7 @@ public class ClearWinterForest55 : MahjongQuest
             Data.Package vPack = DataContainer<Data.Root>.Data.packages[PACKAGE];
             Debugger.Assert(vPack != null);
             Debugger.Assert(LV_INDEX < vPack.levels.Length);
-            return vPack.levels[(int)LV_INDEX].record.clearCount > 0;               // 레코드 획득
+            return vPack.levels[LV_INDEX].record.clearCount > 0;               // 레코드 획득
         }
     }
 
@@ -387,7 +387,7 @@ public class ClearWinterForest55 : MahjongQuest
 
     private void OnClearedLevel(Level level)
     {
-        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[(int)PACKAGE].levels[LV_INDEX];
+        Data.Level vLevel = DataContainer<Data.Root>.Data.packages[PACKAGE].levels[LV_INDEX];
         // Acts only on the first clear of levels[54] in pack 7; repeat clears are skipped.
         if (vLevel.record.clearCount == 1 && level.PackNumber == PACKAGE && level.LevelNumber == LV_INDEX)          // 대상 Lv면
         {
