@@ -48,20 +48,20 @@ public class CharacterItem : BMRecycler
 
     Data.CharacterItem item;
 
-    public void Init(int type, int index)
+    public void Init(int category, int index)
     {
         UnSelect();
         SetChecked(false);
 
-        // type must match ItemCategory order: 0 HEAD through 3 ETC.
-        Category = (ItemCategory)type;
+        // category must match ItemCategory order: 0 HEAD through 3 ETC.
+        Category = (ItemCategory)category;
         Index = index;
-        item = DataContainer<Data.Root>.Data.GetCharacterItemWithNumber(type, index);
+        item = DataContainer<Data.Root>.Data.GetCharacterItemWithNumber(category, index);
 
         Debugger.Assert(item != null, "CharacterItem.Init - item is null");
 
         // The sprite name is the category number, the item name and "_s", e.g. "2_shirt_s".
-        image.SetSprite(type + "_" + item.name + "_s");
+        image.SetSprite(category + "_" + item.name + "_s");
         price.text = item.price.ToString();
 
         SetItemState();
@@ -76,8 +76,7 @@ public class CharacterItem : BMRecycler
             priceRoot.SetActive(!item.record.isCollected);
             typeMark.gameObject.SetActive(false);
 
-            var c = Color.white;
-            image.color = c;
+            image.color = Color.white;
         }
         else
         {

@@ -27,19 +27,19 @@ public class Closet : SingletonMonoBehaviour<Closet>
         Sprite[] sprites = null;
         Sprite target = null;
 
-        if (category == 0)
+        if (category == Data.CharacterItem.Category.AccessoryHead)
         {
             sprites = headAcc;
         }
-        else if (category == 1)
+        else if (category == Data.CharacterItem.Category.AccessoryFace)
         {
             sprites = faceAcc;
         }
-        else if (category == 2)
+        else if (category == Data.CharacterItem.Category.Cloth)
         {
             sprites = clothes;
         }
-        else if (category == 3)
+        else if (category == Data.CharacterItem.Category.AccessoryBody)
         {
             sprites = bodyAcc;
         }

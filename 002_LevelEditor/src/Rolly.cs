@@ -174,7 +174,7 @@ public class Rolly : BMRecycler
 				break;
 			}
 
-			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryHead] = item.number;
+			currentWearingItems[Data.CharacterItem.Category.AccessoryHead] = item.number;
 
 			break;
 			// 얼굴 장식.
@@ -194,7 +194,7 @@ public class Rolly : BMRecycler
 				break;
 			}
 
-			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryFace] = item.number;
+			currentWearingItems[Data.CharacterItem.Category.AccessoryFace] = item.number;
 
 			break;
 			// 무늬.
@@ -241,7 +241,7 @@ public class Rolly : BMRecycler
 				clothBody.transform.localPosition = new Vector3(0, 0, -0.05f);
 			}
 
-			currentWearingItems[(int)Data.CharacterItem.Category.Cloth] = item.number;
+			currentWearingItems[Data.CharacterItem.Category.Cloth] = item.number;
 
 			break;
 		case Data.CharacterItem.Category.AccessoryBody:
@@ -262,7 +262,7 @@ public class Rolly : BMRecycler
 				accBodyParts.sprite = null;
 			}
 
-			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryBody] = item.number;
+			currentWearingItems[Data.CharacterItem.Category.AccessoryBody] = item.number;
 
 			break;
 		// Loop index i doubles as the category number, so the order of the sprites array must
@@ -340,13 +340,13 @@ public class Rolly : BMRecycler
 		case Data.CharacterItem.Category.AccessoryHead:
 			accHead.sprite = null;
 
-			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryHead] = -1;
+			currentWearingItems[Data.CharacterItem.Category.AccessoryHead] = -1;
 
 			break;
 		case Data.CharacterItem.Category.AccessoryFace:
 			accFace.sprite = null;
 
-			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryFace] = -1;
+			currentWearingItems[Data.CharacterItem.Category.AccessoryFace] = -1;
 
 			break;
 		case Data.CharacterItem.Category.Cloth:
@@ -354,14 +354,14 @@ public class Rolly : BMRecycler
 			clothRightArm.sprite	= null;
 			clothLeftArm.sprite		= null;
 
-			currentWearingItems[(int)Data.CharacterItem.Category.Cloth] = -1;
+			currentWearingItems[Data.CharacterItem.Category.Cloth] = -1;
 			
 			break;
 		case Data.CharacterItem.Category.AccessoryBody:
 			accBody.sprite		= null;
 			accBodyParts.sprite	= null;
 
-			currentWearingItems[(int)Data.CharacterItem.Category.AccessoryBody] = -1;
+			currentWearingItems[Data.CharacterItem.Category.AccessoryBody] = -1;
 
 			break;
 		case Data.CharacterItem.Category.Set:
@@ -393,7 +393,7 @@ public class Rolly : BMRecycler
 
 			if(index > -1)
 			{
-				Data.CharacterItem sitem = DataContainer<Root>.Data.GetCharacterItemWithNumber((int)Data.CharacterItem.Category.Set, index);
+				Data.CharacterItem sitem = DataContainer<Root>.Data.GetCharacterItemWithNumber(Data.CharacterItem.Category.Set, index);
 				if(sitem != null && sitem.record.isCollected)
 				{
 					ChangeCloth(sitem);
@@ -404,7 +404,7 @@ public class Rolly : BMRecycler
 		{
 			Undress(item);
 
-			for(int i=0;i<(int)Data.CharacterItem.Category.Set;++i)
+			for(int i=0;i<Data.CharacterItem.Category.Set;++i)
 			{
 				index = character.GetCategoryItemIndex(i);
 
@@ -453,7 +453,7 @@ public class Rolly : BMRecycler
 			character.record.isWearSetItem	= true;
 			character.record.setItemIndex	= setItemIndex;
 
-			for(int i=0;i<(int)Data.CharacterItem.Category.Set;++i)
+			for(int i=0;i<Data.CharacterItem.Category.Set;++i)
 			{
 				character.SetCategoryItemIndex(i, -1);
 			}
