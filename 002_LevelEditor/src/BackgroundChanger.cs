@@ -23,7 +23,6 @@ public class BackgroundChanger : MonoBehaviour
     {
         MahjongTheme theme = ThemeManager.GetTheme(packIndex);
         Color[] skyColors = theme.PackageSceneColors;
-        Color pinLightColor = Color.white;
         // The colour slot index selects the sprite group, so each theme colour array must follow
         // the same order as GetPackageSprite.
         for (int i = 0; i < skyColors.Length; i++)

@@ -117,7 +117,7 @@ public class BundleStoreItem : BMRecycler
         if (isWeekendSaleOn)
         {
             discountBadge.SetSprite("badge_50");
-            priceString = "$2.99"; ;
+            priceString = "$2.99";
         }
         else
         {

@@ -25,8 +25,7 @@ public class CoinViewItem : MonoBehaviour
     void OnUpdateCoin()
     {
         // Format "d" prints the whole number with no separators.
-        string amount = string.Format("{0:d}", CoinManager.Amount());
-        coinCountText.text = amount.ToString();
+        coinCountText.text = string.Format("{0:d}", CoinManager.Amount());
     }
 
     void OnClickItem()

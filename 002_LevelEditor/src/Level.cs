@@ -57,7 +57,7 @@ public class Level
 
     starCount = 0;
 
-    Data.Level dataLevel = new Data.Level();
+    Data.Level dataLevel;
     if (isDaily)
       dataLevel = DataContainer<Data.Root>.Data.dailyPacks[_packNum].levels[_levelNum];
     else
@@ -106,8 +106,7 @@ public class Level
       starScores.AddRange(new int[3]);
     }
 
-    string[] _data = dataLevel.tiles;
-    tiles = GetTileFromData(_data, _listener);
+    tiles = GetTileFromData(dataLevel.tiles, _listener);
 
     totalTileCount = tiles.Count;
   }
@@ -227,8 +226,7 @@ public class Level
         bonusTiles.Remove(bonusTiles[randomness]);
       }
       
-      List<Tile> randomTileSet = new List<Tile>();
-      randomTileSet = GenerateRandomTileSet(tiles, tilePool, bonusTileCount);
+      List<Tile> randomTileSet = GenerateRandomTileSet(tiles, tilePool, bonusTileCount);
 
       foreach (Tile tile in tiles)
       {

@@ -117,7 +117,7 @@ public class LevelItem : MonoBehaviour
 
     private float ComponentMax(Vector3 v)
     {
-        return Mathf.Max(Mathf.Max(v.x, v.y));
+        return Mathf.Max(v.x, v.y);
     }
 	
 	public void Clear()

@@ -279,7 +279,7 @@ public class Mahjong : ITileListener
                 imgIndex = 0;
 
             Tile newTile = new Tile();
-            newTile.Init(imgIndex, tile.Ground, (int)tile.LayerIndex, null);
+            newTile.Init(imgIndex, tile.Ground, tile.LayerIndex, null);
 
             shuffleTiles.Add(newTile);
             // Gold and baby bird faces stay fixed and never enter the pool, so only normal faces
@@ -480,7 +480,7 @@ public class Mahjong : ITileListener
         // then taken from the real board.
         foreach(Tile newTile in shuffleTiles)
         {
-            Tile tile = this[newTile.Ground.x, (int)newTile.Ground.y, (int)newTile.LayerIndex];
+            Tile tile = this[newTile.Ground.x, newTile.Ground.y, newTile.LayerIndex];
             tile.Shuffle(newTile.ImageIndex);
             tile.SetMatchable(TileUtil.IsTileMatchable(Tiles, tile));
         }

@@ -134,8 +134,7 @@ public class MenuOverlayHandler : MonoBehaviour, IUIOverlay, IHandlerBase
 
 	void OnUpdateCoin()
 	{
-		string str = string.Format("{0:d}", CoinManager.Amount());
-        coinCountText.text = str.ToString();
+		coinCountText.text = string.Format("{0:d}", CoinManager.Amount());
 	}
 
 	void OnSceneChanged()
@@ -220,7 +219,6 @@ public class MenuOverlayHandler : MonoBehaviour, IUIOverlay, IHandlerBase
 			return;
 		}
 
-		var beforeType = type;
 		BMSoundHelper.Play("button_common", false, 1);
 		Scene.ShowPopup("StorePopup", "Overlay", (obj) =>
 		{
@@ -234,7 +232,6 @@ public class MenuOverlayHandler : MonoBehaviour, IUIOverlay, IHandlerBase
 			return;
 		}
 
-		var beforeType = type;
 		BMSoundHelper.Play("button_common", false, 1);
 		Scene.ShowPopup("HeartPopup", "Overlay", (obj) =>
 		{

@@ -71,8 +71,7 @@ public class MissionItem : BMRecycler {
             goalText.gameObject.SetActive(false);
             if (stateImage != null) {
                 stateImage.gameObject.SetActive(true);
-                string spriteName = (type == ItemType.FAIL) ? "failed" : "checked";
-                stateImage.SetSprite(spriteName);
+                stateImage.SetSprite("failed");
             }
         }
 
@@ -455,7 +454,7 @@ public class PlayItem : MonoBehaviour {
         }
         // A positive count shows the number. Zero or less shows the plus sign instead.
         amountRoot.SetActive((itemCount > 0));
-        amountText.text = PriveLio.Wallet.GetItemCount(this.id).ToString();
+        amountText.text = itemCount.ToString();
         plusRoot.SetActive(itemCount <= 0);
     }
 

@@ -260,7 +260,6 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 		Data.Package package = DataContainer<Data.Root>.Data.packages[packNum];
 		titleText.gameObject.SetActive(true);
 		titleText.text = package.display;
-		Color textColor = Color.white;
 			
 		titleText.color = ThemeManager.GetTheme(packNum).TitleTextColor;
 		

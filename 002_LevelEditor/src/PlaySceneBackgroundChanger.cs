@@ -23,7 +23,6 @@ public class PlaySceneBackgroundChanger : MonoBehaviour {
         var currentTheme = ThemeManager.GetTheme(packIndex);
 
         var bgColors = currentTheme.PlaySceneColors;
-        var defColor = Color.white;
 
         for (var bgIndex = 0; bgIndex < bgColors.Length; bgIndex++)
         {

@@ -577,7 +577,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 		}else if (action == "ShowAd") {
             //보상형 광고 보기
             try {
-                AdManager.ShowVideo("videoReward", new System.Action<bool>((bool success) => {
+                AdManager.ShowVideo("videoReward", (bool success) => {
                     AdManager.SkipInterstitial(30);
                     if (success) {
                         //아이템 증정
@@ -598,7 +598,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
                         object[] args = new object[] { mahjong.CurrentLevel, isDaily };
                         Scene.ShowPopup("FailPopup", args, OnCloseFailPopup);
                     }
-                }), 0);
+                }, 0);
             } catch (System.Exception) {
                 if (mahjong.State == Mahjong.GameState.TIMEOVER) {
                     // 타이머 1분 추가
@@ -670,7 +670,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 			}
 
 		} else if (action == "DailyAd") {
-			AdManager.ShowVideo ("videoReward", new System.Action<bool> ((bool success) => {
+			AdManager.ShowVideo ("videoReward", (bool success) => {
                 AdManager.SkipInterstitial(30);
                 if (success) {
 					HeartManager.UseHeart (1);
@@ -680,7 +680,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 					DWATTHelper.logEvent ("RewardAds", new object[] { "FailPopup", "Fail" });
 					Scene.ChangeTo ("DailyScene", new object[] { DailySceneHandler.PrevScene.PLAY, mahjong.CurrentLevel.PackNumber, mahjong.CurrentLevel.LevelNumber});
 				}
-			}), 0);
+			}, 0);
 		} else if (action == "DailyFree") {
 			HeartManager.UseHeart (1);
 			RestartGame ();

@@ -117,7 +117,7 @@ public class TileUI : BMRecycler
         Reset();
 
         // Set the tile pos
-        tilePos = new Vector3(_tile.Ground.x, _tile.Ground.y, (float)_tile.LayerIndex);
+        tilePos = new Vector3(_tile.Ground.x, _tile.Ground.y, _tile.LayerIndex);
 
     }
 

@@ -186,8 +186,6 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
     private void InitBoard()
     {
-        int levelNumber = mahjong.CurrentLevel.LevelNumber;
-        
         CAMERA_BOUNDS = CommonFunc.CamExtents(tk2dCam.ScreenCamera) * 2f;
         CAMERA_BOUNDS.x *= MAX_BOARD_ZOOM;
         // Only 70% of the camera height is usable, minus the banner. Width is also capped by
@@ -996,12 +994,6 @@ public class UIController : MonoBehaviour, IMahjongInterface
     
     private IEnumerator CoSpreadTwoTiles()
     {
-        int totalLayer = mahjong.CurrentLevel.TopLayerIndex;
-
-        int minX = tiles.Min(t => t.X);
-        int maxX = tiles.Max(t => t.X);
-        int centerX = (minX + maxX) / 2;
-
         List<TileUI> shuffleTiles = new List<TileUI>();
 
         mahjong.IsShuffleOn = true;
@@ -1061,10 +1053,6 @@ public class UIController : MonoBehaviour, IMahjongInterface
     private IEnumerator CoShuffle()
     {
         int totalLayer = mahjong.CurrentLevel.TopLayerIndex;
-
-        int minX = tiles.Min(t => t.X);
-        int maxX = tiles.Max(t => t.X);
-        int centerX = (minX + maxX) / 2;
 
         List<TileUI> shuffleTiles = new List<TileUI>();
 
@@ -1687,8 +1675,6 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
     private IEnumerator CoMatchRemainTiles(Action onComplete = null)
     {
-        int remainTileScore = 25;
-
         List<Tile> remainTiles = new List<Tile>();
         System.Random rnd = new System.Random();
         for (int i = mahjong.CurrentLevel.TopLayerIndex; i >= 0; --i)

@@ -54,10 +54,9 @@ namespace Alpha.CameraExtention
 		/// final value of the previous one.
 		/// </summary>
 		public static void ZoomCameraToPosition(this tk2dCamera tk2dCam, Transform target, Vector3 zoomPos, float targetFactor, System.Action callback = null) {
-			tk2dCamera tk2dcam = tk2dCam;
-			HOTween.Complete (tk2dcam);
+			HOTween.Complete (tk2dCam);
 			HOTween.To (target, AnimationTime.CAMERA_ZOOM_TIME, new TweenParms().Prop ("localPosition", zoomPos));
-			HOTween.To (tk2dcam, AnimationTime.CAMERA_ZOOM_TIME, new TweenParms ().Prop ("ZoomFactor", targetFactor)
+			HOTween.To (tk2dCam, AnimationTime.CAMERA_ZOOM_TIME, new TweenParms ().Prop ("ZoomFactor", targetFactor)
 				.OnComplete (() => {
 					if (callback != null) {
 						callback ();
