@@ -87,10 +87,10 @@ public class BundleStoreItem : BMRecycler
         {
             isPurchased = true;
 
-            foreach (string purchasedPack in subPacks)
+            foreach (string subPack in subPacks)
             {
                 // Wallet ids for single packs are the pack name with "_package" appended.
-                if (Wallet.GetItemCount(purchasedPack + "_package") == 0)
+                if (Wallet.GetItemCount(subPack + "_package") == 0)
                 {
                     isPurchased = false;
                     break;

@@ -667,9 +667,9 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 
 	void UpdateBoxes(){
 		// Each opened box adds 30 to every box's reward, e.g. 2 boxes opened passes 60.
-		int addtionalRewardCount = boxOpened * 30;
+		int additionalRewardCount = boxOpened * 30;
 		foreach(var box in prizeBoxes){
-			box.UpdateItem(addtionalRewardCount);
+			box.UpdateItem(additionalRewardCount);
 		}
 	}
 

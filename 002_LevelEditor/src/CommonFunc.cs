@@ -506,11 +506,9 @@ public class CommonFunc
 
 	public static string GetWeekendSaleRemainTime()
 	{
-		int dayOfWeek = (int)calendar.GetDayOfWeek(Today);
-
 		// Days until the next Monday, counted from today's midnight; on Monday this is 0, so the
 		// time left is already negative.
-		int saleDay = (1 - (int)Today.DayOfWeek + 7) % 7;
+		int saleDay = ((int)DayOfWeek.Monday - (int)Today.DayOfWeek + 7) % 7;
         
 		DateTime endDay = Today.AddDays(saleDay);
 		TimeSpan remainTime = (endDay - DateTime.Now.ToLocalTime());

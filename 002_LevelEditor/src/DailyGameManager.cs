@@ -22,9 +22,9 @@ public class DailyGameManager : SingletonMonoBehaviour<DailyGameManager>
         return Instance.GetDaysInTargetMonthInternal(index);
     }
 
-    public static int GetDayIndexByDate(System.DateTime target)
+    public static int GetMonthIndexByDate(System.DateTime target)
     {
-        return Instance.GetDayIndexByDateInternal(target);
+        return Instance.GetMonthIndexByDateInternal(target);
     }
 
     public static System.DateTime GetDailyMonthDateTime(int month)
@@ -90,7 +90,7 @@ public class DailyGameManager : SingletonMonoBehaviour<DailyGameManager>
         return curMonth;
     }
 
-    public int GetDayIndexByDateInternal(System.DateTime target)
+    public int GetMonthIndexByDateInternal(System.DateTime target)
     {
         int targetMonth = (target.Year - DAILY_START_DATE.Year) * 12 + target.Month - DAILY_START_DATE.Month;
         targetMonth = targetMonth < 0 ? 0 : targetMonth;

@@ -14,12 +14,12 @@ public class GiftManager : SingletonMonoBehaviour<GiftManager>
 	{		
 		private string PREFIX = "MFJ_GIFT_";
 		
-		public GiftLevel(int p,int l,string t,int a)
+		public GiftLevel(int packNum,int lvNum,string giftType,int amount)
 		{
-			PackNum = p;
-			LvNum = l;
-			GiftType = t;
-			Amount = a;
+			PackNum = packNum;
+			LvNum = lvNum;
+			GiftType = giftType;
+			Amount = amount;
 		}
 		public int PackNum{get;private set;}
 		public int LvNum{get;private set;}

@@ -97,12 +97,12 @@ public class LevelItem : MonoBehaviour
             fixedPosition - bounds.center.y,
             -2.5f);
 
-        Vector3 divider = new Vector3(changeScale, changeScale, 1);
+        Vector3 targetSize = new Vector3(changeScale, changeScale, 1);
         Vector3 range = bounds.max - bounds.min;
         
         // Scales the largest extent up to 2.1 units but never shrinks: an extent of 0.7 gives a
         // zoom of 3, and an extent of 3 gives 1.
-        float zoomFactor = ComponentMax(divider) / ComponentMax(range);
+        float zoomFactor = ComponentMax(targetSize) / ComponentMax(range);
         if (zoomFactor < 1)
             zoomFactor = 1;
 

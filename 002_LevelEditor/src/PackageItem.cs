@@ -121,11 +121,11 @@ public class PackageItem : BMRecycler
     private void OnCloseLockPopup(object obj)
     {
         // The popup's close result is expected to be a bool; true means buy.
-        bool bFlag = (bool)obj;
+        bool isBuy = (bool)obj;
 
         string productId = "package_" + pack.id;
 
-        if (bFlag)
+        if (isBuy)
         {
             CommonFunc.PurchaseItem(productId, (bool success) => {
                 if (success)

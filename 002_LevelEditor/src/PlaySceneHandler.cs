@@ -123,14 +123,14 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
         if (param != null && param is object[]) {
             object[] objs = (object[])param;
             packNum = (int)objs [0];
-            int levelNum0 = (int)objs [1];
+            int levelNum = (int)objs [1];
 
             if (objs.Length == 3) {
                 isDaily = (bool)objs [2];
             } else {
                 isDaily = false;
             }
-            StartGame (packNum, levelNum0);
+            StartGame (packNum, levelNum);
         }
     }
 

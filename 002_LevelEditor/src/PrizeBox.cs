@@ -172,7 +172,7 @@ public class PrizeBox : MonoBehaviour {
     public void PrizeItemsToTop(Vector3 destination) {
         var fallingCoinCount = 0;
         foreach (var prizeItem in prizeItems) {
-            if (prizeItem.Type == 99) {
+            if (prizeItem.Type == (int)RandomPrizePicker.PrizeType.COIN) {
                 fallingCoinCount++;
             }
 
@@ -180,9 +180,9 @@ public class PrizeBox : MonoBehaviour {
 
             // A random value from 0.8 to 0.9, passed to TotheTop as the flight duration in
             // seconds.
-            var itemX = UnityEngine.Random.Range(ANIM_MAX_X, 0.9f);
+            var duration = UnityEngine.Random.Range(0.8f, 0.9f);
             // Each prize is credited only when its flight finishes.
-            TotheTop(prizeItem.gameObject, itemX, destination, delegate() {
+            TotheTop(prizeItem.gameObject, duration, destination, delegate() {
                 ClaimSinglePrize(prizeItem.Type);
             });
         }
@@ -210,10 +210,9 @@ public class PrizeBox : MonoBehaviour {
     /// </summary>
     private void ClaimSinglePrize(int typeInt)
     {
-        const int coinValue = 99;
         switch (typeInt)
         {
-            case coinValue:
+            case (int)RandomPrizePicker.PrizeType.COIN:
                 CoinManager.Add(1);
                 break;
             case 0:
@@ -224,11 +223,11 @@ public class PrizeBox : MonoBehaviour {
                 PriveLio.Wallet.Gain(itemName, 1);
                 PriveLio.Wallet.Save();
                 break;
-            case 10:
-            case 11:
-            case 12:
-            case 13:
-                var animalIndex = typeInt - 10;
+            case (int)RandomPrizePicker.PrizeType.COLLECTABLE_0:
+            case (int)RandomPrizePicker.PrizeType.COLLECTABLE_1:
+            case (int)RandomPrizePicker.PrizeType.COLLECTABLE_2:
+            case (int)RandomPrizePicker.PrizeType.COLLECTABLE_3:
+                var animalIndex = typeInt - (int)RandomPrizePicker.PrizeType.COLLECTABLE_0;
                 var animalArr = pack.record.collectCount;
                 animalArr[animalIndex]++;
                 pack.record.collectCount = animalArr;
@@ -335,7 +334,7 @@ public class PrizeBox : MonoBehaviour {
 
 
         var x = UnityEngine.Random.Range(ANIM_MIN_X, ANIM_MAX_X);
-        var y = UnityEngine.Random.Range(ANIM_MIN_Y, -0.5f);
+        var y = UnityEngine.Random.Range(ANIM_MIN_Y, ANIM_MAX_Y);
 
         // Arc peak at half the landing x and 1.9 to 3.3 high for y from -0.5 to -1.2. For example,
         // y = -1 gives 2.9.

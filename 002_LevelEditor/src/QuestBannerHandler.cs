@@ -35,13 +35,13 @@ public class QuestBannerHandler : MonoBehaviour {
 		banner.Init(quest);
 		currentZ--;
 
-		yield return StartCoroutine(CoAnimateBanner(banner).WaitForCompletion());
+		yield return StartCoroutine(AnimateBanner(banner).WaitForCompletion());
 
 		BMPool.Abandon(banner.gameObject);
 		currentZ++;
 	}
 
-	Sequence CoAnimateBanner(QuestBanner banner)
+	Sequence AnimateBanner(QuestBanner banner)
 	{
 		Sequence seq = new Sequence();
 

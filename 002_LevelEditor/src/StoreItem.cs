@@ -48,8 +48,8 @@ public class StoreItem : MonoBehaviour
         {
             //동영상 보고 하트 받기
             bool adEnable = AdManager.IsPossibleToShowVideo();
-            bool heartEnable = HeartManager.IsHeartMaximum();
-            SetBtnState(adEnable && !heartEnable);
+            bool isHeartFull = HeartManager.IsHeartMaximum();
+            SetBtnState(adEnable && !isHeartFull);
         }
         else if (type == Type.COIN)
         {
@@ -57,8 +57,8 @@ public class StoreItem : MonoBehaviour
             if (id == "heart_refill")
             {
                 //하트 보충
-                bool enable = HeartManager.IsHeartMaximum();
-                SetBtnState(!enable);
+                bool isHeartFull = HeartManager.IsHeartMaximum();
+                SetBtnState(!isHeartFull);
             }
         }
         else if (type == Type.IAP)
@@ -163,8 +163,8 @@ public class StoreItem : MonoBehaviour
                 else
                 {
                     bool adEnable = AdManager.IsPossibleToShowVideo();
-                    bool heartEnable = HeartManager.IsHeartMaximum();
-                    SetBtnState(adEnable && !heartEnable);
+                    bool isHeartFull = HeartManager.IsHeartMaximum();
+                    SetBtnState(adEnable && !isHeartFull);
                 }
             }
 			else

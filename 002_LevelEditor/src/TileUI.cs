@@ -553,8 +553,8 @@ public class TileUI : BMRecycler
         HOTween.To(transform, 0.2f, parms);
     }
 
-    // Disable colider
-    public void DisableColloder()
+    // Disable collider
+    public void DisableCollider()
     {
         GetComponent<BoxCollider>().enabled = false;
     }

@@ -797,7 +797,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         tutorials.RemoveAt(7);
     }
 
-    private string GetRollyLine(int toturialIndex, int stepIndex)
+    private string GetRollyLine(int tutorialIndex, int stepIndex)
     {
         List<string[]> rollySpeeches = new List<string[]>
         {
@@ -829,11 +829,11 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
 
         // Each inner array must have one line per step of the matching tutorial, or this lookup
         // goes out of range.
-        return rollySpeeches[toturialIndex][stepIndex];
+        return rollySpeeches[tutorialIndex][stepIndex];
     }
     
     // C Set 대사진 풀 로그 변경
-    private string GetRollyLineCSet(int toturialIndex, int stepIndex)
+    private string GetRollyLineCSet(int tutorialIndex, int stepIndex)
     {
         List<string[]> rollySpeeches = new List<string[]>
         {
@@ -868,7 +868,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         if (DataContainer<Data.Root>.GetPostfix() == "B")
             ReplaceTextBSet(ref rollySpeeches);
 
-        return rollySpeeches[toturialIndex][stepIndex];
+        return rollySpeeches[tutorialIndex][stepIndex];
     }
 
     private void ReplaceTextBSet(ref List<string[]> rollySpeeches)

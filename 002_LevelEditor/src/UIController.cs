@@ -1375,8 +1375,8 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
         int earnedScore = 0;
 
-        tile1.DisableColloder();
-        tile2.DisableColloder();
+        tile1.DisableCollider();
+        tile2.DisableCollider();
 
         // A memorial tile is given 0.3 s to show its face before the pair flies off.
         if(tile2.IsMemorialTile)
@@ -1684,14 +1684,14 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
             // Each layer's remaining tiles are shuffled and taken from the top layer down, so
             // covering tiles go before the tiles under them.
-            List<int> userIndex = Enumerable.Range(0, currentLayerTiles.Count)
+            List<int> shuffledIndices = Enumerable.Range(0, currentLayerTiles.Count)
            .OrderBy(x => rnd.Next())
            .Take(currentLayerTiles.Count)
            .ToList();
 
-            for (int j = 0; j < userIndex.Count; ++j)
+            for (int j = 0; j < shuffledIndices.Count; ++j)
             {
-                Tile t = currentLayerTiles[userIndex[j]];
+                Tile t = currentLayerTiles[shuffledIndices[j]];
                 remainTiles.Add(t);
             }
         }

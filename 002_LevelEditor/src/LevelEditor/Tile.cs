@@ -266,17 +266,17 @@ namespace LevelEditor {
 		private Vector3 GetBBLocationAtMouse() {
 			Vector3 aux = _camera.ScreenToWorldPoint(Input.mousePosition);
 			RaycastHit hit;
-			Cell tileObject = null;
+			Cell cell = null;
 			aux.x -= Offset.x * (Location).z;
 			aux.y -= Offset.y * (Location).z;
 			aux.z = 0.01f;
 			if (Physics.Raycast(aux, Vector3.back, out hit)) {
 				if (hit.collider.gameObject.GetComponent<Cell>() != null) {
-					tileObject = hit.collider.gameObject.GetComponent<Cell>();
+					cell = hit.collider.gameObject.GetComponent<Cell>();
 				}
 			}
-			if (tileObject != null) {
-				return new Vector3 (tileObject.Location.x, tileObject.Location.y, Location.z);
+			if (cell != null) {
+				return new Vector3 (cell.Location.x, cell.Location.y, Location.z);
 			}
 			return Vector3.zero;
 		}
