@@ -61,8 +61,8 @@ public class CommonFunc
 	private static Camera bannerCam = null;
 	private static float bannerGap = -1f;
 	/// <summary>
-	/// The result is cached per camera; a call with the same camera returns the old gap even if the
-	/// banner has since been shown or hidden.
+	/// bannerCam is never set, so the gap is worked out again on every call, from whether the banner
+	/// is shown now.
 	/// </summary>
 	public static float GetBannerGap(Camera cam)
 	{

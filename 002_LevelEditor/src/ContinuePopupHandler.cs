@@ -45,12 +45,12 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd
     [SerializeField]
     private GameObject tutorialBtnRoot = null;
 
+    private bool isTutorial = false;
+    private bool hasItem = false;
     /// <summary>
     /// isDone guards every closing button so one popup instance returns at most one result, even on
     /// repeated taps.
     /// </summary>
-    private bool isTutorial = false;
-    private bool hasItem = false;
     private bool isDone = false;
     private bool canContinue = true;
 

@@ -365,9 +365,8 @@ public class Mahjong : ITileListener
                     {
                         tile1 = layeredMatchables[0];
                         layeredTiles.Remove(tile1);
-                        // Counts down from highest - 1; if no lower layer has a covering tile,
-                        // layeredMatchables still holds the single highest tile and tile2 equals
-                        // tile1.
+                        // Counts down from highest - 1 to the nearest lower layer with a covering
+                        // tile; there is one, as tile1 was the only one on the highest layer.
                         for(int i = highest - 1; i >= 0; i--)
                         {
                             layeredMatchables = layeredTiles.FindAll( (t) =>
@@ -488,7 +487,7 @@ public class Mahjong : ITileListener
 
     public bool HasMissionType(Mission.MType t)
     {
-        Debugger.Assert(CurrentLevel != null, "Mahjong.HasTimeMission - CurrentLevel is null");
+        Debugger.Assert(CurrentLevel != null, "Mahjong.HasMissionType - CurrentLevel is null");
         bool ret = false;
         foreach(Mission m in CurrentLevel.Missions)
         {

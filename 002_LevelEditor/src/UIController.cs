@@ -1249,8 +1249,8 @@ public class UIController : MonoBehaviour, IMahjongInterface
     {
         Vector3 target = tile.Pos;
 
-        // Neighbours sit two ground units away. On each side, the same row is checked first after
-        // one row up and one row down, and the first unmatched tile found wins.
+        // Neighbours sit two ground units away. On each side, the row above is checked first, then
+        // the row below, then the same row, and the first unmatched tile found wins.
         Vector3 left = new Vector3(target.x - 2, target.y, target.z);
         Vector3 right = new Vector3(target.x + 2, target.y, target.z);
 
